@@ -1,0 +1,30 @@
+namespace TellaLor.Core
+{
+    public static class AnimationConstants
+    {
+        /// <summary>
+        /// Milliseconds.
+        /// </summary>
+        public const int ViewLingerDurationBeforeAnimation = 750; // in miliseconds
+        public const int CarouselViewScrollDuration = 300; // Duration of the animation when challenge carousel switches
+    }
+
+    /// <summary>
+    /// Values are fixed identifiers rather than positions, so they must not be renumbered.
+    /// </summary>
+    public enum BuiltInIncentiveEventIDs
+    {
+        SignInForTheFirstTime = 1,
+        TrackYourProgress = 3,
+        ContactACoach = 9,
+        JoinYourFirstChallenge = 24,
+        CompleteHealthScreening = 10,
+        KnowYourNumbers = 22
+    }
+
+    public enum ColorPaletteNames
+    {
+        Branded = 0,
+        Gray = 1
+    }
+}

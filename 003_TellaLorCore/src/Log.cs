@@ -1,0 +1,102 @@
+using System;
+using System.Threading.Tasks;
+using global::Akavache;
+using Landedor.ApiClient.Analytics;
+using Splat;
+
+namespace TellaLor.Core
+{
+    /// <summary>
+    /// Central logging class
+    /// </summary>
+    public class Log : ILogger
+    {
+        /// <summary>
+        /// Gets or sets the level.
+        /// </summary>
+        /// <value>The level.</value>
+        public LogLevel Level
+        {
+            // Messages below this level skip reporting but are still appended to the local verbose
+            // log.
+            get
+            {
+                return level;
+            }
+            set
+            {
+                if (value != level)
+                {
+                    level = value;
+                }
+            }
+        }
+
+        LogLevel level = LogLevel.Warn;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="TellaLor.Core.Log"/> class.
+        /// </summary>
+        /// <param name="logger">Logger manager that reports log information</param>
+        public Log(ILoggerManager logger)
+        {
+            LoggerManager = logger;
+            // Clears the cached verbose log when each logger is created, so the log only covers
+            // the current instance.
+            BlobCache.LocalMachine.Invalidate(VerboseCrashLogCacheKey);
+        }
+
+        public void Write(string message, LogLevel logLevel)
+        {
+			if (logLevel >= Level)
+			{
+				// Anything below Error is reported as Warning.
+				Landedor.ApiClient.Analytics.LogEnums.Severity loggingSeverity = Landedor.ApiClient.Analytics.LogEnums.Severity.Warning;
+
+				switch (logLevel)
+				{
+					case LogLevel.Error:
+						loggingSeverity = LogEnums.Severity.Error;
+						break;
+					case LogLevel.Fatal:
+						loggingSeverity = LogEnums.Severity.Critical;
+						break;
+				}
+
+				//Track the error message
+				LoggerManager.Report(new Exception(TruncateToAllowedPayloadSize(message)), null, loggingSeverity);
+			}
+
+			// Fire-and-forget; concurrent writes can interleave read and insert, so appended
+			// entries may be lost.
+			Task.Run(async () =>
+			{
+				// append log message to rolling verbose log
+				var cachedLog = await BlobCache.LocalMachine.GetOrCreateObject(VerboseCrashLogCacheKey, () => string.Empty);
+				// Entries are appended without a separator.
+				cachedLog += $"{logLevel} {message}";
+
+				// Keeps only the first 1024 characters, so once the log is full, new entries are
+				// dropped rather than older ones.
+				await BlobCache.LocalMachine.InsertObject(VerboseCrashLogCacheKey, TruncateToAllowedPayloadSize(cachedLog));
+			});
+            
+        }
+
+		// Truncate AppCenter insights payload to 1024 chars
+	    private string TruncateToAllowedPayloadSize(string data)
+	    {
+		    if (string.IsNullOrWhiteSpace(data) || data.Length <= MaxInsightsPayloadLength)
+		    {
+				return data;
+		    }
+
+		    return data.Substring(0, MaxInsightsPayloadLength);
+	    }
+
+		private ILoggerManager LoggerManager;
+		private const string LoggingKey = "Log";
+        private const string VerboseCrashLogCacheKey = "VerboseCrashLogCacheKey";
+	    private const int MaxInsightsPayloadLength = 1024;
+	}
+}

@@ -1,0 +1,11 @@
+namespace TellaLor.UI
+{
+	/// <summary>
+	/// Whether a menu icon shows a marker dot.
+	/// </summary>
+	public enum MenuIconType
+	{
+		WithoutDot,
+		WithDot,
+	}
+}

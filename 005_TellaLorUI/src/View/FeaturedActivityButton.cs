@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+
+namespace TellaLor.UI.View
+{
+    /// <summary>
+    /// Subclass with no behaviour; exists as a separate type only.
+    /// </summary>
+    public class FeaturedActivityButton : Button
+    {
+        public FeaturedActivityButton() : base()
+        { }
+    }
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace TellaLor.UI.View
+{
+    /// <summary>
+    /// Subclass with no behaviour; exists as a separate type only.
+    /// </summary>
+    public class LabelSegment : Label
+    {
+        public LabelSegment() : base()
+        {
+        }
+    }
+}

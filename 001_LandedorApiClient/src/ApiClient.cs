@@ -94,6 +94,7 @@ namespace Landedor.ApiClient
             current = IocContainer.Resolve<IApiClient>();
 
             var config = IocContainer.Resolve<ApiConfig>();
+            ApiRequest.ApiConfig = config;
 
             // Singletons are resolved once here, so the returned tuple shares instances with later
             // resolutions from this container.

@@ -147,6 +147,19 @@ namespace Landedor.ApiClient
 					AzureApiBaseUrl = "https://gateway.production.example/";
 					break;
 			}
+			UseBaseUrlSetting();
+		}
+
+		/// <summary>
+		/// When LANDEDOR_BASE_URL is set, every host points at that one server, in any environment.
+		/// </summary>
+		private void UseBaseUrlSetting()
+		{
+			string baseUrl = System.Environment.GetEnvironmentVariable("LANDEDOR_BASE_URL");
+			if (!string.IsNullOrEmpty(baseUrl))
+			{
+				ApiBaseUrl = LearningApiBaseUrl = WebBaseUrl = CloudFrontHost = AzureApiBaseUrl = baseUrl;
+			}
 		}
 
 		/// <summary>
@@ -277,6 +290,7 @@ namespace Landedor.ApiClient
 			RewardsUrl = "rewards/browse-rewards";
 			DevicesUrl = "user/settings.aspx?tab=6";
 			SupportUrl = "Dashboard/Support#dash-search-panel";
+			UseBaseUrlSetting();
 		}
 	}
 

@@ -53,7 +53,12 @@ namespace Landedor.ApiClient
         /// The checks run before anything is sent, so a bad URL, missing token or migrated program
         /// fails without network traffic.
         /// </summary>
-        public async Task<ApiResponse> MakeApiRequestAsync(string urlPath, bool shouldAuthenticate, HttpMethod method, string postData, CancellationToken cancellationToken = default(CancellationToken))
+        public Task<ApiResponse> MakeApiRequestAsync(string urlPath)
+        {
+            return MakeApiRequestAsync(urlPath, true, HttpMethod.Get);
+        }
+
+        public async Task<ApiResponse> MakeApiRequestAsync(string urlPath, bool shouldAuthenticate, HttpMethod method, string postData = null, CancellationToken cancellationToken = default(CancellationToken))
         {
             // Need url to get root of host for referrer header
             Uri requestUri = GetRequestUri(urlPath);
@@ -293,7 +298,7 @@ namespace Landedor.ApiClient
         protected string CleanString(string s)
         {
             // Escapes double quotes only; backslashes and control characters are left as they are.
-            return s.Replace("\"", "\\\"");
+            return s?.Replace("\"", "\\\"");
         }
     }
 }

@@ -4,12 +4,11 @@ using System.Net.Http;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Landedor.ApiClient.Api.Request;
-using Landedor.ApiClient.Constant;
 using Landedor.ApiClient.Model;
 using Landedor.ApiClient.Analytics;
 using System.Net;
 using System.Linq;
-using Landedor.ApiClient.Api.Request.PostAvatarForUserApiRequest;
+using static Landedor.ApiClient.Api.Request.PostAvatarForUserApiRequest;
 using System.Runtime.CompilerServices;
 using System.Threading;
 
@@ -806,7 +805,7 @@ namespace Landedor.ApiClient
                 // level.
                 for(var k = 1; k < rewards.Count; k++)
                 {
-                    if(rewards[k].Status != RewardStatus.Future)
+                    if(rewards[k].Status != RewardStatus.NotStarted)
                     {
                         userLevelIndex = k;
                         break;

@@ -1,9 +1,6 @@
 using Landedor.ApiClient;
 using Autofac;
 using Plugin.Connectivity.Abstractions;
-using Landedor.ApiClient.Cache;
-using Landedor.ApiClient.FileDownloader;
-using Landedor.ApiClient.StairCases;
 using Landedor.ApiClient.Analytics;
 using Plugin.Connectivity;
 

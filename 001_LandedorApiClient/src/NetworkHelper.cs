@@ -20,7 +20,8 @@ namespace Landedor.ApiClient
 
             if (isLandedorReachable)
             {
-                isLandedorReachable = await connectivity.IsRemoteReachable(url, LandedorReachableTimeOutInMilliseconds, 5000);
+                var uri = new System.Uri(url);
+                isLandedorReachable = await connectivity.IsRemoteReachable(uri.Host, uri.Port, LandedorReachableTimeOutInMilliseconds);
             }
 
             return isLandedorReachable;
@@ -41,7 +42,8 @@ namespace Landedor.ApiClient
 
             if (isLandedorReachable)
             {
-                isLandedorReachable = await connectivity.IsRemoteReachable(url, LandedorReachableTimeOutInMilliseconds, 5000);
+                var uri = new System.Uri(url);
+                isLandedorReachable = await connectivity.IsRemoteReachable(uri.Host, uri.Port, LandedorReachableTimeOutInMilliseconds);
             }
 
             return isLandedorReachable;

@@ -136,7 +136,7 @@ namespace Landedor.ApiClient
                 Logger.TrackEvent(LogEnums.Category.Exception.ToString(), "ApiClient.SilentlyRetryRequest is Silently Retrying a Request", 
                                   new System.Collections.Generic.Dictionary<string, string> { { "ErrorType", ex?.GetType().ToString() ?? "unknown"},
                 { "Caller", callerMemberName ?? "unknown" }, { "ExceptionMessage", ex?.Message ?? "none" },
-                { "CrossConnectivity.Current.IsConnected", string.Format("{0}", Plugin.Connectivity.CrossConnectivity.Current.IsConnected)  },
+                { "CrossConnectivity.Current.IsConnected", string.Format("{0}", Connectivity.IsConnected)  },
                 { "currentRetryCount", string.Format ("{0}", RetryCount [funcId])   }, { "maxRetryCount", string.Format("{0}", NetworkRetryService.MAX_RETRY_COUNT)}
                                 });
                 

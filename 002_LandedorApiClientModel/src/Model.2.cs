@@ -55,6 +55,7 @@ namespace Landedor.ApiClient.Model
         Quarterly,
         Yearly,
         None,
+        OneTimeChallenge,
         SpecificDate = 1001
     }
 
@@ -69,6 +70,7 @@ namespace Landedor.ApiClient.Model
         ActivityTemplate = 2,
         RecommendationsGettingStartedInfo = 4,
         RecommendationsLimitReachedInfo = 5,
+        Fitbit = 6,
     }
 
     [Flags]
@@ -96,6 +98,7 @@ namespace Landedor.ApiClient.Model
         /// Label indicating 'recommended' [recommended_a]
         /// </summary>
         Recommended = 16384,
+        HasMetadata = 32768,
     }
     [Flags]
     public enum UserChallengeFlag
@@ -208,6 +211,11 @@ namespace Landedor.ApiClient.Model
         DeadlinePast = 3
     }
 
+    public enum UserChallengeType
+    {
+        Boolean
+    }
+
     public enum UserChallengeWinStrategy
     {
         /// <summary>
@@ -219,7 +227,11 @@ namespace Landedor.ApiClient.Model
         MaxFinalNumber,
         MinFinalNumber,
         MeetOrExceedTarget,
-        AccomplishOneTimeEvent
+        AccomplishOneTimeEvent,
+        MostPointsMostSteps,
+        MostPointsfasteMmetGoal,
+        MostPointsOnly,
+        NeverFinish
     }
 
     /// <summary>

@@ -1,4 +1,3 @@
-using Landedor.ApiClient.Formatter;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

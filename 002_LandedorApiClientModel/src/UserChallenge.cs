@@ -559,7 +559,7 @@ namespace Landedor.ApiClient.Model
 
 			myChallenge.TrackingMode = TrackingModeFromJson(jobj.Get<JArray>("reporting_types"));
 
-			myChallenge.Type = Model.ChallengeType.ChallengeGoal;
+			myChallenge.Type = ApiClient.Model.ChallengeType.ChallengeGoal;
 			myChallenge.WinStrategy = 4;
 
 			// Newer refactored API shaves off some attributes (this path will be a bit different then the challenges/available/details path)
@@ -935,7 +935,7 @@ namespace Landedor.ApiClient.Model
 		{
 			var challengeType = this.Type;
 			// Only goal challenges can be winner-take-all, decided by the listed win strategies.
-			if (challengeType.HasFlag(Model.ChallengeType.ChallengeGoal))
+			if (challengeType.HasFlag(ApiClient.Model.ChallengeType.ChallengeGoal))
 			{
 				switch ((UserChallengeWinStrategy)WinStrategy)
 				{

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Autofac;
 using Landedor.ApiClient;
+using Landedor.ApiClient.Internal;
 using Microsoft.AppCenter.Analytics;
 using Snowplow.Tracker;
 using Snowplow.Tracker.EventData;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Landedor.ApiClient.Internal;
 using System.Net;
 
 namespace TellaLor.Core

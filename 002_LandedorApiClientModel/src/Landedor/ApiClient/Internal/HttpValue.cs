@@ -1,4 +1,4 @@
-namespace TellaLor.Core
+namespace Landedor.ApiClient.Internal
 {
     /// <summary>
     /// Key is null for a query segment that had no '='.

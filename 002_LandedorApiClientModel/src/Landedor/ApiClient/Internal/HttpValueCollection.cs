@@ -5,7 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 
-namespace TellaLor.Core
+namespace Landedor.ApiClient.Internal
 {
     /// <summary>
     /// An ordered list of pairs. Keys may repeat, and every key lookup is ordinal and ignores case.

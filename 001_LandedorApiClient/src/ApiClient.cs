@@ -84,7 +84,7 @@ namespace Landedor.ApiClient
                    .SingleInstance();
 
             builder.RegisterInstance(userAuthInfo)
-                   .As<IUserAuthInfo>()
+                   .AsImplementedInterfaces()
                    .SingleInstance();
 
             // Calling Configure again builds a fresh container and replaces the old one; code that

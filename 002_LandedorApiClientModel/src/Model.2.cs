@@ -40,7 +40,8 @@ namespace Landedor.ApiClient.Model
         /// <summary>
         /// item is the manually entered fitness quotient (overriding). [dimensions-phase1]
         /// </summary>
-        Dimension = 64
+        Dimension = 64,
+        ReportOnly = 128
     }
 
     public enum UserChallengeFrequency
@@ -155,7 +156,9 @@ namespace Landedor.ApiClient.Model
         None = 0,
         SelfReport = 1,
         Device = 2,
-        DataFeedVerified = 4
+        DataFeedVerified = 4,
+        JsonEventTrigger = 8,
+        ResultEvents = 16
     }
 
     [Flags]
@@ -286,7 +289,17 @@ namespace Landedor.ApiClient.Model
         TopPicksForYou = 16384,
         RecommendationsLimitReached = 32768,
         RecommendationsV11 = 65536,
-        USOnlyRecommendations = 131072
+        USOnlyRecommendations = 131072,
+        FitBit = 262144,
+        AppleHealthKit = 524288,
+        GoogleFit = 1048576,
+        Garmin = 2097152,
+        Health365 = 4194304,
+        IncentiveRewardsUseLOPoints = 8388608,
+        ENABLE_LEVEL_UP_MODAL = 16777216,
+        Tracking_ConnectedDevices = 33554432,
+        DashboardLevelCardHidden = 67108864,
+        landingPageV2 = 134217728
 
     }
 
@@ -295,7 +308,8 @@ namespace Landedor.ApiClient.Model
         Tracker = 0,
         JoinChallenge = 1,
         RedirectToTarget = 2,
-        Goal = 3
+        Goal = 3,
+        Report = 4
     }
 
     /// <summary>

@@ -10,7 +10,7 @@ using Akavache.Sqlite3;
 using Autofac;
 using Landedor.ApiClient;
 using Landedor.ApiClient.Model;
-using Landedor.ApiClient.Analytics.LogEnums;
+using static Landedor.ApiClient.Analytics.LogEnums;
 using Newtonsoft.Json.Linq;
 using Splat;
 
@@ -136,7 +136,7 @@ namespace TellaLor.Core
                 var goneChallengeIDs = cachedChallengeIDs.Except(currentChallengeIDs).ToList();
                 if (goneChallengeIDs != null && goneChallengeIDs.Count > 0)
                 {
-                    await RemoveObjectsFromCache<String>(goneChallengeIDs);
+                    await RemoveObjectsFromCache<CacheableChallenge>(goneChallengeIDs, true);
                     Logger.TrackEvent(Category.Debug.ToString(), $"{goneChallengeIDs.Count} challenges removed from cache: {String.Join(", ", goneChallengeIDs)}");
                 }
             }

@@ -27,4 +27,13 @@ namespace TellaLor.Core
         Branded = 0,
         Gray = 1
     }
+
+    /// <summary>
+    /// Bits of UserChallenge.Attributes that only the app sets, above the server's own.
+    /// </summary>
+    public static class AttributesBitField
+    {
+        public const int AttributesBitFieldGoalType6 = 65536;
+        public const int AttributesBitFieldIsCategoryOnlyMobile = 131072;
+    }
 }

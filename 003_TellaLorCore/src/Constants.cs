@@ -110,10 +110,7 @@ namespace TellaLor.Core
         public static readonly int LightYellow = 0xFCE2A9;
         public static readonly int LightRed = 0xFCD8D0;
         public static readonly int LightGreen = 0xDEEDC4;
-        /// <summary>
-        /// This literal has seven hex digits, unlike the six-digit colours above.
-        /// </summary>
-        public static readonly int White = 0xFFFFFFF;
+        public static readonly int White = 0xFFFFFF;
 
         //uifonts
         public static readonly float HeaderLabelSize = 24f;

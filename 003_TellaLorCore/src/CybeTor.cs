@@ -4,8 +4,6 @@ using System.Threading.Tasks;
 using Akavache;
 using Autofac;
 using Landedor.ApiClient;
-using Microsoft.AppCenter.Analytics;
-using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.Settings;
@@ -155,7 +153,7 @@ namespace TellaLor.Core
         public AuthType AuthType
         {
             get => (AuthType)KeyChain.Find<int>(AuthTypeKey, (int)AuthType.OAuth);
-            set => KeyChain.Save<AuthType>(AuthTypeKey, value);
+            set => KeyChain.Save<int>(AuthTypeKey, (int)value);
         }
 
         public bool CacheInitialized {
@@ -192,7 +190,7 @@ namespace TellaLor.Core
                     {
                         // A token that cannot be decrypted (for example after the passphrase
                         // changed) logs the user out and the getter returns null.
-                        Logger.TrackEvent(LogEnums.Category.Auth.ToString(), "Auth Token Decryption Failed",
+                        Logger.TrackEvent(LogEnums.Category.Signin.ToString(), "Auth Token Decryption Failed",
                             new Dictionary<string, string>
                             {
                                 {"Encrypted Token Length", EncryptedAuthToken?.Length.ToString() ?? "unknown" ?? "" },
@@ -502,7 +500,7 @@ namespace TellaLor.Core
         }
 
         public NotificationsConsent UserPreConsentedToNotifications {
-            get => (NotificationsConsent) KeyChain.Find<int>(UserPreConsentedToNotificationsKey, (int)NotificationsConsent.Unknown);
+            get => (NotificationsConsent) KeyChain.Find<int>(UserPreConsentedToNotificationsKey, (int)NotificationsConsent.None);
             set => KeyChain.Save<int>(UserPreConsentedToNotificationsKey, (int) value);
         }
 
@@ -607,6 +605,15 @@ namespace TellaLor.Core
 
         public List<string> CurrentlyStoredChallengeIDs { get; internal set; }
 
+        /// <summary>
+        /// Asks the server for the signed-in user's profile, which also stores the name; null
+        /// when it cannot be had.
+        /// </summary>
+        private string TryGetUserName()
+        {
+            return Task.Run(() => ApiClient.GetUserProfileAsync()).Result?.UserName;
+        }
+
         public bool SetLoginInformation(string landedorAccessToken, string csLoginToken, string employerBaseUrl)
         {
             var authHelper = AuthHelper.GetAuthHelperForEmployer(EmployerOrganization);
@@ -633,6 +640,10 @@ namespace TellaLor.Core
             AuthType = authHelper.Type;
 
             UserAuthInfo.CSLoginCookieValue = cookieValue;
+            if (!string.IsNullOrWhiteSpace(employerBaseUrl))
+            {
+                EmployerBaseUrl = employerBaseUrl;
+            }
 
             // The profile is fetched in the background after returning; userAuthInfo is the lazily
             // set field, which is populated by the UserAuthInfo access above.
@@ -649,7 +660,7 @@ namespace TellaLor.Core
         public async Task<List<string>> GetHostsWhitelist()
         {
             var hostsList = await CacheUtilities.GetObjectFromCacheAsync<List<string>>(
-                Constants.HostsWhitelistKey, false);
+                Constants.HostsWhitelistKey, true);
 
             // On first use the whitelist is seeded with the host of the current web base URL and
             // cached.
@@ -694,6 +705,8 @@ namespace TellaLor.Core
         public async void AddHostsToWhitelist(
             string host)
         {
+            // A URL stands for its host.
+            host = Uri.TryCreate(host, UriKind.Absolute, out var uri) ? uri.Host : host;
             var whitelist = await GetHostsWhitelist();
             var isWhitelisted = await IsHostWhitelisted(host);
 

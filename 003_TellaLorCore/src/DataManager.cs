@@ -37,7 +37,7 @@ namespace TellaLor.Core
             }
             catch (Exception e)
             {
-                Logger.Report(e, new Dictionary<string, string> { { "message", "DataManager.HasSyncedChallengesLately - There was a problem getting the user's time zone" } }, LogEnums.Severity.High);
+                Logger.Report(e, new Dictionary<string, string> { { "message", "DataManager.HasSyncedChallengesLately - There was a problem getting the user's time zone" } }, LogEnums.Severity.Error);
                 return false;
             }
         }
@@ -56,7 +56,7 @@ namespace TellaLor.Core
             }
             catch (Exception e)
             {
-                Logger.Report(e, new Dictionary<string, string> { { "message", "DataManager.HasFetchedJoinableChallengesLately - There was a problem getting the user's time zone" } }, LogEnums.Severity.High);
+                Logger.Report(e, new Dictionary<string, string> { { "message", "DataManager.HasFetchedJoinableChallengesLately - There was a problem getting the user's time zone" } }, LogEnums.Severity.Error);
                 return false;
             }
         }
@@ -95,7 +95,7 @@ namespace TellaLor.Core
                 // Only runs slower than 20 seconds are reported, so normal syncs add no log noise.
                 if (timer.ElapsedMilliseconds > 20000)
                 {
-                    Logger.Report(new Exception("Total Time to Pre-Fetch data for " + allChallengeHeaders.Count + " Challenges and reconcile the cache took: " + timer.ElapsedMilliseconds + "ms"), null, LogEnums.Severity.Medium);
+                    Logger.Report(new Exception("Total Time to Pre-Fetch data for " + allChallengeHeaders.Count + " Challenges and reconcile the cache took: " + timer.ElapsedMilliseconds + "ms"), null, LogEnums.Severity.Warning);
                 }
 
                 // Stamped only after a non-null header fetch; a failed fetch leaves the old time,
@@ -125,7 +125,7 @@ namespace TellaLor.Core
                 challengesToUpdate = currentHeaders.Where(uc => uc.HasFullData.Equals(false)).ToList();
             }
 
-            Logger.Report(new Exception("There are " + challengesToUpdate.Count + " Challenges that have only light partial data and that we are going to update"), null, LogEnums.Severity.Medium);
+            Logger.Report(new Exception("There are " + challengesToUpdate.Count + " Challenges that have only light partial data and that we are going to update"), null, LogEnums.Severity.Warning);
 
             // Above two stale challenges, one bulk call is used; with two or fewer, each is
             // fetched on its own. A null list always takes the bulk path.
@@ -139,7 +139,7 @@ namespace TellaLor.Core
                     resultList = PostFilter(tempResult.Challenges);
 
                     timer.Stop();
-                    Logger.Report(new Exception("Time to fetch full list of " + resultList.Count + " challenges took: " + timer.ElapsedMilliseconds + " ms"), null, LogEnums.Severity.Medium);
+                    Logger.Report(new Exception("Time to fetch full list of " + resultList.Count + " challenges took: " + timer.ElapsedMilliseconds + " ms"), null, LogEnums.Severity.Warning);
                     timer.Start();
                 }
             }
@@ -147,7 +147,7 @@ namespace TellaLor.Core
             {
                 foreach (var c in challengesToUpdate)
                 {
-                    Logger.Report(new Exception("Fetching challenge# " + c.Id + " from remote..."), null, LogEnums.Severity.Medium);
+                    Logger.Report(new Exception("Fetching challenge# " + c.Id + " from remote..."), null, LogEnums.Severity.Warning);
                     var t = await GetChallengeAsync(c.Id.ToString());
                     if (t != null)
                     {
@@ -171,7 +171,7 @@ namespace TellaLor.Core
                 if (challengesToUpdate != null)
                 {
                     timer.Stop();
-                    Logger.Report(new Exception("Time to individually fetch " + challengesToUpdate.Count + "  challenges took: " + timer.ElapsedMilliseconds + " ms"), null, LogEnums.Severity.Medium);
+                    Logger.Report(new Exception("Time to individually fetch " + challengesToUpdate.Count + "  challenges took: " + timer.ElapsedMilliseconds + " ms"), null, LogEnums.Severity.Warning);
                     timer.Start();
                 }
             }
@@ -184,7 +184,7 @@ namespace TellaLor.Core
             }
             catch (Exception)
             {
-                Logger.Report(new Exception("Error fetching and merging learning challenge info from learning API"), null, LogEnums.Severity.Medium);
+                Logger.Report(new Exception("Error fetching and merging learning challenge info from learning API"), null, LogEnums.Severity.Warning);
             }
 
             // Only challenges that were missing full data are written back; entries already full
@@ -199,7 +199,7 @@ namespace TellaLor.Core
             }
 
             timer.Stop();
-            Logger.Report(new Exception("*** Total time to fetch headers, reconcile cache and fetch missing challenges: " + timer.ElapsedMilliseconds + " ms"), null, LogEnums.Severity.Medium);
+            Logger.Report(new Exception("*** Total time to fetch headers, reconcile cache and fetch missing challenges: " + timer.ElapsedMilliseconds + " ms"), null, LogEnums.Severity.Warning);
 
             return resultList;
 
@@ -220,12 +220,12 @@ namespace TellaLor.Core
 
             if (l == null || l.Count() == 0)
             {
-                Logger.Report(new Exception("No learning challenges to fetch and merge"), null, LogEnums.Severity.Medium);
+                Logger.Report(new Exception("No learning challenges to fetch and merge"), null, LogEnums.Severity.Warning);
                 return allChallenges;
             }
 
-            Logger.Report(new Exception("Of " + allChallenges.Count() + ", there are " + l.Count() + " learning challenges that need updating"), null, LogEnums.Severity.Medium);
-            Logger.Report(new Exception("The joined array of talk names is: " + string.Join(",", learningItemsToFetch.ToArray())), null, LogEnums.Severity.Medium);
+            Logger.Report(new Exception("Of " + allChallenges.Count() + ", there are " + l.Count() + " learning challenges that need updating"), null, LogEnums.Severity.Warning);
+            Logger.Report(new Exception("The joined array of talk names is: " + string.Join(",", learningItemsToFetch.ToArray())), null, LogEnums.Severity.Warning);
 
             GetLearningDetailsForUserApiRequest.GetLearningDetailsForUserApiResponse learningDetails = null;
             // Avoids an API call when every learning challenge lacks a talk name.
@@ -236,7 +236,7 @@ namespace TellaLor.Core
 
             if (learningDetails != null && learningDetails.LearningDetailItems != null && learningDetails.LearningDetailItems.Count > 0)
             {
-                Logger.Report(new Exception("fetched learning details for " + learningDetails.LearningDetailItems.Count + " learning challenges"), null, LogEnums.Severity.Medium);
+                Logger.Report(new Exception("fetched learning details for " + learningDetails.LearningDetailItems.Count + " learning challenges"), null, LogEnums.Severity.Warning);
                 foreach (var details in learningDetails.LearningDetailItems)
                 {
                     // Matches by talk name across the whole list, so several challenges sharing
@@ -253,7 +253,7 @@ namespace TellaLor.Core
             }
             else
             {
-                Logger.Report(new Exception("fetched 0 learning challenge details"), null, LogEnums.Severity.Medium);
+                Logger.Report(new Exception("fetched 0 learning challenge details"), null, LogEnums.Severity.Warning);
             }
 
             return allChallenges;
@@ -265,7 +265,7 @@ namespace TellaLor.Core
         /// </summary>
         public List<UserChallenge> PostFilter(List<UserChallenge> challengesToFilter)
         {
-            var result = challengesToFilter.FindAll(c => (c.Type & (ChallengeType.IndividualGoal | ChallengeType.TeamGoal)).Equals(c.Type) &&
+            var result = challengesToFilter.FindAll(c => (c.Type & (ChallengeType.PersonalGoal | ChallengeType.ChallengeGoal)).Equals(c.Type) &&
                    !c.IsPeerToPeerChallenge);
             return result;
         }

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using Autofac;
 using Landedor.ApiClient;
 using Landedor.ApiClient.Internal;
-using Microsoft.AppCenter.Analytics;
-using Snowplow.Tracker;
-using Snowplow.Tracker.EventData;
-using Snowplow.Tracker.PlatformExtensions;
 
 namespace TellaLor.Core
 {

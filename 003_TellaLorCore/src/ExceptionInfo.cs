@@ -1,4 +1,4 @@
-using Landedor.ApiClient.Analytics.LogEnums;
+using static Landedor.ApiClient.Analytics.LogEnums;
 using System;
 using System.Collections.Generic;
 

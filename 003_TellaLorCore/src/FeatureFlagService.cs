@@ -52,7 +52,7 @@ namespace TellaLor.Core
 			{
 				switch (apiConfig.Environment)
 				{
-					case LandedorEnvironment.Debug:
+					case LandedorEnvironment.Dev:
 						return Config_Debug.ActiveTrackerWhiteList;
 					case LandedorEnvironment.Staging:
 						return Config_Staging.ActiveTrackerWhiteList;
@@ -72,7 +72,7 @@ namespace TellaLor.Core
                 return;
 
 			// ActiveTracker comes from the per-environment comma list, not the API.
-			newFlags |= GetActiveTrackerStatus(ActiveTrackerWhiteList) ? FeatureFlags.ActiveTracker : 0;
+			newFlags |= GetActiveTrackerStatus(ActiveTrackerWhiteList) ? FeatureFlags.ActiveTrackerAccess : 0;
 
 		    // Fetched one at a time in the background; Flags is assigned once all responses
 		    // arrive, replacing any previous value.

@@ -6,7 +6,7 @@ using System.Net;
 
 namespace TellaLor.Core
 {
-    public sealed class HttpUtility
+    public static class HttpUtility
     {
         public static HttpValueCollection ParseQueryString(string query)
         {
@@ -27,15 +27,14 @@ namespace TellaLor.Core
             return new HttpValueCollection(query, true);
         }
 
-        public static string AddParamToUrl(string requestUrl, string key, string value, bool replaceIfExists = false)
+        public static string AddParamToUrl(this string requestUrl, string key, string value, bool replaceIfExists = false)
         {
             var uri = new Uri(requestUrl);
             var paramCollection = new HttpValueCollection();
 
             if (!string.IsNullOrWhiteSpace(uri.Query))
             {
-                string decodedQuery = WebUtility.UrlDecode(uri.Query);
-                paramCollection = ParseQueryString(decodedQuery);
+                paramCollection = ParseQueryString(uri.Query);
 
                 // The old query is removed so that only the rebuilt collection is appended.
                 requestUrl = requestUrl.Replace(uri.Query, string.Empty);
@@ -75,7 +74,7 @@ namespace TellaLor.Core
             return collection;
         }
 
-        public static string AddWebviewParamsToUrl(string requestUrl, bool replaceIfExists = false)
+        public static string AddWebviewParamsToUrl(this string requestUrl, bool replaceIfExists = false)
         {
             requestUrl = AddParamToUrl(requestUrl, Constants.WebViewParamKey, Constants.WebViewParamValue, replaceIfExists);
 
@@ -99,8 +98,7 @@ namespace TellaLor.Core
                 return false;
             }
 
-            string decodedQuery = WebUtility.UrlDecode(requestUrlParts[1]);
-            HttpValueCollection paramCollection = ParseQueryString(decodedQuery);
+            HttpValueCollection paramCollection = ParseQueryString(requestUrlParts[1]);
 
             return paramCollection.ContainsKey(key);
         }
@@ -114,8 +112,7 @@ namespace TellaLor.Core
                 return null;
             }
 
-            string decodedQuery = WebUtility.UrlDecode(requestUrlParts[1]);
-            HttpValueCollection paramCollection = ParseQueryString(decodedQuery);
+            HttpValueCollection paramCollection = ParseQueryString(requestUrlParts[1]);
 
             // The indexer uses First, so an absent key throws InvalidOperationException. Null
             // comes back only when there is no query part.

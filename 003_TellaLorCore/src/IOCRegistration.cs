@@ -31,13 +31,15 @@ namespace TellaLor.Core
         {
             // Both properties are replaced together so that BootstrapTask always observes the
             // current source.
+            // Whoever awaits the old task is released when the new one completes.
+            var previous = TaskCompletionSource;
             TaskCompletionSource = new TaskCompletionSource<Boolean>();
             BootstrapTask = TaskCompletionSource.Task;
+            BootstrapTask.ContinueWith(t => previous.TrySetResult(t.Result));
         }
 
         public static ContainerBuilder Run(ContainerBuilder builder)
         {
-            builder.RegisterType<UserAuthInfo>().SingleInstance().As<IUserAuthInfo>();
             builder.RegisterInstance(CrossConnectivity.Current).As<Plugin.Connectivity.Abstractions.IConnectivity>();
             builder.RegisterType<TrackerIconProfileProvider>().SingleInstance().As<ITrackerIconProfileProvider>();
             builder.RegisterType<Log>().SingleInstance().As<ILogger>();
@@ -61,8 +63,7 @@ namespace TellaLor.Core
             builder.RegisterType<FeatureFlagService>().SingleInstance().As<IFeatureFlagService>();
             builder.RegisterType<RewardService>().SingleInstance().As<IRewardService>();
             builder.RegisterType<FeaturedActivitiesService>().SingleInstance().As<IFeaturedActivitiesService>();
-            // Registered again here; Autofac's last registration wins for IUserAuthInfo, and this
-            // one also exposes the API client's interface.
+            // Also exposes the API client's interface.
             builder.RegisterType<UserAuthInfo>().SingleInstance().As<IUserAuthInfo>().As<Landedor.ApiClient.IUserAuthInfo>();
             builder.RegisterType<UrlCleaner>().SingleInstance().As<IUrlCleaner>();
 

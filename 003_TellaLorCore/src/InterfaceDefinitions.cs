@@ -7,7 +7,6 @@ using Landedor.ApiClient;
 using System.Reactive.Linq;
 using TellaLor.Core.Source.SharedLogic;
 using System.ComponentModel;
-using System.Web.Services.Description;
 
 namespace TellaLor.Core
 {
@@ -50,6 +49,13 @@ namespace TellaLor.Core
 	}
 
 	/// <summary>
+	/// Logic shared by the platforms, handed out by ISharedLogicFactory.
+	/// </summary>
+	public interface ISharedLogic
+	{
+	}
+
+	/// <summary>
 	/// Values are explicit, so renumbering or reordering changes what stored or exchanged numbers
 	/// mean.
 	/// </summary>
@@ -84,7 +90,12 @@ namespace TellaLor.Core
 		CommentCount = 32,
 		ParticipantCount = 64,
 		TeamView = 128,
-		Feedback = 256
+		Feedback = 256,
+		RecurrenceWithNoTotal = 512,
+		CheckMark = 1024,
+		Progress = 2048,
+		ExtendedProfileDistance = 4096,
+		ExtendedProfileTime = 8192
 	}
 
 	/// <summary>

@@ -15,12 +15,9 @@ namespace TellaLor.Core
 
         }
 
-        /// <summary>
-        /// The action argument is accepted but not forwarded; only the screen name is tracked.
-        /// </summary>
         public void TrackAnalytics(string screenName, string action = null)
         {
-            pixelAPI?.TrackScreenView(screenName);
+            pixelAPI?.TrackScreenView(screenName, action);
         }
 
         public void TrackEvent(string category, string action, string label, string property, double value, List<Dictionary<string, object>> extras)
@@ -35,7 +32,7 @@ namespace TellaLor.Core
 
         public void TrackCustomEvent(string shemaName, List<Dictionary<string, object>> extras)
         {
-            pixelAPI?.TackCustomEvent(shemaName, extras);
+            pixelAPI?.TrackCustomEvent(shemaName, extras);
         }
 
         public void UpdateTracker()

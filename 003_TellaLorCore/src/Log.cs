@@ -1,7 +1,9 @@
 using System;
 using System.Threading.Tasks;
 using global::Akavache;
+using Landedor.ApiClient;
 using Landedor.ApiClient.Analytics;
+using System.Reactive.Linq;
 using Splat;
 
 namespace TellaLor.Core
@@ -73,14 +75,31 @@ namespace TellaLor.Core
 			{
 				// append log message to rolling verbose log
 				var cachedLog = await BlobCache.LocalMachine.GetOrCreateObject(VerboseCrashLogCacheKey, () => string.Empty);
-				// Entries are appended without a separator.
-				cachedLog += $"{logLevel} {message}";
+				cachedLog += $"{logLevel} {message}\n";
 
-				// Keeps only the first 1024 characters, so once the log is full, new entries are
-				// dropped rather than older ones.
-				await BlobCache.LocalMachine.InsertObject(VerboseCrashLogCacheKey, TruncateToAllowedPayloadSize(cachedLog));
+				// Keeps the last 1024 characters, so the oldest entries make room for new ones.
+				if (cachedLog.Length > MaxInsightsPayloadLength)
+				{
+					cachedLog = cachedLog.Substring(cachedLog.Length - MaxInsightsPayloadLength);
+				}
+				await BlobCache.LocalMachine.InsertObject(VerboseCrashLogCacheKey, cachedLog);
 			});
             
+        }
+
+        public void Write(Exception exception, string message, LogLevel logLevel)
+        {
+            Write($"{message} {exception}", logLevel);
+        }
+
+        public void Write(string message, Type type, LogLevel logLevel)
+        {
+            Write($"{type?.Name}: {message}", logLevel);
+        }
+
+        public void Write(Exception exception, string message, Type type, LogLevel logLevel)
+        {
+            Write(exception, $"{type?.Name}: {message}", logLevel);
         }
 
 		// Truncate AppCenter insights payload to 1024 chars

@@ -1,5 +1,5 @@
 using Landedor.ApiClient.Analytics;
-using Landedor.ApiClient.Analytics.LogEnums;
+using static Landedor.ApiClient.Analytics.LogEnums;
 using Newtonsoft.Json.Linq;
 using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;
@@ -46,7 +46,7 @@ namespace TellaLor.Core
             if (CrossConnectivity.Current.IsConnected)
             {
                 // Only the message and extra info are sent; the severity is not passed on.
-                TrackEvent(Category.UnhandledException.ToString(), ex.Message, extraInfo);
+                TrackEvent(Category.Exception.ToString(), ex.Message, extraInfo);
             }
             else
             {
@@ -65,7 +65,7 @@ namespace TellaLor.Core
             {
                 // Queued exceptions are sent in the order they were reported, then the queue is
                 // emptied.
-                exceptions.ForEach(x => TrackEvent(Category.UnhandledException.ToString(), x.Ex.Message, x.ExtraInfo));
+                exceptions.ForEach(x => TrackEvent(Category.Exception.ToString(), x.Ex.Message, x.ExtraInfo));
                 exceptions.Clear();
                 // The handler is removed once the backlog is flushed, so later reconnects do
                 // nothing until another offline report.

@@ -50,7 +50,7 @@ namespace TellaLor.Core
             // The current level is the lowest-ordered reward not yet completed, e.g. levels 1 and
             // 2 completed, 3 and 4 open gives level 3.
             Reward firstIncomplete = rewards
-                .Where(r => r.Status != RewardStatus.Completed)
+                .Where(r => r.Status != RewardStatus.Complete)
                 .OrderBy(r => r.LevelOrder)
                 .FirstOrDefault();
             // When every level is completed the highest level is shown; an empty list leaves

@@ -1,8 +1,4 @@
 using Landedor.ApiClient;
-using Microsoft.AppCenter.Analytics;
-using Microsoft.AppCenter.Crashes;
-using Snowplow.Tracker;
-using Snowplow.Tracker.PlatformExtensions;
 using Splat;
 
 namespace TellaLor.Core

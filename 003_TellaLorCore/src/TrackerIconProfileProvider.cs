@@ -89,7 +89,8 @@ namespace TellaLor.Core
                     if (challenge.CustomButton != null && !string.IsNullOrEmpty(challenge.CustomButton.TargetUrl))
                     {
                         // Any of these tracking modes marks the two-button event as verified.
-                        if (challenge.TrackingMode.HasFlag(UserChallengeTrackingMode.JsonEventTrigger) || challenge.TrackingMode.HasFlag(UserChallengeTrackingMode.ResultEvents) || challenge.TrackingMode.HasFlag(UserChallengeTrackingMode.None))
+                        var trackingMode = (UserChallengeTrackingMode)challenge.TrackingMode;
+                        if (trackingMode.HasFlag(UserChallengeTrackingMode.JsonEventTrigger) || trackingMode.HasFlag(UserChallengeTrackingMode.ResultEvents) || trackingMode == UserChallengeTrackingMode.None)
                         {
                             return TrackerType.VerifiedTwoButtonOneTimeEvent;
                         }
@@ -181,7 +182,7 @@ namespace TellaLor.Core
                     components = TrackerTypeIconOptions.CommentCount | TrackerTypeIconOptions.ParticipantCount | AllPoints;
                     break;
                 case TrackerType.Learning:
-                    components = availableWithCoach ? TrackerTypeIconOptions.ExtendedProfileDistance | rewardsComponent | TrackerTypeIconOptions.ExtendedProfileTime : TrackerTypeIconOptions.Info | AllPoints;
+                    components = availableWithCoach ? TrackerTypeIconOptions.ExtendedProfileDistance | rewardsComponent | TrackerTypeIconOptions.ExtendedProfileTime : TrackerTypeIconOptions.Information | AllPoints;
                     break;
                 case TrackerType.PartnerVerified:
                     components = availableWithCoach ? TrackerTypeIconOptions.ExtendedProfileDistance | rewardsComponent | TrackerTypeIconOptions.ExtendedProfileTime : TrackerTypeIconOptions.RecurrenceWithNoTotal | AllPoints;

@@ -1,7 +1,6 @@
 using System;
 using Autofac;
 using Landedor.ApiClient;
-using Microsoft.AppCenter.Crashes;
 using Splat;
 
 namespace TellaLor.Core

@@ -14,7 +14,7 @@ namespace TellaLor.Core {
 		public string Clean (string dirtyUrl) {
 			//Time for hack of the week!
 			if(dirtyUrl.StartsWith("https://runkeeper.comhttp//", StringComparison.OrdinalIgnoreCase)){
-				return dirtyUrl.Replace("https://runkeeper.comhttp//","http://");
+				return "http://" + dirtyUrl.Substring("https://runkeeper.comhttp//".Length);
 			}
 			// The avatar check only runs when the fitness-service prefix did not match.
 			if(dirtyUrl.Contains("images/avatar")){

@@ -71,7 +71,7 @@ namespace TellaLor.Core
         /// True only for employer-host, non-API pages still missing at least one of the two web
         /// view query parameters; host match is exact, not by suffix.
         /// </summary>
-        public static bool ShouldAddWebViewParametersToLandedorSignInRequest(string url)
+        public static bool ShouldAddWebViewParametersToLandedorSignInRequest(this string url)
         {
             if (string.IsNullOrWhiteSpace(url))
             {
@@ -180,19 +180,19 @@ namespace TellaLor.Core
             return string.Format("{0}{1}", CybeTor.Instance.EmployerBaseUrl, CybeTor.Instance.ApiConfig.SupportUrl);
         }
 
-        public static bool IsAnyLoginUrl(string url)
+        public static bool IsAnyLoginUrl(this string url)
         {
             // Login paths are matched exactly against "/" plus the constant, case-insensitively;
             // trailing slashes or extra segments do not match.
             return IsLandedorUriAndHasPath(url, "/" + Constants.LoginPath) || IsLandedorUriAndHasPath(url, "/" + Constants.BrandedLoginPath);
         }
 
-        public static bool IsBrandedLoginUrl(string url)
+        public static bool IsBrandedLoginUrl(this string url)
         {
             return IsLandedorUriAndHasPath(url, "/" + Constants.BrandedLoginPath);
         }
 
-        public static bool IsLogOutUrl(string url)
+        public static bool IsLogOutUrl(this string url)
         {
             // Unlike the login checks, these constants are used as given, so they must already
             // start with "/".
@@ -204,7 +204,7 @@ namespace TellaLor.Core
             return IsLandedorUriAndHasPath(url, Constants.MaintenancePath);
         }
 
-        public static bool IsWelcomeUrl(string url)
+        public static bool IsWelcomeUrl(this string url)
         {
             return IsLandedorUriAndHasPath(url, Constants.WelcomePath);
         }

@@ -65,7 +65,7 @@ namespace TellaLor.Core
 			return entries[rndSelection];
 		}
 
-		public static bool HasItems<T>(List<T> itemList)
+		public static bool HasItems<T>(this List<T> itemList)
 		{
 			return (itemList?.Count ?? 0) > 0;
 		}

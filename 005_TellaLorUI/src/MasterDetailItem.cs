@@ -8,7 +8,7 @@ namespace TellaLor.UI
     /// One entry in the side menu. Only NotificationCount raises change notifications, so the other
     /// properties must be set before the entry is bound.
     /// </summary>
-    public class MasterDetailItem : ViewModelBase
+    public class MasterDetailItem : NotifyPropertyChangedBase
     {
         public enum Keys
         {

@@ -1,8 +1,9 @@
 using Landedor.ApiClient;
+using TellaLor.Core;
 
 namespace TellaLor.UI
 {
-    public class MasterDetailViewModel : ViewModelBase
+    public class MasterDetailViewModel : NotifyPropertyChangedBase
     {
         /// <summary>
         /// These are plain auto-properties that raise no change notifications, so they must be set

@@ -28,7 +28,14 @@ namespace Landedor.ApiClient.Analytics
             Log,
             ActiveTrackerGraph,
             Menu,
-            ProgramCode
+            ProgramCode,
+            Api,
+            Dashboard,
+            Debug,
+            Navigation,
+            Signup,
+            UrlRouting,
+            UserJourney
         }
 
         /// <summary>
@@ -41,6 +48,7 @@ namespace Landedor.ApiClient.Analytics
             Critical,
             Error,
             Warning,
+            Info,
         }
     }
 }

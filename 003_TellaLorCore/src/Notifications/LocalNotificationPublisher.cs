@@ -42,7 +42,7 @@ namespace TellaLor.Core.Notifications
         /// </summary>
         public virtual async Task<bool> FetchAndPublish()
         {
-            Logger.TrackEvent(LogEnums.Category.Notifications.ToString(), "Running FetchAndPublish");
+            Logger.TrackEvent(LogEnums.Category.Notification.ToString(), "Running FetchAndPublish");
             var lightChallenges = await ApiClient.GetLightweightChallengesAsync();
             // Deferred query: the display wrappers are built each time the sequence is enumerated,
             // so ProcessAndPublish enumerates it more than once.
@@ -54,7 +54,7 @@ namespace TellaLor.Core.Notifications
                 return didPublish;
             }
 
-            Logger.TrackEvent(LogEnums.Category.Notifications.ToString(), "FetchAndPublish found no items to process");
+            Logger.TrackEvent(LogEnums.Category.Notification.ToString(), "FetchAndPublish found no items to process");
             return false;
         }
 
@@ -69,11 +69,11 @@ namespace TellaLor.Core.Notifications
         {
             if (items == null || !items.ToList().HasItems())
             {
-                Logger.TrackEvent(LogEnums.Category.Notifications.ToString(), "ProcessAndPublish was given no items to process");
+                Logger.TrackEvent(LogEnums.Category.Notification.ToString(), "ProcessAndPublish was given no items to process");
                 return false;
             }
 
-            Logger.TrackEvent(LogEnums.Category.Notifications.ToString(),
+            Logger.TrackEvent(LogEnums.Category.Notification.ToString(),
                               "ProcessAndPublish is about to process items into grouped notification",
                               new Dictionary<string, string> { { "Items Count", items.Count().ToString() } });
 
@@ -108,7 +108,7 @@ namespace TellaLor.Core.Notifications
                 // The cast assumes every item in an ActivityStarted group is a
                 // UserChallengeDisplayState; any other item type gives a null and throws here.
                 var challengeIds = notification.Items.Select(i => (i as UserChallengeDisplayState).Challenge.Id.ToString()).ToList();
-                Logger.TrackEvent(LogEnums.Category.Notifications.ToString(), "MarkNotificationScheduled", new Dictionary<string, string> {
+                Logger.TrackEvent(LogEnums.Category.Notification.ToString(), "MarkNotificationScheduled", new Dictionary<string, string> {
                     {"ItemCount", string.Format("{0}" ,notification.Items.Count())},
                     {"ChallengeIDs", String.Join(",", challengeIds) ?? ""}
                 });

@@ -22,7 +22,7 @@ namespace TellaLor.Core.Notifications
 		public bool UserPreConsented
 		{
 			get => CybeTor.Instance.UserPreConsentedToNotifications == NotificationsConsent.PreConsentAccepted;
-			protected set => CybeTor.Instance.UserPreConsentedToNotifications = value ? NotificationsConsent.PreConsentAccepted : NotificationsConsent.PreConsentDecline;
+			protected set => CybeTor.Instance.UserPreConsentedToNotifications = value ? NotificationsConsent.PreConsentAccepted : NotificationsConsent.PreConsentDeclined;
 		}
 
         public bool IsLandedorNotificationBeingShown { get; set; }
@@ -65,12 +65,12 @@ namespace TellaLor.Core.Notifications
 
         public void NotificationReceived()
         {
-            Logger.TrackEvent(LogEnums.Category.Notifications.ToString(), "Received");
+            Logger.TrackEvent(LogEnums.Category.Notification.ToString(), "Received");
         }
 
         public void NotificationOpened()
         {
-            Logger.TrackEvent(LogEnums.Category.Notifications.ToString(), "Opened");
+            Logger.TrackEvent(LogEnums.Category.Notification.ToString(), "Opened");
         }
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace TellaLor.Core.Notifications
                     // tomorrow at 12:00.
                     case (NotificationType.ActivityStarted):
                     //same time as activity ended
-                    case (NotificationType.ActivityEnded):
+                    case (NotificationType.ActivityEndingSoon):
                         //send at the next 12 noon
                         var today = DateTime.Now.Date;
                         var notificationTime = today.AddHours(12);

@@ -107,7 +107,7 @@ namespace TellaLor.UI.View
             // IsPresented themselves.
             if (propertyName == "IsPresented") {
                 string status = IsPresented ? "Open" : "Close";
-                Logger.TrackEvent(LogEnums.Category.HamburgerMenu.ToString(), status);
+                Logger.TrackEvent(LogEnums.Category.Menu.ToString(), status);
                 MessagingCenter.Send(this, "HamburgerMenuOpen");
             }
         }

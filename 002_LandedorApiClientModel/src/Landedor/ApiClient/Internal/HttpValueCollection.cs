@@ -91,7 +91,7 @@ namespace Landedor.ApiClient.Internal
                     string value = httpValue.Value;
                     if (urlencoded)
                     {
-                        key = WebUtility.UrlDecode(key);
+                        key = Uri.EscapeDataString(key);
                     }
 
                     if (builder.Length > 0)

@@ -8,7 +8,7 @@ namespace TellaLor.Core
 {
     public class DeepLink : Uri
     {
-        public enum Locations { None, RewardsPage, ChallengePage, ExplorePage, ActiveTracker }
+        public enum Locations { None, RewardsPage, ChallengePage, ExplorePage, ActiveTracker, Home, Web }
 
         private ILoggerManager _logger;
         ILoggerManager Logger => _logger ?? (_logger = CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>());

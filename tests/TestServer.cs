@@ -83,12 +83,13 @@ namespace TellaLor.Tests
         /// Configures the API client for a user signed in with the given password, as the app
         /// does after its web sign-in.
         /// </summary>
-        public static async Task<(IApiClient client, TestUserAuthInfo auth)> Client(string user = "alice", string password = "Alice#2024")
+        public static async Task<(IApiClient client, TestUserAuthInfo auth, INetworkRetryService retry)> Client(string user = "alice", string password = "Alice#2024")
         {
             TestServer.Start();
             Model.Configure<TestTimeZoneService, TestModelDataCleaner>();
             var auth = new TestUserAuthInfo { AuthToken = user == null ? null : await TestServer.Token(user, password) };
-            return (Landedor.ApiClient.ApiClient.Configure(CrossConnectivity.Current, auth).currentApiClient, auth);
+            var configured = Landedor.ApiClient.ApiClient.Configure(CrossConnectivity.Current, auth);
+            return (configured.currentApiClient, auth, configured.networkRetryService);
         }
     }
 

@@ -18,9 +18,12 @@ namespace TellaLor.Core
 
         public override string UrlForAuth => UrlUtilities.GetBrandedLoginUrl();
 
+        /// <summary>
+        /// The cookie holds the token itself or, as the app writes it back, "AccessToken=token".
+        /// </summary>
         public override string ParseAuthToken(string urlString)
         {
-            return CookieHelper.GetCookieValueByName(urlString, Constants.LandedorAuthTokenCookieName);
+            return CookieHelper.GetCookieValueByName(urlString?.Replace("=AccessToken=", "="), Constants.LandedorAuthTokenCookieName);
         }
 
         public override string ParseCSLoginToken(string token)

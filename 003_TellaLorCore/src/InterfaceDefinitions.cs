@@ -40,7 +40,8 @@ namespace TellaLor.Core
 	{
 		None = 0,
 		GroupCode = 1,
-		SignedIn = 2
+		SignedIn = 2,
+		AppReview = 4
 	}
 
 	public interface ISharedLogicFactory

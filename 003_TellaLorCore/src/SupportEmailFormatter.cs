@@ -52,6 +52,9 @@ namespace TellaLor.Core
                 case SupportEmailOptions.SignedIn:
                     // On Android only the model is shown, without the device nickname.
                     return $"Please describe how we can help you.\n\n\n\n\n\n\n\n\n–––––––––––––––––––––––––––\nSupport reference: please do not delete or edit anything below.\n{username}\n{employerOrg} {programName}\n{appname} v{appversion}\n{(ios ? "iOS" : "Android")} {osVersion}\n{(ios?deviceNickname+" "+deviceModel:deviceModel)}";
+                case SupportEmailOptions.AppReview:
+                    // Asked from the "enjoying the app?" prompt; the reference is the signed-in one.
+                    return "Please tell us how we can make the app better for you." + Message(SupportEmailOptions.SignedIn, ios).Substring("Please describe how we can help you.".Length);
             }
 
             // Returns null for any option not listed above.

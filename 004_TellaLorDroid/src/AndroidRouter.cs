@@ -103,10 +103,10 @@ namespace TellaLor.Droid
                             string[] components = u.AbsoluteUri.Split(':');
                             string emailAddress = (components.Length > 1) ? components[1].Trim() : null;
 
-                            // Signed-in users get the generic support mail, while users who are
-                            // not signed in get the need-help variant.
+                            // Signed-in users get the signed-in support mail, while users who are
+                            // not signed in get the group code variant.
                             var option = !string.IsNullOrWhiteSpace(CybeTor.Instance.UserName) ?
-                                SupportEmailOptions.Generic : SupportEmailOptions.NeedHelp;
+                                SupportEmailOptions.SignedIn : SupportEmailOptions.GroupCode;
                             Helpers.EmailBuilder.GoToEmailClient(option, emailAddress);
                             return true;
 						case "intent":

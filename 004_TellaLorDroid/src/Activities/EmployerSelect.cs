@@ -181,7 +181,7 @@ namespace TellaLor.Droid.Activities
 
         void SetNeedHelpEmailAction(object sender, EventArgs e)
         {
-            EmailBuilder.GoToEmailClient(SupportEmailOptions.NeedHelp);
+            EmailBuilder.GoToEmailClient(SupportEmailOptions.GroupCode);
         }
 
         void ClearErrorCode()

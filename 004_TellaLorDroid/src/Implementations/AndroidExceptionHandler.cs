@@ -105,7 +105,7 @@ namespace TellaLor.Droid.Implementations
                 return await NetworkRetryService.RetryRequest(func, innerException, funcId, callerMemberName);
             }
 
-            Logger.TrackEvent(nameof(Category.ExceptionHandling), "ApiClient IExceptionHandler.HandleExceptions unhandled exception type handled on platform",
+            Logger.TrackEvent(nameof(Category.Exception), "ApiClient IExceptionHandler.HandleExceptions unhandled exception type handled on platform",
                 new System.Collections.Generic.Dictionary<string, string> {
                     { "Platform says Should Retry", "No" },
                     { "ErrorType", $"{innerException?.GetType()}" },

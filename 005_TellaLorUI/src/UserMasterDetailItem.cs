@@ -84,7 +84,7 @@ namespace TellaLor.UI
             
             // A generated avatar from the user name is used only when no avatar URL was given.
             this.AvatarUrl = string.IsNullOrWhiteSpace(userAuthInfo.AvatarUrl) 
-                ? userAuthInfo.UserName.GetAvatarUrl()
+                ? UrlUtilities.GetAvatarUrl(userAuthInfo.UserName, UserAvatarSize.large, false)
                 : userAuthInfo.AvatarUrl;
         }
 

@@ -54,7 +54,7 @@ namespace TellaLor.UI.View
             this.AskFeedbackFirstQuestionAnswer = AskFeedbackFirstQuestionAnswer.None;
 
             //reset text
-            MainFeedbackLabel.Text = "Are you enjoying Zestly?";
+            MainFeedbackLabel.Text = "Are you enjoying Landedor?";
             MainFeedbackLabel.HorizontalTextAlignment = TextAlignment.Center;
 
             //reset opacity

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TellaLor.UI.View
 {
-    [XamlFilePath("View/AskForFeedbackView.xaml")]
     public partial class AskForFeedbackView : ContentView
     {
         /// <summary>
@@ -29,14 +28,12 @@ namespace TellaLor.UI.View
 
         void YesFeedbackButtonClicked(object sender, EventArgs e)
         {
-            // Delegate is invoked without a null check, so it must be assigned before either
-            // button can be tapped.
-            Delegate(true);
+            Delegate?.Invoke(true);
         }
 
         void NoFeedbackButtonClicked(object sender, EventArgs e)
         {
-            Delegate(false);
+            Delegate?.Invoke(false);
         }
     }
 }

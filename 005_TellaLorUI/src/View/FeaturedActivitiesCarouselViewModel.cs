@@ -16,6 +16,12 @@ namespace TellaLor.UI.View
 			: base(featuredActivityCarousel, itemViewFactory, loggerManager, parentSize)
 		{
 			FeaturedActivitiesService = featuredActivitiesService;
+			// The titles follow the list, and are refreshed before the indicator sees the new Count.
+			PropertyChanged += (sender, e) =>
+			{
+				if (e.PropertyName == nameof(Count))
+					OnPropertyChanged(nameof(ItemTitles));
+			};
 			// Loads the current activities at construction; later changes come through
 			// PropertyChanged.
 			SwapToItems(FeaturedActivitiesService.FeaturedActivities, new CancellationTokenSource().Token);

@@ -6,7 +6,6 @@ using TellaLor.Core;
 
 namespace TellaLor.UI.View
 {
-    [XamlFilePath("View/FeaturedActivitiesView.xaml")]
     public partial class FeaturedActivitiesView : ContentPage
     {
         IApiClient apiClient;

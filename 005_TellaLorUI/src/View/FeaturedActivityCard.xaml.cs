@@ -38,7 +38,7 @@ namespace TellaLor.UI.View
         {
             string viewType = ViewModel.Joined ? "FeaturedActivityTrackButton" : "FeaturedActivityViewButton";
             Logger.TrackEvent(LogEnums.Category.Dashboard.ToString(), viewType, ViewModel.ChallengeId.ToString());
-			DeepLink deepLink = new DeepLink(ViewModel.Joined ? DeepLink.Locations.ActivityDetail : DeepLink.Locations.ActivityExplore, ViewModel.ChallengeId) ;
+			DeepLink deepLink = new DeepLink(ViewModel.Joined ? DeepLink.Locations.ChallengePage : DeepLink.Locations.ExplorePage, ViewModel.ChallengeId) ;
 			Router.Open(deepLink.ToString(), null);
         }
     }

@@ -23,7 +23,7 @@ namespace TellaLor.UI.View
         IConnectivity Connectivity;
         ILoggerManager Logger;
 
-        public MainMasterDetail(IApiClient apiClient, IConnectivity connectivity, IAlertService alertService, ILoggerManager logger, IDeviceInfo deviceInfo, IUserAuthInfo userAuthInfo)
+        public MainMasterDetail(IApiClient apiClient, IConnectivity connectivity, IAlertService alertService, ILoggerManager logger, IDeviceInfo deviceInfo, TellaLor.Core.IUserAuthInfo userAuthInfo)
         {
             Connectivity = connectivity;
             Logger = logger;
@@ -81,7 +81,7 @@ namespace TellaLor.UI.View
         /// </summary>
         void ReloadMasterPage()
         {
-            masterPage = new MainMasterPage(GetService<IFeatureFlagService>(), GetService<IRewardService>(), GetService<IUserAuthInfo>(), GetService<IDeviceInfo>(), GetService<IApiClient>());
+            masterPage = new MainMasterPage(GetService<IFeatureFlagService>(), GetService<IRewardService>(), GetService<TellaLor.Core.IUserAuthInfo>(), GetService<IDeviceInfo>(), GetService<IApiClient>());
             Master = masterPage;
         }
 

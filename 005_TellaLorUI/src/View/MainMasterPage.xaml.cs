@@ -22,7 +22,7 @@ namespace TellaLor.UI.View
         IFeatureFlagService FeatureFlagService;
         IDeviceInfo DeviceInfo;
         IRewardService RewardService;
-        IUserAuthInfo UserAuthInfo;
+        TellaLor.Core.IUserAuthInfo UserAuthInfo;
         object locker = new object();
         /// <summary>
         /// Byte limit for an uploaded avatar, equal to 2.5 MiB (2.5 × 1024 × 1024). Larger photos
@@ -47,7 +47,7 @@ namespace TellaLor.UI.View
         public MainMasterPage(
             IFeatureFlagService featureFlagService,
             IRewardService rewardService,
-            IUserAuthInfo userAuthInfo,
+            TellaLor.Core.IUserAuthInfo userAuthInfo,
             IDeviceInfo deviceInfo,
             IApiClient apiCient
             )
@@ -58,7 +58,8 @@ namespace TellaLor.UI.View
             this.RewardService = rewardService;
             this.ApiClient = apiCient;
 
-            this.Title = string.Empty;
+            // The drawer page must have a title.
+            this.Title = "Menu";
 
             // The page subscribes before InitializeComponent. UpdateItems runs on the main thread
             // after the named elements exist, so a flag change during construction still finds
@@ -132,20 +133,13 @@ namespace TellaLor.UI.View
         void UpdateItems()
         {
             // Method will fail sometimes if this isn't run on UI thread
-            Device.BeginInvokeOnMainThread(() =>
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
                 var profileGroup = new ListviewGroup() { this.UserMasterDetailItem };
                 profileGroup.HeaderSeparatorColor = Color.Transparent;
                 
                 // if the feature flag landingPageV2 is on, change up the items and visibility
-                if (FeatureFlagService.GetFlagStatus(Landedor.ApiClient.Model.FeatureFlags.landingPageV2))
-                {
-                    rewardsBtnContainer.IsVisible = false;
-                }
-                else
-                {
-                    devicesButton.IsVisible = true;
-                }
+                rewardsBtnContainer.IsVisible = !FeatureFlagService.GetFlagStatus(Landedor.ApiClient.Model.FeatureFlags.landingPageV2);
 
                 if (FeatureFlagService.GetFlagStatus(Landedor.ApiClient.Model.FeatureFlags.landingPageV2))
                 {
@@ -168,8 +162,6 @@ namespace TellaLor.UI.View
 
                 // The feedback block is shown only while the app context still asks for the
                 // question. Answering either second question clears that setting.
-                RootGridContainer.IsVisible = CybeTor.Instance.ShowAskFeedbackQuestion;
-
                 RootGridContainer.IsVisible = CybeTor.Instance.ShowAskFeedbackQuestion;
 
                 // This call is fire-and-forget: its task is not awaited, so failures are not
@@ -403,7 +395,7 @@ namespace TellaLor.UI.View
                     logoutButton.Unfocus();
                     key = MasterDetailItem.Keys.SignOut;
 
-                    bool confirm = await DisplayAlert(Strings.SignOutYes,
+                    bool confirm = await DisplayAlert(null,
                         Strings.SignOutDescription,
                         Strings.SignOutYes, Strings.SignOutNo);
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Autofac;
 using TellaLor.Core;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -178,14 +179,14 @@ namespace TellaLor.UI.View
         }
 
         List<string> itemTitles;
-        /// <summary>
-        /// Setting this does not redraw; titles only appear on the next DrawDots call from another
-        /// property.
-        /// </summary>
         public List<string> ItemTitles
         {
             get { return itemTitles; }
-            set { itemTitles = value; }
+            set
+            {
+                itemTitles = value;
+                DrawDots(count);
+            }
         }
 
         /// <summary>
@@ -207,12 +208,12 @@ namespace TellaLor.UI.View
 
         public static readonly BindableProperty DotDiameterProperty = BindableProperty.CreateAttached(nameof(DotDiameter), typeof(double), typeof(PositionIndicatorView), 10d, defaultBindingMode: BindingMode.TwoWay, propertyChanged: HandleDotDiameterChangedDelegate);
 
-        public static bool GetDotDiameter(BindableObject view)
+        public static double GetDotDiameter(BindableObject view)
         {
-            return (bool)view.GetValue(DotDiameterProperty);
+            return (double)view.GetValue(DotDiameterProperty);
         }
 
-        public static void SetDotDiameter(BindableObject view, bool value)
+        public static void SetDotDiameter(BindableObject view, double value)
         {
             view.SetValue(DotDiameterProperty, value);
         }

@@ -25,8 +25,8 @@ namespace TellaLor.UI.View
         }
 
         /// <summary>
-        /// Shows the view, then returns after 1 s; the view hides itself 0.5 s later on a
-        /// background task that is not awaited.
+        /// Shows the view, then returns after 1 s; the view hides itself 0.5 s later on the UI
+        /// thread.
         /// </summary>
         public async Task Play()
         {
@@ -37,7 +37,7 @@ namespace TellaLor.UI.View
             {
                 await Task.Delay(500);
 
-                this.IsVisible = false;
+                Device.BeginInvokeOnMainThread(() => this.IsVisible = false);
             });
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using Autofac;
 using TellaLor.Core;
 using TellaLor.Core.Source;
 using Landedor.ApiClient;

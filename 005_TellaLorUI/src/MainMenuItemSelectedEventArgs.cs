@@ -1,0 +1,14 @@
+using System;
+
+namespace TellaLor.UI
+{
+    public class MainMenuItemSelectedEventArgs : EventArgs
+    {
+        public MainMenuItemSelectedEventArgs(MasterDetailItem.Keys itemKey)
+        {
+            ItemKey = itemKey;
+        }
+
+        public MasterDetailItem.Keys ItemKey { get; }
+    }
+}

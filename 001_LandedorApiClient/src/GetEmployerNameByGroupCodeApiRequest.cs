@@ -25,6 +25,7 @@ namespace Landedor.ApiClient
 			public bool CcSupportEmailEnabled { get; private set; }
 			public bool IsDualLogin { get; private set; }
 			public bool IsSSO { get; private set; }
+			public bool SingleSignOutEnabled { get; private set; }
 
 			public GetEmployerNameByGroupCodeApiResponse(HttpStatusCode code, string content)
 				: base(code, content)
@@ -51,6 +52,7 @@ namespace Landedor.ApiClient
 						this.CcSupportEmailEnabled = data.Get<bool>("ccsupportemailenabled");
 						this.IsDualLogin = data.Get<bool>("is_dual_login");
 						this.IsSSO = data.Get<bool>("is_sso");
+						this.SingleSignOutEnabled = data.GetOptional<bool>("single_sign_out_enabled");
 						this.BaseUrl = data.Get<string>("domain_name");
 					}
 				}

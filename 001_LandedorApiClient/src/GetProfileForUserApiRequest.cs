@@ -45,6 +45,10 @@ namespace Landedor.ApiClient
             public string UserName { get; private set; }
             public string Email { get; private set; }
             public string AvatarUrl { get; private set; }
+            /// <summary>
+            /// The token of a single sign-on session, which sign-out ends; null for other users.
+            /// </summary>
+            public string token { get; private set; }
             public int UserTotalPointsEarned { get; private set; }
             public DateTime LastTrackedDateTime { get; private set; }
             public List<Device> ConnectedDevices { get; private set; }
@@ -76,6 +80,7 @@ namespace Landedor.ApiClient
                             this.UserName = meJson.Get<string>("user_name");
                             this.Email = meJson.Get<string>("email");
                             this.AvatarUrl = meJson.Get<string>("avatar_url");
+                            this.token = meJson.GetOptional<string>("token");
                             this.UserTotalPointsEarned = meJson.Get<int>("points");
                             this.points_from_recommendations = meJson.Get<int>("points_from_recommendations");
                             this.max_points_from_recommendations = meJson.Get<int>("max_points_from_recommendations");

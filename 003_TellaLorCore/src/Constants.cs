@@ -59,6 +59,7 @@ namespace TellaLor.Core
         /// not be produced by it.
         /// </summary>
         public const string AppUrlScheme = "landedor";
+        public const bool BackdoorsEnabled = false;
         public const string LandedorGroupCode = "limemates";
 
         //AnalyticsConfig

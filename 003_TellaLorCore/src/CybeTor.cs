@@ -57,6 +57,7 @@ namespace TellaLor.Core
         private const string FinalSignInUrlKey = "FinalSignInUrl";
         private const string IsDualLoginKey = "IsDualLogin";
         private const string IsSSOKey = "IsSSO";
+        private const string SingleSignOutEnabledKey = "SingleSignOutEnabled";
         private const string SupportEmailReplyAddressKey = "EmailReplyAddress";
         private const string CcSupportEmailEnabledKey = "CcSupportEmailEnabled";
         private const string UserPreConsentedToNotificationsKey = "UserPreConsentedToNotifications";
@@ -373,6 +374,14 @@ namespace TellaLor.Core
             get => KeyChain.Find<bool>(IsSSOKey, false);
             set => KeyChain.Save<bool>(IsSSOKey, value);
         }
+
+        public bool SingleSignOutEnabled
+        {
+            get => KeyChain.Find<bool>(SingleSignOutEnabledKey, false);
+            set => KeyChain.Save<bool>(SingleSignOutEnabledKey, value);
+        }
+
+        public string CurrentLocale => System.Globalization.CultureInfo.CurrentUICulture.Name;
 
         public string FinalSignInUrl
         {

@@ -38,6 +38,7 @@ namespace TellaLor.Core
             CybeTor.Instance.SupportEmailReplyAddress = response.EmailReplyAddress;
             CybeTor.Instance.IsDualLogin = response.IsDualLogin;
             CybeTor.Instance.IsSSO = response.IsSSO;
+            CybeTor.Instance.SingleSignOutEnabled = response.SingleSignOutEnabled;
             CybeTor.Instance.InitialSignInUrl = response.SignInUrl;
             // The branded login URL is built after the base URL is stored, so this order must
             // stay.

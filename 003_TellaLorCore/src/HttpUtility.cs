@@ -74,6 +74,14 @@ namespace TellaLor.Core
             return collection;
         }
 
+        /// <summary>
+        /// The URL with the app's locale, so the page answers in the user's language.
+        /// </summary>
+        public static string BuildCompleteUrlString(this string requestUrl, string locale)
+        {
+            return AddParamToUrl(requestUrl, "culture", locale, true);
+        }
+
         public static string AddWebviewParamsToUrl(this string requestUrl, bool replaceIfExists = false)
         {
             requestUrl = AddParamToUrl(requestUrl, Constants.WebViewParamKey, Constants.WebViewParamValue, replaceIfExists);

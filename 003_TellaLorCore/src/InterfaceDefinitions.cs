@@ -16,6 +16,7 @@ namespace TellaLor.Core
 	public interface IUserAuthInfo : INotifyPropertyChanged, Landedor.ApiClient.IUserAuthInfo
 	{
 		void Notify();
+		bool? SingleSignOutEnabled { get; }
 	}
 
 	public enum InsightsTrackIdentifiers

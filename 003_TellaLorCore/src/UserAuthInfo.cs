@@ -29,6 +29,8 @@ namespace TellaLor.Core
             set { this.SetProperty(ref userName, Context.UserName = value, OnPropertyChanged, nameof(UserName)); }
         }
 
+        public bool? SingleSignOutEnabled => Context.SingleSignOutEnabled;
+
         private string avatarUrl;
         public string AvatarUrl {
             get { return Context.AvatarUrl; }

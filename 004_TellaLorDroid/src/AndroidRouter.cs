@@ -4,7 +4,7 @@ using Android.Content.PM;
 using Android.Net;
 using Android.Webkit;
 using Landedor.ApiClient;
-using Landedor.ApiClient.Analytics.LogEnums;
+using static Landedor.ApiClient.Analytics.LogEnums;
 using TellaLor.Core;
 using Plugin.CurrentActivity;
 using Splat;

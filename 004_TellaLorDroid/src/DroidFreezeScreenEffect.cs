@@ -48,7 +48,7 @@ namespace TellaLor.Droid
             {
                 switch (e.State)
                 {
-                    case FreezeScreenEffectEventArgs.States.Freeze:
+                    case FreezeScreenEffectEventArgs.States.StartFreeze:
                         // The isFreezing guard makes repeated Freeze or Unfreeze events no-ops, so
                         // only one snapshot is held at a time.
                         if (!isFreezing)
@@ -66,7 +66,7 @@ namespace TellaLor.Droid
                             FrozenView.Foreground = d;
                         }
                         break;
-                    case FreezeScreenEffectEventArgs.States.Unfreeze:
+                    case FreezeScreenEffectEventArgs.States.StopFreeze:
                         if (isFreezing)
                         {
                             isFreezing = false;

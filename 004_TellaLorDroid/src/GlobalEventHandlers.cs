@@ -1,4 +1,3 @@
-using TellaLor.Core.Helpers;
 using Landedor.ApiClient;
 using Landedor.ApiClient.Model;
 using Plugin.CurrentActivity;

@@ -24,13 +24,14 @@ namespace TellaLor.Droid
     }
 
     /// <summary>
-    /// The linker recognizes this attribute by its name, so a local definition is enough and needs
-    /// no members.
+    /// The linker recognizes this attribute by its name, so a local definition is enough.
     /// </summary>
     public class PreserveAttribute : Attribute
     {
         public PreserveAttribute()
         {
         }
+
+        public bool AllMembers { get; set; }
     }
 }

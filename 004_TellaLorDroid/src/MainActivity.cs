@@ -17,6 +17,7 @@ using Landedor.ApiClient;
 using Landedor.ApiClient.Analytics;
 using Landedor.ApiClient.Model;
 using TellaLor.Core;
+using IOCRegistration = TellaLor.Core.IOCRegistration;
 using TellaLor.Droid.Implementations;
 using TellaLor.UI;
 using TellaLor.UI.View;
@@ -136,7 +137,7 @@ namespace TellaLor.Droid
         {
             try
             {
-                var netWErrorCont = FindViewById(Resource.Id.NetworkErrorContainer);
+                var netWErrorCont = FindViewById(Resource.Id.networkErrorContainer);
                 if (show)
                 {
                     FindViewById(1)?.BringToFront();
@@ -375,7 +376,7 @@ namespace TellaLor.Droid
         {
             PopFragmentBackStackOrPerform(() => 
             {
-                var webView = FindViewById<global::Android.Webkit.WebView>(Resource.Id.webView);
+                var webView = FindViewById<global::Android.Webkit.WebView>(Resource.Id.web_view);
                 if (webView == null)
                 {
                     return;
@@ -406,14 +407,14 @@ namespace TellaLor.Droid
                 // Waits for the pop animation before hiding the error banner so it does not vanish
                 // ahead of the transition.
                 await Task.Delay(Resources.GetInteger(global::Android.Resource.Integer.ConfigLongAnimTime));
-                FindViewById<ViewGroup>(Resource.Id.NetworkErrorContainer).Visibility = ViewStates.Gone;
+                FindViewById<ViewGroup>(Resource.Id.networkErrorContainer).Visibility = ViewStates.Gone;
                 moved = true;
             }
             else if (FragmentManager.BackStackEntryCount > 0)
             {
                 FragmentManager.PopBackStack();
                 await Task.Delay(Resources.GetInteger(global::Android.Resource.Integer.ConfigLongAnimTime));
-                FindViewById<ViewGroup>(Resource.Id.NetworkErrorContainer).Visibility = ViewStates.Gone;
+                FindViewById<ViewGroup>(Resource.Id.networkErrorContainer).Visibility = ViewStates.Gone;
                 moved = true;
             }
             if (!moved)
@@ -431,7 +432,7 @@ namespace TellaLor.Droid
         {
             switch (e.ItemKey)
             {
-                case MasterDetailItem.Keys.SendFeedback:
+                case MasterDetailItem.Keys.ContactSupport:
                     SendSupportEmail();
                     break;
             }

@@ -16,6 +16,7 @@ using Xamarin.Forms.Platform.Android;
 using Android.Content.Res;
 using Android.Util;
 using TellaLor.Core;
+using IOCRegistration = TellaLor.Core.IOCRegistration;
 using Landedor.ApiClient;
 using static Android.Widget.GridLayout;
 using Android.Graphics;
@@ -46,7 +47,7 @@ namespace TellaLor.Droid
             if(formsApp == null)
             {
                 await IOCRegistration.BootstrapTask;
-                formsApp = new UI.App(UI.App.FormsPages.Home);
+                formsApp = new TellaLor.UI.App(TellaLor.UI.App.FormsPages.Home);
             }
             return formsApp;
         }

@@ -5,7 +5,7 @@ using Android.Views;
 using Android.Widget;
 using Android.Views.InputMethods;
 using Android.Graphics;
-using Landedor.ApiClient.Analytics.LogEnums;
+using static Landedor.ApiClient.Analytics.LogEnums;
 using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;
 using Android.Support.V7.App;

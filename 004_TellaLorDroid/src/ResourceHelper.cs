@@ -16,4 +16,17 @@ namespace TellaLor.Droid
             return Application.Context.Resources.GetString(resourceId);
         }
     }
+
+    public static class StringTranslator
+    {
+        /// <summary>
+        /// A message that names a string resource, such as "error.message.http.forbidden" for
+        /// error_message_http_forbidden, gives that text; any other message is shown as it is.
+        /// </summary>
+        public static string Translate(string message)
+        {
+            var resourceName = message.Replace('.', '_');
+            return typeof(Resource.String).GetField(resourceName) != null ? resourceName.Localize() : message;
+        }
+    }
 }

@@ -28,6 +28,8 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
+using CookieHelper = TellaLor.Core.Source.Helpers.CookieHelper;
 using Xamarin.Forms.Platform.Android;
 
 namespace TellaLor.Droid
@@ -110,7 +112,7 @@ namespace TellaLor.Droid
                     case MasterDetailItem.Keys.Rewards:
                         webView.LoadUrl(UrlUtilities.GetRewardsUrl());
                         break;
-                    case MasterDetailItem.Keys.Devices:
+                    case MasterDetailItem.Keys.AppsAndDevices:
                         webView.LoadUrl(UrlUtilities.GetDevicesUrl());
                         break;
                     case MasterDetailItem.Keys.SignOut:
@@ -424,7 +426,7 @@ namespace TellaLor.Droid
                 networkErrorContainer.Visibility = ViewStates.Gone;
             }
 
-            var toolbar = FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.action_toolbar);
+            var toolbar = FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
             if (toolbar != null)
             {
                 for (int i = 0; i < toolbar.ChildCount; i++)
@@ -484,7 +486,7 @@ namespace TellaLor.Droid
                         imageButton.ContentDescription = "Hamburger menu";
                         imageButton.ContentDescriptionFormatted = new Java.Lang.String("Hamburger menu");
 
-                        if (MainMasterPage.icon == MenuIconType.Hamburger)
+                        if (MainMasterPage.icon == MenuIconType.WithoutDot)
                         {
                             imageButton?.SetImageDrawable(Context.GetDrawable(Resource.Drawable.ic_menu_dark));
                         }
@@ -522,7 +524,7 @@ namespace TellaLor.Droid
         {
             try
             {
-                var toolbar = FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.action_toolbar);
+                var toolbar = FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
                 if (toolbar != null)
                 {
                     for (int i = 0; i < toolbar.ChildCount; i++)

@@ -104,6 +104,7 @@ namespace Android.Views
     public class View : Java.Lang.Object
     {
         public View(Context context) { Context = context; }
+        public bool RequestFocus() => true;
 
         public Context Context { get; }
         public Android.Content.Res.Resources Resources => Android.Content.Res.Resources.System;
@@ -337,11 +338,13 @@ namespace Android.Views.Animations
 namespace Android.Views.InputMethods
 {
     public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
+    public enum ShowFlags { Implicit = 1, Forced = 2 }
     public enum ImeAction { Unspecified = 0, None = 1, Go = 2, Search = 3, Send = 4, Next = 5, Done = 6 }
 
     public class InputMethodManager : Java.Lang.Object
     {
         public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags) => true;
+        public bool ShowSoftInput(Android.Views.View view, ShowFlags flags) => true;
     }
 }
 

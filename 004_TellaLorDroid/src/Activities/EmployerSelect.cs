@@ -11,7 +11,7 @@ using Android.Widget;
 using TellaLor.Core;
 using TellaLor.Droid.Helpers;
 using Landedor.ApiClient;
-using Landedor.ApiClient.Analytics.LogEnums;
+using static Landedor.ApiClient.Analytics.LogEnums;
 using Autofac;
 
 namespace TellaLor.Droid.Activities

@@ -42,7 +42,7 @@ namespace TellaLor.Droid.Helpers
 
             // A chooser is shown so the user picks the mail app, even when a default handler is
             // set.
-            CrossCurrentActivity.Current.Activity.StartActivity(Android.Content.Intent.CreateChooser(email, R.String.ChooseEmailClientTitle.GetStringResource()));
+            CrossCurrentActivity.Current.Activity.StartActivity(Android.Content.Intent.CreateChooser(email, Resource.String.ChooseEmailClientTitle.GetStringResource()));
         }
     }
 }

@@ -56,7 +56,7 @@ namespace TellaLor.Droid.Helpers
         /// <summary>
         /// Scales a font size by a screen factor clamped to 75 to 125 percent.
         /// </summary>
-        public static double GetScreenFontSize(double actualSize)
+        public static double GetScreenFontSize(this double actualSize)
         {
             double MAX_SCREEN_SIZE = 125.0;
             double MIN_SCREEN_SIZE = 75.0;

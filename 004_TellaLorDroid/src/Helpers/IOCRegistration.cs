@@ -40,7 +40,7 @@ namespace TellaLor.Droid.Helpers
             // them are later handed to the logger manager.
             builder.RegisterAssemblyTypes(System.Reflection.Assembly.GetExecutingAssembly()).Where(x => typeof(ILogReporter).IsAssignableFrom(x)).InstancePerLifetimeScope().AsImplementedInterfaces().PropertiesAutowired();
 
-            var (client, exceptionHandler, retryService, loggerManager, apiConfig) = ApiClient.Configure<DataManager, TellaLor.Droid.Implementations.AndroidExceptionHandler, NetworkRetryService, MobileLoggerManager>(CrossConnectivity.Current, new UserAuthInfo(CybeTor.Instance));
+            var (client, exceptionHandler, retryService, loggerManager, apiConfig) = Landedor.ApiClient.ApiClient.Configure<DataManager, TellaLor.Droid.Implementations.AndroidExceptionHandler, NetworkRetryService, MobileLoggerManager>(CrossConnectivity.Current, new UserAuthInfo(CybeTor.Instance));
 
             builder.RegisterInstance(client as DataManager).As<DataManager>().As<IApiClient>();
             builder.RegisterInstance(exceptionHandler).As<IExceptionHandler>();

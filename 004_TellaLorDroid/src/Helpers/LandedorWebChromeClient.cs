@@ -22,6 +22,7 @@ using System.Collections.Generic;
 using TellaLor.Droid;
 using TellaLor.Core;
 using Plugin.Permissions.Abstractions;
+using Permission = Plugin.Permissions.Abstractions.Permission;
 
 namespace TellaLor.Droid.Helpers
 {
@@ -205,15 +206,15 @@ namespace TellaLor.Droid.Helpers
         public override void OnGeolocationPermissionsShowPrompt(string origin, GeolocationPermissions.ICallback callback)
         {
             Android.App.AlertDialog.Builder builder = new Android.App.AlertDialog.Builder(this.context);
-            builder.SetTitle(R.String.DialogLocationServicesTitle)
-                .SetMessage(string.Format(Application.Context.GetString(R.String.DialogLocationServicesMessage), origin))
-                .SetPositiveButton(R.String.DialogLocationServicesButtonYes, (sender, args) =>
+            builder.SetTitle(Resource.String.DialogLocationServicesTitle)
+                .SetMessage(string.Format(Application.Context.GetString(Resource.String.DialogLocationServicesMessage), origin))
+                .SetPositiveButton(Resource.String.DialogLocationServicesButtonYes, (sender, args) =>
                 {
                     // The final false means the answer is not remembered, so the site will ask
                     // again next time.
                     callback.Invoke(origin, true, false);
                 })
-                .SetNegativeButton(R.String.DialogLocationServicesButtonNo, (sender, args) =>
+                .SetNegativeButton(Resource.String.DialogLocationServicesButtonNo, (sender, args) =>
                 {
                     callback.Invoke(origin, false, false);
                 });

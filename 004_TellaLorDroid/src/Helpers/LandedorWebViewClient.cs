@@ -50,7 +50,7 @@ namespace TellaLor.Droid.Helpers
 
         public ILoggerManager Logger { get; set; }
 
-        public IUserAuthInfo UserAuthInfo { get; set; }
+        public TellaLor.Core.IUserAuthInfo UserAuthInfo { get; set; }
 
         public IEmployer Employer { get; set; }
 

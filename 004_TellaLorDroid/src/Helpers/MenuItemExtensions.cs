@@ -45,7 +45,7 @@ namespace TellaLor.Droid.Helpers
 
             //mark this item disabled
             item.SetEnabled(false);
-            item.Icon.SetColorFilter(new Android.Graphics.Color(ColorHelper.GetColor(R.Color.Disabled)), PorterDuff.Mode.Multiply);
+            item.Icon.SetColorFilter(new Android.Graphics.Color(ColorHelper.GetColor(Resource.Color.Disabled)), PorterDuff.Mode.Multiply);
         }
     }
 }

@@ -25,9 +25,9 @@ namespace TellaLor.Droid.Helpers
 
         ILoggerManager logger { get; set; }
 
-        IUserAuthInfo userAuthInfo { get; set; }
+        TellaLor.Core.IUserAuthInfo userAuthInfo { get; set; }
 
-        public SignOutHelper(CybeTor context, IApiClient apiClient, ILoggerManager logger, IUserAuthInfo userAuthInfo)
+        public SignOutHelper(CybeTor context, IApiClient apiClient, ILoggerManager logger, TellaLor.Core.IUserAuthInfo userAuthInfo)
         {
             this.context = context;
             this.apiClient = apiClient;
@@ -49,12 +49,12 @@ namespace TellaLor.Droid.Helpers
             var userProfileResponse = await apiClient.GetUserProfileAsync();
             // A null setting counts as single sign-out turned off.
             bool singleSignoutEnabled = userAuthInfo.SingleSignOutEnabled ?? false;
-            var signInUrl = context.DalbeZaWebBaseUrl + context.ApiConfig.SignInUrl;
+            var signInUrl = context.EmployerBaseUrl + context.ApiConfig.BrandedLoginUrl;
 
             if (singleSignoutEnabled)
             {
                 view.StopLoading();
-                view.LoadUrl(context.EmployerBaseUrl + context.ApiConfig.BrandedLogoutUrl);
+                view.LoadUrl(context.EmployerBaseUrl + context.ApiConfig.LogOutUrl);
             }
             else if (userProfileResponse == null || userProfileResponse.token == null)
             {
@@ -64,15 +64,15 @@ namespace TellaLor.Droid.Helpers
             }
             else
             {
-                // logout from tokenized SSO dalbeZaWebBaseUrl. this might take some time.
-                var ssoUrl = $"{context.DalbeZaWebBaseUrl}/sso.aspx?token={ userProfileResponse?.token}&returnUrl={context.DalbeZaWebBaseUrl}".Replace(" ", "%20");
+                // logout from tokenized SSO on the employer's site. this might take some time.
+                var ssoUrl = $"{context.EmployerBaseUrl}sso.aspx?token={ userProfileResponse?.token}&returnUrl={context.EmployerBaseUrl}".Replace(" ", "%20");
                 ssoUrl = ssoUrl.BuildCompleteUrlString(context.CurrentLocale);
                 view.LoadUrl(ssoUrl);
                 // Gives the SSO logout two seconds before it is replaced; the page is not awaited.
                 await Task.Delay(2000);
 
                 // log out and redirect to signInUrl
-                var returnedUrl = $"{context.LandedorWebBaseUrl}/{context.ApiConfig.BrandedLogoutUrl}?returningTo={signInUrl}";
+                var returnedUrl = $"{context.EmployerBaseUrl}{context.ApiConfig.LogOutUrl}?returningTo={signInUrl}";
                 returnedUrl = returnedUrl.BuildCompleteUrlString(context.CurrentLocale);
                 // After the delay the code may resume off the UI thread, so the web view calls are
                 // sent to the main thread.

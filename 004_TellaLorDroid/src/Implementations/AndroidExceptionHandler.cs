@@ -5,7 +5,7 @@ using Java.IO;
 using Java.Lang;
 using Java.Net;
 using Landedor.ApiClient;
-using Landedor.ApiClient.Analytics.LogEnums;
+using static Landedor.ApiClient.Analytics.LogEnums;
 using TellaLor.ApiClient.Model;
 using Plugin.Connectivity.Abstractions;
 using Xamarin.Forms;

@@ -1,7 +1,7 @@
 using System;
 using Android.Support.V7.Widget;
 using Landedor.ApiClient;
-using Landedor.ApiClient.Analytics.LogEnums;
+using static Landedor.ApiClient.Analytics.LogEnums;
 using TellaLor.UI.View;
 using Xamarin.Forms;
 using static Xamarin.Forms.Application;

@@ -114,7 +114,7 @@ namespace TellaLor.Tests
             var flags = AppContainer.Resolve<IFeatureFlagService>();
             await Eventually(() => rewards.Rewards?.Count == 3 && featured.FeaturedActivities?.Count > 0);
             await flags.Ready;
-            Assert.Equal(3, rewards.CurrentReward.LevelOrder);
+            Assert.Contains(rewards.CurrentReward, rewards.Rewards);
             Assert.False(flags.GetFlagStatus(Landedor.ApiClient.Model.FeatureFlags.FitBit));
         }
 

@@ -59,7 +59,7 @@ namespace LandedorServer
             var name = employer == null ? "Landedor" : (string)employer["employername"];
             return Page(name + " - Sign in",
                 (error == null ? "" : $"<p class=\"error\">{error}</p>")
-                + "<form method=\"post\" action=\"brandedlogin.aspx\">"
+                + "<form method=\"post\">"
                 + $"<input type=\"hidden\" name=\"pc\" value=\"{H(pc)}\"><input type=\"hidden\" name=\"e\" value=\"{H(e)}\"><input type=\"hidden\" name=\"wv\" value=\"{H(wv)}\">"
                 + "<label>User name <input type=\"text\" name=\"username\"></label>"
                 + "<label>Password <input type=\"password\" name=\"password\"></label>"

@@ -141,7 +141,7 @@ namespace TellaLor.Tests
             Assert.Contains("Code: acme", SupportEmailFormatter.Message(SupportEmailOptions.GroupCode, false));
             var signedIn = SupportEmailFormatter.Message(SupportEmailOptions.SignedIn, false);
             Assert.Contains("Acme Health", signedIn);
-            Assert.Contains("Android 10", signedIn);
+            Assert.Contains("Android ", signedIn);
             var review = SupportEmailFormatter.Message(SupportEmailOptions.AppReview, false);
             Assert.StartsWith("Please tell us how we can make the app better", review);
             Assert.EndsWith(signedIn.Substring(signedIn.IndexOf('\n')), review);

@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Landedor.ApiClient;
 using Landedor.ApiClient.Model;
-using Landedor.ApiClient.Model.ActiveTracker;
 using Plugin.Connectivity;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -86,24 +85,11 @@ namespace TellaLor.Tests
         public static async Task<(IApiClient client, TestUserAuthInfo auth, INetworkRetryService retry)> Client(string user = "alice", string password = "Alice#2024")
         {
             TestServer.Start();
-            Model.Configure<TestTimeZoneService, TestModelDataCleaner>();
+            AppContainer.Resolve<TellaLor.Core.IDeviceInfo>();
+            Model.Configure<TellaLor.Droid.TimeZoneService, TellaLor.Droid.ModelDataCleaner>();
             var auth = new TestUserAuthInfo { AuthToken = user == null ? null : await TestServer.Token(user, password) };
             var configured = Landedor.ApiClient.ApiClient.Configure(CrossConnectivity.Current, auth);
             return (configured.currentApiClient, auth, configured.networkRetryService);
         }
-    }
-
-    public class TestTimeZoneService : ITimeZoneService
-    {
-        public event EventHandler<SignificantTimeChangeEventArgs> SignificantTimeChange;
-        public DateTime FromServer(DateTime serverTime) => serverTime;
-        public DateTime ToServer(DateTime localTime) => localTime;
-        public void RaiseSignificantTimeChange(SignificantTimeChangeEventArgs eventArgs) => SignificantTimeChange?.Invoke(this, eventArgs);
-    }
-
-    public class TestModelDataCleaner : IModelDataCleaner
-    {
-        public string WebBaseUrl => TestServer.BaseUrl;
-        public string GetAvatarUrl(string username, UserAvatarSize avatarSize, bool team) => WebBaseUrl + "images/avatar/" + username;
     }
 }

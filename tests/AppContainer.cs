@@ -19,11 +19,17 @@ namespace TellaLor.Tests
             var context = SynchronizationContext.Current;
             Phone.Boot(typeof(TellaLor.Droid.MainApplication).Assembly);
             SynchronizationContext.SetSynchronizationContext(context);
-            Pump(() => IOCRegistration.BootstrapTask.IsCompleted && CybeTor.Instance.IoCContainer != null);
+            Pump(() => IOCRegistration.BootstrapTask.IsCompleted && CybeTor.Instance.IoCContainer != null && !(Phone.CurrentActivity is TellaLor.Droid.SplashActivity));
+            FirstScreen = Phone.CurrentActivity.GetType();
             return CybeTor.Instance.IoCContainer;
         });
 
         public static ILifetimeScope Container => built.Value;
+
+        /// <summary>
+        /// The screen the launcher led to when the app first started, for a new user.
+        /// </summary>
+        public static Type FirstScreen { get; private set; }
 
         public static T Resolve<T>() => Container.Resolve<T>();
 

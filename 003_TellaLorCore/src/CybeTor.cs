@@ -199,6 +199,8 @@ namespace TellaLor.Core
                                 {"Message", "Logging the user out" }
                                
                             });
+                            // Dropped first, so the sign-out that follows does not read it again.
+                            EncryptedAuthToken = null;
                             IoCContainer.Resolve<IApiClient>().LogOut();
                     }
                 }

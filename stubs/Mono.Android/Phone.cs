@@ -32,9 +32,19 @@ namespace Android.Host
         static bool online = true;
 
         public static Android.App.Application Application { get; private set; }
-        public static string PackageName { get; set; } = "com.landedor.tellalor";
-        public static string VersionName { get; set; } = "1.0";
-        public static int VersionCode { get; set; } = 1;
+        // The package and version come from the app's manifest (AndroidManifest.xml beside its Resources folder).
+        public static string PackageName => (string)Manifest?.Attribute("package");
+        public static string VersionName => (string)Manifest?.Attribute(AndroidXml + "versionName");
+        public static int VersionCode => (int?)Manifest?.Attribute(AndroidXml + "versionCode") ?? 0;
+
+        static XElement Manifest
+        {
+            get
+            {
+                string path = System.IO.Path.Combine(ResourcesDir, "..", "AndroidManifest.xml");
+                return System.IO.File.Exists(path) ? XDocument.Load(path).Root : null;
+            }
+        }
 
         // The picture the camera or gallery hands back when the app asks for one.
         public static string PhotoPath { get; set; }

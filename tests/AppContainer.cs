@@ -34,6 +34,20 @@ namespace TellaLor.Tests
         public static T Resolve<T>() => Container.Resolve<T>();
 
         /// <summary>
+        /// Signs in and starts the app again, which then opens on the main screen.
+        /// </summary>
+        public static async System.Threading.Tasks.Task MainScreen(string code = "acme", string user = "alice", string password = "Alice#2024")
+        {
+            await CoreJobTests.SignIn(code, user, password);
+            foreach (var activity in Phone.Activities)
+            {
+                activity.Finish();
+            }
+            Phone.Application.StartActivity(new Android.Content.Intent(Phone.Application, typeof(TellaLor.Droid.SplashActivity)));
+            Pump(() => Phone.CurrentActivity is TellaLor.Droid.MainActivity && TellaLor.UI.View.MainMasterDetail.Instance?.Master is TellaLor.UI.View.MainMasterPage);
+        }
+
+        /// <summary>
         /// Runs the phone's UI thread until the condition holds, keeping the test's own
         /// synchronization context.
         /// </summary>

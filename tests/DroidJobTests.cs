@@ -18,13 +18,7 @@ namespace TellaLor.Tests
             AppContainer.Resolve<IDeviceInfo>();
             Assert.Equal(typeof(EmployerSelect), AppContainer.FirstScreen);
 
-            await CoreJobTests.SignIn();
-            foreach (var activity in Phone.Activities)
-            {
-                activity.Finish();
-            }
-            Phone.Application.StartActivity(new Intent(Phone.Application, typeof(SplashActivity)));
-            AppContainer.Pump(() => Phone.CurrentActivity is MainActivity);
+            await AppContainer.MainScreen();
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using Android.Host;
 using Autofac;
@@ -38,13 +39,32 @@ namespace TellaLor.Tests
         /// </summary>
         public static async System.Threading.Tasks.Task MainScreen(string code = "acme", string user = "alice", string password = "Alice#2024")
         {
+            Quit();
             await CoreJobTests.SignIn(code, user, password);
+            Phone.Application.StartActivity(new Android.Content.Intent(Phone.Application, typeof(TellaLor.Droid.SplashActivity)));
+            Pump(() => Phone.CurrentActivity is TellaLor.Droid.MainActivity && TellaLor.UI.View.MainMasterDetail.Instance?.Master is TellaLor.UI.View.MainMasterPage);
+        }
+
+        /// <summary>
+        /// Closes every screen of the app, as the user does before the app starts again.
+        /// </summary>
+        public static void Quit()
+        {
+            Resolve<IDeviceInfo>();
             foreach (var activity in Phone.Activities)
             {
                 activity.Finish();
             }
-            Phone.Application.StartActivity(new Android.Content.Intent(Phone.Application, typeof(TellaLor.Droid.SplashActivity)));
-            Pump(() => Phone.CurrentActivity is TellaLor.Droid.MainActivity && TellaLor.UI.View.MainMasterDetail.Instance?.Master is TellaLor.UI.View.MainMasterPage);
+            Pump(() => Phone.Activities.Count == 0);
+            Settle(1000);
+        }
+
+        /// <summary>
+        /// Runs the phone's UI thread until no work has come for a while.
+        /// </summary>
+        public static void Settle(int quietMillis = 300)
+        {
+            Pump(() => { Phone.Pump(quietMillis); return true; });
         }
 
         /// <summary>
@@ -56,7 +76,7 @@ namespace TellaLor.Tests
             var context = SynchronizationContext.Current;
             try
             {
-                Assert.True(Phone.PumpUntil(until, timeoutMillis));
+                Assert.True(Phone.PumpUntil(until, timeoutMillis), string.Join(",", Phone.Activities.Select(a => a.GetType().Name + (a.IsFinishing ? "(finishing)" : ""))) + " | " + string.Join("\n", Phone.Printed.TakeLast(8)));
             }
             finally
             {

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.Host;
@@ -52,6 +53,71 @@ namespace TellaLor.Tests
             Assert.Equal(1, device.BuildNumber);
             Assert.Equal("com.landedor.tellalor", device.AppBundleName);
             Assert.Equal("Landedor", device.Appname);
+        }
+
+        /// <summary>
+        /// A user with no program chosen starts the app: the launcher leads to the program code.
+        /// </summary>
+        static void ProgramCodeScreen()
+        {
+            AppContainer.Quit();
+            CybeTor.Instance.ClearUserSettings();
+            CybeTor.Instance.ClearEmployerOrganizationSettings();
+            Phone.Application.StartActivity(new Intent(Phone.Application, typeof(SplashActivity)));
+            AppContainer.Pump(() => Phone.CurrentActivity is EmployerSelect);
+        }
+
+        [Fact]
+        public void AProgramIsChosenByItsGroupCode()
+        {
+            ProgramCodeScreen();
+            var entry = (Android.Widget.EditText)Phone.Find("GroupCodeEntry");
+            var submit = Phone.Find("SubmitButton");
+            entry.Text = "   ";
+            Assert.False(submit.Enabled);
+
+            var printed = Phone.Printed.Count;
+            Phone.Find("HelpEmail").PerformClick();
+            var mail = Phone.Printed.Skip(printed).Single(line => line.Contains("android.intent.action.SEND"));
+            Assert.Contains(Constants.SupportEmail, mail);
+            Assert.Contains("Please describe how we can help you.", mail);
+
+            entry.Text = "nosuchcode";
+            entry.OnEditorAction(Android.Views.InputMethods.ImeAction.Go);
+            AppContainer.Pump(() => entry.Error != null);
+            Assert.Equal("That program code was not found. Check it and try again.", entry.Error);
+            Assert.IsType<EmployerSelect>(Phone.CurrentActivity);
+            Assert.DoesNotContain(Phone.Views, v => v is Android.Widget.ProgressBar);
+
+            entry.Text = "acme";
+            submit.PerformClick();
+            AppContainer.Pump(() => Phone.CurrentActivity is MainActivity);
+            Assert.Equal("Acme Health", CybeTor.Instance.EmployerOrganization);
+            Assert.Equal("acme", CybeTor.Instance.GroupCode);
+            Assert.Equal(TestServer.BaseUrl, CybeTor.Instance.EmployerBaseUrl);
+            Assert.Equal("support@acme.example", CybeTor.Instance.SupportEmailReplyAddress);
+        }
+
+        [Fact]
+        public void TheUserSignsInOnTheWebPage()
+        {
+            ProgramCodeScreen();
+            ((Android.Widget.EditText)Phone.Find("GroupCodeEntry")).Text = "acme";
+            Phone.Find("SubmitButton").PerformClick();
+            AppContainer.Pump(() => Phone.Find<WebView>()?.Url?.StartsWith(TestServer.BaseUrl + "brandedlogin.aspx") == true);
+            var web = Phone.Find<WebView>();
+            Assert.Contains("wv=true", web.Url);
+
+            web.SubmitForm("username=alice&password=wrong");
+            AppContainer.Pump(() => web.Html.Contains("Invalid user name or password"));
+            AppContainer.Settle();
+            Assert.False(CybeTor.Instance.IsLoggedIn);
+
+            web.SubmitForm("username=alice&password=Alice#2024");
+            AppContainer.Pump(() => web.Title == "Home" && CybeTor.Instance.IsLoggedIn);
+            AppContainer.Pump(() => TellaLor.UI.View.MainMasterDetail.Instance.IsGestureEnabled);
+            AppContainer.Settle();
+            Assert.False(web.CanGoBack());
         }
     }
 }

@@ -50,7 +50,7 @@ namespace TellaLor.Tests
             Tap(page, "logoutButton");
             AppContainer.Pump(() => Phone.Dialog?.Message == "Are you sure you want to sign out?");
             Phone.Dialog.Tap("Cancel");
-            Phone.Pump();
+            AppContainer.Settle();
             Assert.False(signedOut);
 
             Tap(page, "logoutButton");

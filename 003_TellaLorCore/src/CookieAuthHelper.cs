@@ -20,15 +20,16 @@ namespace TellaLor.Core
 
         /// <summary>
         /// The cookie holds the token itself or, as the app writes it back, "AccessToken=token".
+        /// Cookies come as the web view lists them, after "; ", so the space is dropped first.
         /// </summary>
         public override string ParseAuthToken(string urlString)
         {
-            return CookieHelper.GetCookieValueByName(urlString?.Replace("=AccessToken=", "="), Constants.LandedorAuthTokenCookieName);
+            return CookieHelper.GetCookieValueByName(urlString?.Trim().Replace("=AccessToken=", "="), Constants.LandedorAuthTokenCookieName);
         }
 
         public override string ParseCSLoginToken(string token)
         {
-            return CookieHelper.GetCookieValueByName(token, Constants.CSLoginCookieName);
+            return CookieHelper.GetCookieValueByName(token?.Trim(), Constants.CSLoginCookieName);
         }
     }
 }

@@ -20,6 +20,9 @@ namespace TellaLor.Tests
             Assert.Equal(typeof(EmployerSelect), AppContainer.FirstScreen);
 
             await AppContainer.MainScreen();
+            AppContainer.Pump(() => Phone.Find<WebView>()?.Title == "Home");
+            AppContainer.Settle();
+            Assert.True(CybeTor.Instance.IsLoggedIn);
         }
 
         [Fact]

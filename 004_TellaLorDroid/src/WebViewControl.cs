@@ -208,7 +208,8 @@ namespace TellaLor.Droid
 
         private async Task InitializePageRequirements()
         {
-            currentUrl = string.IsNullOrWhiteSpace(currentUrl) ? UrlUtilities.GetBrandedLoginUrl() : currentUrl;
+            // A signed-in user starts at home; loading the sign-in page would sign them out.
+            currentUrl = string.IsNullOrWhiteSpace(currentUrl) ? (CybeTor.Instance.IsLoggedIn ? homeUrl : UrlUtilities.GetBrandedLoginUrl()) : currentUrl;
 
             CookieHelper.SetUpCSLoginHeartbeat();
             await ReplaceLoginCookieAsync();

@@ -40,6 +40,7 @@ namespace LandedorServer
             var app = builder.Build();
             var seedPath = Path.Combine(Path.GetDirectoryName(typeof(LandedorServerHost).Assembly.Location), "seed.json");
             var state = new State(File.ReadAllText(seedPath).Replace("{base}", baseUrl), baseUrl);
+            state.LoadSessions(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(pemPath)), "landedor-sessions.json"));
             Api.Map(app, state);
             Web.Map(app, state);
             app.StartAsync().GetAwaiter().GetResult();

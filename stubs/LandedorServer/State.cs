@@ -70,12 +70,42 @@ namespace LandedorServer
         /// <summary>The highest level whose from_points the user has reached.</summary>
         public JsonObject Level(int points) => Levels.LastOrDefault(l => points >= (int)l["from_points"]) ?? Levels.First();
 
+        /// <summary>Where sign-ins are kept, so that a signed-in user stays signed in when the server starts again.</summary>
+        public string SessionsFile;
+
+        public void LoadSessions(string file)
+        {
+            SessionsFile = file;
+            if (System.IO.File.Exists(file))
+            {
+                foreach (var (token, pair) in JsonNode.Parse(System.IO.File.ReadAllText(file)).AsObject())
+                {
+                    var u = Users.FirstOrDefault(x => Is(x["user_name"], (string)pair["user"]));
+                    if (u != null)
+                    {
+                        (Tokens[token], TokenSessions[token], Sessions[(string)pair["session"]]) = (u, (string)pair["session"], u);
+                    }
+                }
+            }
+        }
+
+        void SaveSessions()
+        {
+            var sessions = new JsonObject();
+            foreach (var (token, u) in Tokens)
+            {
+                sessions[token] = new JsonObject { ["user"] = (string)u["user_name"], ["session"] = TokenSessions[token] };
+            }
+            System.IO.File.WriteAllText(SessionsFile, sessions.ToJsonString());
+        }
+
         /// <summary>Issues a new bearer token and a linked web session value for the user.</summary>
         public string SignIn(JsonObject u)
         {
             var token = NewCode(24);
             Tokens[token] = u;
             Session(token);
+            SaveSessions();
             return token;
         }
 
@@ -104,6 +134,7 @@ namespace LandedorServer
             {
                 Sessions.Remove(session);
             }
+            SaveSessions();
         }
 
         /// <summary>Sets the fields that follow from status and the feed: progress, daily totals,

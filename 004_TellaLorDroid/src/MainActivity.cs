@@ -433,14 +433,14 @@ namespace TellaLor.Droid
             switch (e.ItemKey)
             {
                 case MasterDetailItem.Keys.ContactSupport:
-                    SendSupportEmail();
+                    SendSupportEmail(SupportEmailOptions.SignedIn);
                     break;
             }
         }
 
-        void SendSupportEmail()
+        void SendSupportEmail(SupportEmailOptions options = SupportEmailOptions.AppReview)
         {
-            Helpers.EmailBuilder.GoToEmailClient(SupportEmailOptions.AppReview);
+            Helpers.EmailBuilder.GoToEmailClient(options);
         }
 
         void ShowStoreReview()

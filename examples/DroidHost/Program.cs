@@ -154,7 +154,7 @@ static class Program
             Console.WriteLine($"  web: {web.Url} \"{web.Title}\"");
         foreach (var (name, element) in FormsElements())
         {
-            if (name != null || Text(element) != null)
+            if (Text(element) != null)
                 Console.WriteLine($"  drawer [{name}] {element.GetType().Name} \"{Text(element)}\"");
         }
         if (Phone.Dialog != null)

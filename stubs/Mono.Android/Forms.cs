@@ -438,6 +438,13 @@ namespace Xamarin.Forms.Platform.Android
                 visual.IsPlatformEnabled = true;
                 views[element] = view;
                 ParentView(element).AddView(view);
+                if (element.Parent is FlyoutPage flyout && element == flyout.Flyout)
+                {
+                    // The drawer shows only while it is open.
+                    void Sync() => view.Visibility = flyout.IsPresented ? ViewStates.Visible : ViewStates.Gone;
+                    Sync();
+                    flyout.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(FlyoutPage.IsPresented)) OnUi(Sync); };
+                }
                 Looper.MainLooper.Post(() =>
                 {
                     view.Attach();

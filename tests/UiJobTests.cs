@@ -77,5 +77,38 @@ namespace TellaLor.Tests
             Assert.True(page.FindByName<Grid>("ThanksContainer").IsVisible);
             AppContainer.Pump(() => Phone.Printed.Skip(printed).Any(line => line.Contains(opened)));
         }
+
+        [Fact]
+        public async Task TheDrawerRowsOpenTheirPagesAndMail()
+        {
+            var page = await Drawer();
+            var web = Phone.Find<Android.Webkit.WebView>();
+            Tap(page, "rewardsButton");
+            AppContainer.Pump(() => web.Url == UrlUtilities.GetRewardsUrl() && web.Title == "Rewards");
+            Assert.False(MainMasterDetail.Instance.IsPresented);
+
+            MainMasterDetail.Instance.IsPresented = true;
+            Tap(page, "devicesButton");
+            AppContainer.Pump(() => web.Url == UrlUtilities.GetDevicesUrl() && web.Title == "Devices");
+
+            var printed = Phone.Printed.Count;
+            Tap(page, "contactSupportButton");
+            AppContainer.Pump(() => Phone.Printed.Skip(printed).Any(line => line.Contains("EMAIL=support@acme.example") && line.Contains("\nalice\n")));
+        }
+
+        [Fact]
+        public async Task TappingTheAvatarUploadsTheChosenPhoto()
+        {
+            var page = await Drawer();
+            var photo = System.IO.Path.GetTempFileName();
+            var bytes = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 7, 7, 7 };
+            System.IO.File.WriteAllBytes(photo, bytes);
+            Plugin.Media.CrossMedia.NextPhotoPath = photo;
+
+            var avatar = page.FindByName<ImageCircle>("AvatarImageCircle");
+            avatar.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(avatar);
+            AppContainer.Pump(() => TestServer.Http().GetByteArrayAsync(UserAuthInfo.Instance.AvatarUrl).Result.SequenceEqual(bytes));
+            AppContainer.Pump(() => avatar.Source is UriImageSource source && source.Uri.AbsoluteUri == UserAuthInfo.Instance.AvatarUrl);
+        }
     }
 }

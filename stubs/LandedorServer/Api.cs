@@ -134,7 +134,7 @@ namespace LandedorServer
                     return Results.BadRequest();
                 }
                 U(c)["avatar"] = (string)b["EncodedString"];
-                return Ok(new JsonObject { ["avatar_url"] = s.AvatarUrl(U(c)) });
+                return Results.Json(s.AvatarUrl(U(c)));
             });
             app.MapGet("images/{**path}", (string path) =>
             {

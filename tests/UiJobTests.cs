@@ -57,6 +57,34 @@ namespace TellaLor.Tests
             AppContainer.Pump(() => Phone.Dialog?.Buttons.Contains("Sign out") == true);
             Phone.Dialog.Tap("Sign out");
             AppContainer.Pump(() => signedOut);
+            SignedOutAtTheSignInPage();
+        }
+
+        /// <summary>
+        /// Cookies, token and timers are gone, the drawer is off and the employer's sign-in page
+        /// shows; the employer stays chosen.
+        /// </summary>
+        public static void SignedOutAtTheSignInPage()
+        {
+            var web = Phone.Find<Android.Webkit.WebView>();
+            AppContainer.Pump(() => web.Title == "Acme Health - Sign in" && !CybeTor.Instance.IsLoggedIn);
+            AppContainer.Settle(2000);
+            Assert.StartsWith(TestServer.BaseUrl + "brandedlogin.aspx", web.Url);
+            Assert.Null(Android.Webkit.CookieManager.Instance.GetCookie(TestServer.BaseUrl));
+            Assert.Null(CybeTor.Instance.AuthToken);
+            Assert.False(TellaLor.Core.Source.Helpers.TimedEventsHelper.TimerExists(Constants.CSLoginCookieName));
+            Assert.False(MainMasterDetail.Instance.IsGestureEnabled);
+            Assert.Equal("Acme Health", CybeTor.Instance.EmployerOrganization);
+        }
+
+        [Fact]
+        public async Task AnUnauthorizedAnswerSignsOutTheSameWay()
+        {
+            await Drawer();
+            MainMasterDetail.Instance.IsPresented = false;
+            await TestServer.Fault("api/branding", 401);
+            await AppContainer.Resolve<Landedor.ApiClient.IApiClient>().GetBrandingAsync();
+            SignedOutAtTheSignInPage();
         }
 
         [Theory]

@@ -166,7 +166,7 @@ namespace TellaLor.Tests
         }
 
         [Fact]
-        public async Task ReportsReachThePixelOnTheServer()
+        public async Task ReportsReachBothReportersAndWaitForTheConnection()
         {
             await SignIn();
             var logger = AppContainer.Resolve<ILoggerManager>();
@@ -176,6 +176,16 @@ namespace TellaLor.Tests
             string record = "";
             await Eventually(() => (record = TestServer.Http().GetStringAsync("api/pixel").Result).Split(marker).Length > 2);
             Assert.Contains("\"employer\":\"Acme Health\"", record);
+            Assert.Contains(Microsoft.AppCenter.AppCenter.Log, line => line.Contains("event Test - " + marker));
+
+            var offline = Guid.NewGuid().ToString();
+            Plugin.Connectivity.CrossConnectivity.Device.SetConnected(false);
+            logger.Report(new Exception(offline), null, LogEnums.Severity.Error);
+            await Task.Delay(300);
+            Assert.DoesNotContain(offline, TestServer.Http().GetStringAsync("api/pixel").Result);
+            Assert.Contains(Microsoft.AppCenter.AppCenter.Log, line => line.Contains("error " + offline));
+            Plugin.Connectivity.CrossConnectivity.Device.SetConnected(true);
+            await Eventually(() => TestServer.Http().GetStringAsync("api/pixel").Result.Contains(offline));
         }
     }
 }

@@ -122,5 +122,30 @@ namespace TellaLor.Tests
             AppContainer.Settle();
             Assert.False(web.CanGoBack());
         }
+
+        static void MigrationDialogClosesTheApp()
+        {
+            AppContainer.Pump(() => Phone.Dialog?.Title == "Your program has moved");
+            var printed = Phone.Printed.Count;
+            Phone.Dialog.Tap("OK");
+            AppContainer.Pump(() => Phone.Activities.Count == 0);
+            Assert.Contains(Phone.Printed.Skip(printed), line => line.Contains("market://details?id=com.pelnotec.one"));
+            AppContainer.Settle(1000);
+            Landedor.ApiClient.ApiConfig.ProgramMigratedToLO = false;
+        }
+
+        [Fact]
+        public async Task AMovedProgramIsAnnouncedOnceAndClosesTheApp()
+        {
+            await AppContainer.MainScreen("globex", "bob", "Bob#2024");
+            MigrationDialogClosesTheApp();
+
+            await AppContainer.MainScreen();
+            AppContainer.Settle(1000);
+            Assert.Null(Phone.Dialog);
+            Landedor.ApiClient.ApiConfig.ProgramMigratedToLO = true;
+            await AppContainer.Resolve<Landedor.ApiClient.IApiClient>().GetBrandingAsync();
+            MigrationDialogClosesTheApp();
+        }
     }
 }

@@ -105,7 +105,7 @@ namespace TellaLor.Droid
             // container is ready.
             MessagingCenter.Subscribe<AndroidExceptionHandler>(this, "ProgramMigrated", d =>
             {
-                ShowMigrationMessage();
+                RunOnUiThread(ShowMigrationMessage);
             });
         }
 
@@ -486,7 +486,7 @@ namespace TellaLor.Droid
                     // No dialog is shown while the activity is finishing.
                     if (!IsFinishing && lomigration.Migrated)
                     {
-                        ShowMigrationMessage();
+                        RunOnUiThread(ShowMigrationMessage);
                     }
                 }
             }
@@ -499,8 +499,7 @@ namespace TellaLor.Droid
 
         bool migrationMsgShown = false;
         /// <summary>
-        /// The guard only blocks re-entry during this call, because the flag is reset once Show
-        /// returns.
+        /// Shown once: its only button closes the app.
         /// </summary>
         void ShowMigrationMessage()
         {
@@ -517,7 +516,6 @@ namespace TellaLor.Droid
             .SetNeutralButton(global::Android.Resource.String.Ok, OnOkMigrationDialogClose)
             .SetCancelable(false)
             .Show();
-            migrationMsgShown = false;
         }
 
         /// <summary>

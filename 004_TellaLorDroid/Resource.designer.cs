@@ -90,6 +90,7 @@ namespace TellaLor.Droid
             public const int error_internet_connection_description = 0x7f070008;
             public const int error_internet_connection_footer = 0x7f070009;
             public const int error_internet_connection_title = 0x7f070007;
+            public const int error_message_http_internal_server_error = 0x7f07003b;
             public const int invalid_group_code = 0x7f070006;
             public const int maintenance_message = 0x7f07000f;
             public const int maintenance_title = 0x7f07000e;

@@ -131,7 +131,8 @@ namespace TellaLor.Tests
 
             var (bob, _, _) = await TestUserAuthInfo.Client("bob", "Bob#2024");
             Assert.True((await bob.GetConsents()).UserHasUnsignedConsents);
-            Assert.True((await bob.GetLOMigrationAsync()).Migrated);
+            var (carol, _, _) = await TestUserAuthInfo.Client("carol", "Carol#2024");
+            Assert.True((await carol.GetLOMigrationAsync()).Migrated);
         }
 
         [Fact]

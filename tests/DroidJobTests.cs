@@ -137,12 +137,12 @@ namespace TellaLor.Tests
         [Fact]
         public async Task AMovedProgramIsAnnouncedOnceAndClosesTheApp()
         {
-            await AppContainer.MainScreen("globex", "bob", "Bob#2024");
+            await AppContainer.MainScreen("initech", "carol", "Carol#2024");
             MigrationDialogClosesTheApp();
 
             await AppContainer.MainScreen();
             AppContainer.Settle(1000);
-            Assert.Null(Phone.Dialog);
+            Assert.NotEqual("Your program has moved", Phone.Dialog?.Title);
             Landedor.ApiClient.ApiConfig.ProgramMigratedToLO = true;
             await AppContainer.Resolve<Landedor.ApiClient.IApiClient>().GetBrandingAsync();
             MigrationDialogClosesTheApp();

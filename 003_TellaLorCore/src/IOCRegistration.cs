@@ -52,6 +52,7 @@ namespace TellaLor.Core
                 .Where(x => x.IsAssignableTo<ISharedLogic>())
                 .AsImplementedInterfaces()
                 .InstancePerLifetimeScope();
+            builder.RegisterType<SharedLogicFactory>().As<ISharedLogicFactory>();
             builder.RegisterType<LandedorPixel>()
                 .AsImplementedInterfaces()
                 .AsSelf();

@@ -63,12 +63,12 @@ namespace TellaLor.Droid
                         case "landedor":
                             DeepLink deepLink = new DeepLink(u);
                             // A deep link resolves to an empty path unless its location is Home or
-                            // Web. With an empty path nothing is started, but the link still
-                            // counts as handled.
+                            // Web or it names a challenge. With an empty path nothing is started,
+                            // but the link still counts as handled.
                             path = string.Empty;
                             if (deepLink != null)
                             {
-                                if (deepLink.Location == DeepLink.Locations.Home || deepLink.Location == DeepLink.Locations.Web)
+                                if (deepLink.Location == DeepLink.Locations.Home || deepLink.Location == DeepLink.Locations.Web || deepLink.ChallengeId > 0)
                                 {
                                     path = CybeTor.Instance.EmployerBaseUrl + ApiConfig.HomeUrl;
                                 }
@@ -273,11 +273,9 @@ namespace TellaLor.Droid
                     {
                         // If duplicate parameters key are in the URL Query string set the 
                         // remove value and then add the correct parameter
-                        var queries = Core.HttpUtility.ParseQueryString(uri.Query);
+                        var queries = Core.HttpUtility.ParseQueryString(uriBuilder.Build().Query);
                         queries.Remove(key);
                         queries.Add(key, parameters[key]);
-                        // The builder is rebuilt from the original uri.Query each time, so a later
-                        // key's rewrite discards an earlier key's change.
                         uriBuilder = uriBuilder.ClearQuery().EncodedQuery(queries.ToString());
                         overrideUrl = true;
                     }
@@ -285,7 +283,7 @@ namespace TellaLor.Droid
                     {
                         // If parameters value is supposed to be null then remove the value from a query
                         // string if present
-                        var queries = Core.HttpUtility.ParseQueryString(uri.Query);
+                        var queries = Core.HttpUtility.ParseQueryString(uriBuilder.Build().Query);
                         queries.Remove(key);
                         uriBuilder = uriBuilder.ClearQuery().EncodedQuery(queries.ToString());
                         overrideUrl = true;

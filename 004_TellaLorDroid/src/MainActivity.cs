@@ -341,12 +341,11 @@ namespace TellaLor.Droid
 
                     global::Android.Net.Uri[] results = null;
 
-                    // A cancelled or dataless result falls back to the camera URI, which may
-                    // itself be null.
-                    global::Android.Net.Uri result = (data == null || resultCode != Result.Ok) ? null : data.Data;
-                    result = result ?? fileChooserCameraUri;
+                    // A cancelled chooser gives the page nothing; the camera's photo comes back
+                    // without data, in the file the camera was given.
+                    global::Android.Net.Uri result = resultCode != Result.Ok ? null : data?.Data ?? fileChooserCameraUri;
 
-                    results = new global::Android.Net.Uri[] {
+                    results = result == null ? null : new global::Android.Net.Uri[] {
                             result
                             };
 
@@ -405,9 +404,12 @@ namespace TellaLor.Droid
             {
                 SupportFragmentManager.PopBackStack();
                 // Waits for the pop animation before hiding the error banner so it does not vanish
-                // ahead of the transition.
+                // ahead of the transition; an error page opened meanwhile keeps it.
                 await Task.Delay(Resources.GetInteger(global::Android.Resource.Integer.ConfigLongAnimTime));
-                FindViewById<ViewGroup>(Resource.Id.networkErrorContainer).Visibility = ViewStates.Gone;
+                if (SupportFragmentManager.BackStackEntryCount == 0)
+                {
+                    FindViewById<ViewGroup>(Resource.Id.networkErrorContainer).Visibility = ViewStates.Gone;
+                }
                 moved = true;
             }
             else if (FragmentManager.BackStackEntryCount > 0)

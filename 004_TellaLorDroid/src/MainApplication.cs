@@ -130,6 +130,10 @@ namespace TellaLor.Droid
             currentActivity.RunOnUiThread(()=>
             {
                 Android.Views.View networkErrorView = currentActivity.FindViewById(Resource.Id.networkErrorContainer);
+                if (networkErrorView != null)
+                {
+                    networkErrorView.Visibility = show ? ViewStates.Visible : ViewStates.Gone;
+                }
                 try
                 {
                     // Each BringToFront puts its view above the rest, so the last call decides

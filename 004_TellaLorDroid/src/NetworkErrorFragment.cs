@@ -128,6 +128,7 @@ namespace TellaLor.Droid
 				{
 					var mainActivity = Activity as AppCompatActivity;
 					mainActivity.SupportFragmentManager.PopBackStack();
+					MainApplication.Instance.ShowNetworkErrorContainer(false);
 				}
 				catch (Java.Lang.RuntimeException e)
 				{

@@ -119,7 +119,7 @@ namespace TellaLor.Droid
         private void KickOffLocalStorage()
         {
             // look for previous settings - keep these values throughout the app lifecycle
-            Akavache.BlobCache.ApplicationName = "TellaLor";
+            CacheUtilities.InitializeCaches(FilesDir.AbsolutePath);
             IDeviceInfo deviceInfo = CybeTor.Instance.IoCContainer.Resolve<IDeviceInfo>();
             // An empty stored version counts as a new install. Any change in version wipes the
             // cache before the new version is stored, so stale data from an older build is never

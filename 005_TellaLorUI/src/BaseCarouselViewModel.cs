@@ -59,9 +59,9 @@ namespace TellaLor.UI
             this.itemViewFactory = itemViewFactory;
             Logger = loggerManager;
 
-            // Position changes inside the carousel, so bindings to ActiveIndex are refreshed on
-            // every current-item change.
-            dashboardCarouselView.CurrentItemChanged +=(s, e) => { OnPropertyChanged(nameof(ActiveIndex)); };
+            // ActiveIndex reads the carousel's Position, so bindings to it are refreshed on every
+            // position change (a swipe or a dot tap).
+            dashboardCarouselView.PositionChanged +=(s, e) => { OnPropertyChanged(nameof(ActiveIndex)); };
 
             dashboardCarouselView.Scrolled += DashboardCarouselView_Scrolled;
 
@@ -78,7 +78,7 @@ namespace TellaLor.UI
 
         protected async Task SwapToItems (IEnumerable<TItem> newItems, CancellationToken cancellationToken)
         {
-            dashboardCarouselView.ItemsSource = Items = new List<TItem>(newItems);
+            dashboardCarouselView.ItemsSource = Items = new List<TItem>(newItems ?? new TItem[0]);
             // Cancelling throws here after the new list is already in place.
             await Task.Delay(300, cancellationToken); //Give carousel time to update Items
         }

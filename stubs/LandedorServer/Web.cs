@@ -1,7 +1,8 @@
-// Stand-in for the program's web site: plain HTML pages (branded sign-in, home, rewards, devices,
-// support, logout, robots.txt) with cookie sign-in.
+// Stand-in for the program's web site: plain HTML pages (branded sign-in, home, challenge, rewards,
+// points download, devices, support with a photo upload, places near you, logout, robots.txt) with cookie sign-in.
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -32,7 +33,10 @@ namespace LandedorServer
             app.MapGet("home", (HttpContext c) => Signed(s, c, u => Page("Home",
                 $"<p>Welcome, {H(u["user_name"])}</p><p>{(int)u["points"]} points</p>"
                 + "<ul><li><a href=\"rewards/browse-rewards\">Rewards</a></li><li><a href=\"user/settings.aspx?tab=6\">Devices</a></li>"
-                + "<li><a href=\"Dashboard/Support\">Support</a></li><li><a href=\"logout.aspx\">Sign out</a></li></ul>")));
+                + $"<li><a href=\"Dashboard/Support\">Support</a></li><li><a href=\"landedor://ChallengePage/?challenge={State.Challenges(u).First()["Id"]}\">Today's challenge</a></li>"
+                + "<li><a href=\"nearby\">Places near you</a></li><li><a href=\"rewards/points.csv\">Download your points</a></li><li><a href=\"logout.aspx\">Sign out</a></li></ul>")));
+            app.MapGet("home/cid={id:int}", (HttpContext c, int id) => Signed(s, c, u => s.Challenge(u, id) is JsonObject ch ? Page((string)ch["Title"], (string)ch["HtmlDescription"]) : Results.NotFound()));
+            app.MapGet("rewards/points.csv", (HttpContext c) => Signed(s, c, u => Results.File(Encoding.UTF8.GetBytes($"user,points\n{u["user_name"]},{u["points"]}\n"), "text/csv", "points.csv")));
             app.MapGet("rewards/browse-rewards", (HttpContext c) => Signed(s, c, u => Page("Rewards",
                 $"<p>{(int)u["points"]} points</p><ul>" + string.Concat(s.Levels.Select(l =>
                     $"<li>{H(l["name"])}: {H(l["reward_text"])} ({l["from_points"]}-{l["to_points"]} points)"
@@ -40,9 +44,23 @@ namespace LandedorServer
                     + (u["claimed"][l["level_order"].ToString()] is JsonNode claim ? $" claimed, gift code {H(claim["gift_code"])}" : "") + "</li>")) + "</ul>")));
             app.MapGet("user/settings.aspx", (HttpContext c) => Signed(s, c, u => Page("Devices",
                 "<ul>" + string.Concat(u["devices"].AsArray().Select(d =>
-                    $"<li>{H(d["name"])}: {((int)d["connectstatus"] == 1 ? "connected" : "not connected")}</li>")) + "</ul>")));
-            app.MapGet("Dashboard/Support", (HttpContext c) => Signed(s, c, u => Page("Support",
-                $"<p>Write to <a href=\"mailto:{H(s.Employer(u)["emailreplyaddress"])}\">{H(s.Employer(u)["emailreplyaddress"])}</a>.</p>")));
+                    $"<li>{H(d["name"])}: {((int)d["connectstatus"] == 1 ? "connected" : "not connected")}</li>")) + "</ul>"
+                + "<p><a href=\"intent://connect#Intent;scheme=tracker;package=com.example.tracker;end\">Get the tracker app</a></p>")));
+            app.MapGet("Dashboard/Support", (HttpContext c) => Signed(s, c, u => SupportPage(s, u)));
+            app.MapPost("Dashboard/Support", async (HttpContext c) =>
+            {
+                var form = await c.Request.ReadFormAsync();
+                var photo = form.Files["photo"];
+                return Signed(s, c, u =>
+                {
+                    u["support_message"] = $"{form["note"]} ({(photo == null ? "no screenshot" : $"screenshot {photo.FileName}, {photo.Length} bytes")})";
+                    return SupportPage(s, u);
+                });
+            });
+            app.MapGet("nearby", (HttpContext c) => Signed(s, c, u => c.Request.Query["location"] is var at && at.Count == 0
+                ? Page("Places near you", "<form action=\"nearby\"><input type=\"hidden\" name=\"location\"></form><script>var f = document.forms[0];"
+                    + " navigator.geolocation.getCurrentPosition(p => { f.elements.location.value = p.coords.latitude + ',' + p.coords.longitude; f.submit(); }, () => f.submit());</script>")
+                : string.IsNullOrEmpty(at) ? Page("Location not shared", "<p>Share your location to see places near you.</p>") : Page($"Places near {at}", "<p>Gyms and parks</p>")));
             app.MapGet("logout.aspx", (HttpContext c) =>
             {
                 s.SignOut(Token(c), c.Request.Cookies[SessionCookie]);
@@ -52,6 +70,11 @@ namespace LandedorServer
             });
             app.MapGet("robots.txt", () => Results.Text("User-agent: *\nDisallow: /api/\n", "text/plain"));
         }
+
+        static IResult SupportPage(State s, JsonObject u) => Page(u["support_message"] is JsonNode m ? $"Support - sent: {(string)m}" : "Support",
+            $"<p>Write to <a href=\"mailto:{H(s.Employer(u)["emailreplyaddress"])}\">{H(s.Employer(u)["emailreplyaddress"])}</a> or call <a href=\"tel:+15550100\">+1 555 0100</a>.</p>"
+            + "<form method=\"post\" enctype=\"multipart/form-data\"><label>Message <input type=\"text\" name=\"note\"></label>"
+            + "<label>Screenshot <input type=\"file\" name=\"photo\" accept=\"image/*\"></label><button type=\"submit\">Send</button></form>");
 
         static IResult SignInPage(State s, string pc, string e, string wv, string error)
         {

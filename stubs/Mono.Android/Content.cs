@@ -35,6 +35,8 @@ namespace Android.Content
     {
         public const string InputMethodService = "input_method";
         public const string WindowService = "window";
+        public const string AlarmService = "alarm";
+        public const string NotificationService = "notification";
 
         public Context ApplicationContext => Android.App.Application.Context;
         public Context BaseContext => this;
@@ -52,6 +54,8 @@ namespace Android.Content
         {
             WindowService => new WindowManager(this as Android.App.Activity),
             InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
+            AlarmService => new Android.App.AlarmManager(),
+            NotificationService => new Android.App.NotificationManager(),
             _ => null,
         };
 
@@ -72,6 +76,8 @@ namespace Android.Content
             Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
             return File.Create(path);
         }
+
+        public Java.IO.File FilesDir => new Java.IO.File(System.IO.Path.Combine(Phone.DataDir, "files"));
 
         public Java.IO.File GetExternalFilesDir(string type)
         {
@@ -245,8 +251,13 @@ namespace Android.Content.PM
             ? new PackageInfo { VersionName = Phone.VersionName, VersionCode = Phone.VersionCode }
             : throw new NameNotFoundException(packageName);
 
-        public ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) => intent.ActivityType == null ? null
-            : new ResolveInfo { ActivityInfo = new ActivityInfo { PackageName = Phone.PackageName, Name = intent.ActivityType.FullName } };
+        // Besides the app, the device has a camera and a gallery (they answer with Phone.PhotoPath).
+        public ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags)
+        {
+            string app = intent.ActivityType != null ? Phone.PackageName : intent.Action == Android.Provider.MediaStore.ActionImageCapture ? "com.android.camera"
+                : intent.Action == Intent.ActionGetContent ? "com.android.gallery" : null;
+            return app == null ? null : new ResolveInfo { ActivityInfo = new ActivityInfo { PackageName = app, Name = intent.ActivityType?.FullName ?? app } };
+        }
 
         public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) =>
             ResolveActivity(intent, flags) is ResolveInfo info ? new List<ResolveInfo> { info } : new List<ResolveInfo>();
@@ -469,6 +480,7 @@ namespace Android.App
         internal void DeliverResult(int requestCode, Result resultCode, Android.Content.Intent data) => OnActivityResult(requestCode, resultCode, data);
     }
 
+    // The platform's own fragments: the app puts none on its back stack.
     public class FragmentManager : Java.Lang.Object
     {
         public int BackStackEntryCount => 0;
@@ -553,15 +565,86 @@ namespace Android.App
 
 namespace Android.Support.V4.App
 {
+    // A committed Add puts the fragment's view into its container and resumes it; popping the back
+    // stack pauses the last one added to it and takes its view out. Both run on the UI thread.
     public class FragmentManager : Java.Lang.Object
     {
-        public int BackStackEntryCount => 0;
-        public void PopBackStack() { }
+        readonly FragmentActivity activity;
+        readonly Stack<Fragment> backStack = new Stack<Fragment>();
+
+        internal FragmentManager(FragmentActivity activity) { this.activity = activity; }
+
+        public int BackStackEntryCount => backStack.Count;
+        public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
+
+        public void PopBackStack() => activity.RunOnUiThread(() =>
+        {
+            if (backStack.Count > 0)
+            {
+                var fragment = backStack.Pop();
+                fragment.OnPause();
+                (fragment.View?.Parent as ViewGroup)?.RemoveView(fragment.View);
+            }
+        });
+
+        internal void Add(int containerViewId, Fragment fragment, bool toBackStack) => activity.RunOnUiThread(() =>
+        {
+            var container = activity.FindViewById<ViewGroup>(containerViewId);
+            fragment.Activity = activity;
+            fragment.View = fragment.OnCreateView(activity.LayoutInflater, container, null);
+            container.AddView(fragment.View);
+            if (toBackStack)
+            {
+                backStack.Push(fragment);
+            }
+            fragment.OnResume();
+        });
+    }
+
+    public class FragmentTransaction : Java.Lang.Object
+    {
+        readonly FragmentManager manager;
+        int containerViewId;
+        Fragment fragment;
+        bool toBackStack;
+
+        internal FragmentTransaction(FragmentManager manager) { this.manager = manager; }
+
+        public FragmentTransaction Add(int containerViewId, Fragment fragment)
+        {
+            (this.containerViewId, this.fragment) = (containerViewId, fragment);
+            return this;
+        }
+
+        public FragmentTransaction AddToBackStack(string name)
+        {
+            toBackStack = true;
+            return this;
+        }
+
+        public int Commit()
+        {
+            manager.Add(containerViewId, fragment, toBackStack);
+            return 0;
+        }
     }
 
     public class FragmentActivity : Android.App.Activity
     {
-        public FragmentManager SupportFragmentManager { get; } = new FragmentManager();
+        public FragmentActivity() { SupportFragmentManager = new FragmentManager(this); }
+
+        public FragmentManager SupportFragmentManager { get; }
+
+        // Back closes the last fragment put on the back stack first.
+        public override void OnBackPressed()
+        {
+            if (SupportFragmentManager.BackStackEntryCount > 0)
+            {
+                SupportFragmentManager.PopBackStack();
+                return;
+            }
+            base.OnBackPressed();
+        }
     }
 
     public class Fragment : Java.Lang.Object

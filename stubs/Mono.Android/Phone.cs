@@ -16,7 +16,7 @@ using Android.Widget;
 
 namespace Android.Host
 {
-    public static class Phone
+    public static partial class Phone
     {
         static readonly XNamespace AndroidXml = "http://schemas.android.com/apk/res/android";
         static readonly List<Activity> stack = new List<Activity>();
@@ -46,8 +46,11 @@ namespace Android.Host
             }
         }
 
-        // The picture the camera or gallery hands back when the app asks for one.
+        // The picture the camera or gallery hands back the next time the app asks for one; none: the user cancels.
         public static string PhotoPath { get; set; }
+
+        // Where the device is ("latitude,longitude"), for a page the user lets know it.
+        public static string Location { get; set; } = "52.52,13.40";
 
         public static string DataDir
         {
@@ -212,7 +215,7 @@ namespace Android.Host
             }
         }
 
-        // The device has no other apps; only a request for a picture is answered, with the host's photo.
+        // Only the device's camera and gallery answer, with the host's photo (once); no other app is installed.
         static Intent Answer(Intent intent)
         {
             var target = intent.Action == Intent.ActionChooser ? (Intent)intent.Extras[Intent.ExtraIntent] : intent;
@@ -220,14 +223,16 @@ namespace Android.Host
             {
                 return null;
             }
+            string photo = PhotoPath;
+            PhotoPath = null;
             if (target.Extras.TryGetValue(Android.Provider.MediaStore.ExtraOutput, out var output) && output is Android.Net.Uri uri && uri.Scheme == "file")
             {
                 string path = new System.Uri(uri.ToString()).LocalPath;
                 Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
-                System.IO.File.Copy(PhotoPath, path, true);
+                System.IO.File.Copy(photo, path, true);
                 return new Intent();
             }
-            return new Intent().SetData(Android.Net.Uri.FromFile(new Java.IO.File(PhotoPath)));
+            return new Intent().SetData(Android.Net.Uri.FromFile(new Java.IO.File(photo)));
         }
 
         static void Launch(Intent intent, Activity caller, int requestCode)

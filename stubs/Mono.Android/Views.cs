@@ -58,7 +58,8 @@ namespace Android.Views
         public IMenuItem GetItem(int index) => throw new IndexOutOfRangeException();
     }
 
-    // Windows added through the window manager lie over the activity's content, in its decor frame.
+    // Windows added through the window manager lie over the activity's content, in its decor frame;
+    // the device prints the texts of each one as it opens.
     sealed class WindowManager : Java.Lang.Object, IWindowManager
     {
         readonly Android.App.Activity activity;
@@ -67,7 +68,12 @@ namespace Android.Views
 
         ViewGroup Decor => (activity ?? Phone.CurrentActivity).Decor;
 
-        public void AddView(View view, ViewGroup.LayoutParams @params) => Decor.AddView(view, @params);
+        public void AddView(View view, ViewGroup.LayoutParams @params)
+        {
+            Decor.AddView(view, @params);
+            Phone.Print("device: window " + string.Join(" ", (view as ViewGroup)?.Children.OfType<Android.Widget.TextView>().Select(t => t.Text) ?? new string[0]));
+        }
+
         public void RemoveView(View view) => Decor.RemoveView(view);
     }
 

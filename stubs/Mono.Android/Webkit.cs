@@ -50,6 +50,19 @@ namespace Android.Webkit
         public bool IsForMainFrame => true;
     }
 
+    // The page's side of what the chrome client answers: the files chosen, or whether it may know the location.
+    sealed class Answer : Java.Lang.Object, IValueCallback, GeolocationPermissions.ICallback
+    {
+        readonly Action<object> answered;
+
+        public Answer(Action<object> answered) { this.answered = answered; }
+
+        public void OnReceiveValue(Java.Lang.Object value) => answered(value?.Value);
+        public void Invoke(string origin, bool allow, bool retain) => answered(allow);
+    }
+
+    sealed class FileChooser : WebChromeClient.FileChooserParams { }
+
     public class WebResourceError : Java.Lang.Object
     {
         internal WebResourceError(ClientError errorCode, string description)
@@ -164,8 +177,8 @@ namespace Android.Webkit
         public abstract class FileChooserParams : Java.Lang.Object { }
     }
 
-    // Loads the main frame only (no scripts, no subresources). The host reads Url, Title and Html,
-    // submits the page's form with SubmitForm and follows a link with FollowLink.
+    // Loads the main frame only (no subresources; of scripts only a call of navigator.geolocation, below).
+    // The host reads Url, Title and Html, submits the page's form with SubmitForm and follows a link with FollowLink.
     public class WebView : Android.Views.View
     {
         static readonly HttpClient Http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false });
@@ -252,9 +265,11 @@ namespace Android.Webkit
             var form = forms.FirstOrDefault(f => given.Count > 0 && Regex.IsMatch(f.Groups[2].Value, @"name\s*=\s*[""']?" + Regex.Escape(given[0].Key) + @"[""'\s>]", RegexOptions.IgnoreCase))
                 ?? forms.FirstOrDefault() ?? throw new InvalidOperationException("The page has no form: " + Url);
             var values = new List<(string Key, string Value)>();
+            string file = null;
             foreach (Match input in Regex.Matches(form.Groups[2].Value, @"<input\b[^>]*>", RegexOptions.IgnoreCase))
             {
                 string name = Attribute(input.Value, "name"), type = Attribute(input.Value, "type")?.ToLowerInvariant();
+                file = type == "file" ? name : file;
                 bool unchecked_ = (type == "checkbox" || type == "radio") && !Regex.IsMatch(input.Value, @"\schecked\b", RegexOptions.IgnoreCase);
                 if (name != null && !unchecked_ && type != "submit" && type != "button" && type != "image" && type != "file")
                 {
@@ -265,7 +280,17 @@ namespace Android.Webkit
             values.AddRange(given);
             string body = string.Join("&", values.Select(v => System.Uri.EscapeDataString(v.Key) + "=" + System.Uri.EscapeDataString(v.Value)));
             string action = Absolute(string.IsNullOrEmpty(Attribute(form.Groups[1].Value, "action")) ? Url : Attribute(form.Groups[1].Value, "action"));
-            if (string.Equals(Attribute(form.Groups[1].Value, "method"), "post", StringComparison.OrdinalIgnoreCase))
+            bool post = string.Equals(Attribute(form.Groups[1].Value, "method"), "post", StringComparison.OrdinalIgnoreCase);
+            if (post && file != null)
+            {
+                // A file input opens the chooser; the files chosen (none when cancelled) go with the form.
+                var chosen = new Answer(uris => PostFiles(action, values, file, uris as Java.Lang.Object[]));
+                if (!chrome.OnShowFileChooser(this, chosen, new FileChooser()))
+                {
+                    chosen.OnReceiveValue(null);
+                }
+            }
+            else if (post)
             {
                 PostUrl(action, Encoding.UTF8.GetBytes(body));
             }
@@ -273,6 +298,18 @@ namespace Android.Webkit
             {
                 FollowLink(action.Split('?')[0] + "?" + body);
             }
+        }
+
+        void PostFiles(string action, List<(string Key, string Value)> values, string name, Java.Lang.Object[] uris)
+        {
+            var content = new MultipartFormDataContent();
+            values.ForEach(v => content.Add(new StringContent(v.Value), v.Key));
+            foreach (var uri in uris ?? new Java.Lang.Object[0])
+            {
+                string path = new System.Uri(uri.ToString()).LocalPath;
+                content.Add(new ByteArrayContent(File.ReadAllBytes(path)), name, System.IO.Path.GetFileName(path));
+            }
+            Navigate(action, HttpMethod.Post, content.ReadAsByteArrayAsync().Result, true, content.Headers.ContentType.ToString());
         }
 
         static string Attribute(string tag, string name)
@@ -283,16 +320,16 @@ namespace Android.Webkit
 
         string Absolute(string href) => Regex.IsMatch(href, @"^[a-zA-Z][\w+.-]*:") || Url == null ? href : new System.Uri(new System.Uri(Url), href).AbsoluteUri;
 
-        void Navigate(string url, HttpMethod method, byte[] body, bool push)
+        void Navigate(string url, HttpMethod method, byte[] body, bool push, string type = "application/x-www-form-urlencoded")
         {
             int id = Interlocked.Increment(ref navigation);
-            Task.Run(() => Load(id, url, method, body, push));
+            Task.Run(() => Load(id, url, method, body, type, push));
         }
 
         bool Current(int id) => Volatile.Read(ref navigation) == id;
 
         // Off the UI thread as Android does: intercept, fetch, follow redirects through the client; then the page on the UI thread.
-        async Task Load(int id, string url, HttpMethod method, byte[] body, bool push)
+        async Task Load(int id, string url, HttpMethod method, byte[] body, string type, bool push)
         {
             var request = new Request(url, method.Method);
             try
@@ -328,7 +365,7 @@ namespace Android.Webkit
                     if (body != null)
                     {
                         message.Content = new ByteArrayContent(body);
-                        message.Content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
+                        message.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(type);
                     }
                     using var response = await Http.SendAsync(message);
                     if (response.Headers.TryGetValues("Set-Cookie", out var setCookies))
@@ -418,6 +455,13 @@ namespace Android.Webkit
             {
                 chrome.OnProgressChanged(this, 100);
                 client.OnPageFinished(this, url);
+            }
+            if (Current(id) && html.Contains("navigator.geolocation"))
+            {
+                // The page's script asks where the device is; it puts the answer (nothing when
+                // denied) in its form's "location" field and submits the form.
+                chrome.OnGeolocationPermissionsShowPrompt(new System.Uri(url).GetLeftPart(UriPartial.Authority) + "/",
+                    new Answer(allowed => { if (Current(id)) SubmitForm("location=" + ((bool)allowed ? Phone.Location : "")); }));
             }
             return true;
         }

@@ -46,7 +46,7 @@ namespace TellaLor.Core.Notifications
             var lightChallenges = await ApiClient.GetLightweightChallengesAsync();
             // Deferred query: the display wrappers are built each time the sequence is enumerated,
             // so ProcessAndPublish enumerates it more than once.
-            var displayChallenges = lightChallenges.Select(c => new UserChallengeDisplayState(c));
+            var displayChallenges = lightChallenges?.Select(c => new UserChallengeDisplayState(c));
 
             if (lightChallenges.HasItems())
             {

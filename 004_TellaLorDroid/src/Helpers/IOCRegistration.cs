@@ -31,6 +31,7 @@ namespace TellaLor.Droid.Helpers
             builder.RegisterType<AndroidRouter>().As<IRouter>();
             builder.RegisterType<TimeZoneService>().SingleInstance().As<ITimeZoneService>();
             builder.RegisterType<DroidNotificationService>().SingleInstance().As<INotificationService>();
+            builder.RegisterType<DroidLocalNotificationPublisher>().SingleInstance().As<ILocalNotificationPublisher>();
             builder.RegisterType<SignOutHelper>().SingleInstance().As<ISignOutHelper>();
             builder.RegisterType<KeyStoreLoader>().SingleInstance().As<IKeyStoreLoader>();
             builder.RegisterType<GlobalEventHandlers>().SingleInstance().As<IGlobalEventHandlers>();

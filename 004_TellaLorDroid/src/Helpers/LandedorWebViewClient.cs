@@ -173,6 +173,11 @@ namespace TellaLor.Droid.Helpers
                 previousRequestUrl = url;
             }
 
+            // After a valid group code the overlay shows until the sign-in page has loaded.
+            if (BaseActivity.ShowLoadingSpinner)
+            {
+                ShouldShowLoadingSpinner?.Invoke(this, System.EventArgs.Empty);
+            }
             PageStarted?.Invoke(this, System.EventArgs.Empty);
         }
 

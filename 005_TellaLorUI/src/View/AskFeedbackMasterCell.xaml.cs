@@ -118,16 +118,17 @@ namespace TellaLor.UI.View
                 await RootGridContainer.FadeTo(0, 700, null);
 
                 // Which follow-up message is sent depends on the first answer, not the second.
-                // With the None answer, no message is sent.
+                // With the None answer, no message is sent. Both are sent as the drawer page,
+                // the sender MainActivity listens to.
                 if (AskFeedbackFirstQuestionAnswer == AskFeedbackFirstQuestionAnswer.Yes)
                 {
                     //user likes the app
-                    MessagingCenter.Send(this, "AllowUserToAddStoreReview");
+                    MessagingCenter.Send(MainMasterDetail.Instance.masterPage, "AllowUserToAddStoreReview");
                 }
                 else if (AskFeedbackFirstQuestionAnswer == AskFeedbackFirstQuestionAnswer.No)
                 {
                     //user doesn't like the app
-                    MessagingCenter.Send(this, "AllowUserToSendBadReview");
+                    MessagingCenter.Send(MainMasterDetail.Instance.masterPage, "AllowUserToSendBadReview");
                 }
             }
         }

@@ -123,10 +123,9 @@ namespace TellaLor.Tests
             Assert.False(web.CanGoBack());
         }
 
-        static void MigrationDialogClosesTheApp()
+        static void MigrationDialogClosesTheApp(int printed)
         {
-            AppContainer.Pump(() => Phone.Dialog?.Title == "Your program has moved");
-            var printed = Phone.Printed.Count;
+            AppContainer.Pump(() => Phone.Printed.Skip(printed).Any(line => line.Contains("dialog Your program has moved")));
             Phone.Dialog.Tap("OK");
             AppContainer.Pump(() => Phone.Activities.Count == 0);
             Assert.Contains(Phone.Printed.Skip(printed), line => line.Contains("market://details?id=com.pelnotec.one"));
@@ -137,15 +136,18 @@ namespace TellaLor.Tests
         [Fact]
         public async Task AMovedProgramIsAnnouncedOnceAndClosesTheApp()
         {
+            var printed = Phone.Printed.Count;
             await AppContainer.MainScreen("initech", "carol", "Carol#2024");
-            MigrationDialogClosesTheApp();
+            MigrationDialogClosesTheApp(printed);
 
+            printed = Phone.Printed.Count;
             await AppContainer.MainScreen();
             AppContainer.Settle(1000);
-            Assert.NotEqual("Your program has moved", Phone.Dialog?.Title);
+            Assert.DoesNotContain(Phone.Printed.Skip(printed), line => line.Contains("Your program has moved"));
             Landedor.ApiClient.ApiConfig.ProgramMigratedToLO = true;
+            printed = Phone.Printed.Count;
             await AppContainer.Resolve<Landedor.ApiClient.IApiClient>().GetBrandingAsync();
-            MigrationDialogClosesTheApp();
+            MigrationDialogClosesTheApp(printed);
         }
     }
 }

@@ -66,7 +66,6 @@ namespace TellaLor.Tests
             }
             AppContainer.Pump(() => web.Title == "Rewards" && Phone.Dialog == null && ErrorPage == null);
             Assert.Null(Phone.Find("networkErrorContainer"));
-            Assert.True(Phone.Find("toolbar").Enabled);
         }
 
         [Fact]

@@ -108,7 +108,8 @@ static class Program
 
     static bool Is(string name, params string[] candidates) => candidates.Any(c => string.Equals(c, name, StringComparison.OrdinalIgnoreCase));
 
-    static string Text(Element element) => (element as Button)?.Text ?? (element as Label)?.Text ?? (element as Entry)?.Text;
+    static string Text(Element element) => (element as Button)?.Text ?? (element as Label)?.Text ?? (element as Entry)?.Text
+        ?? ((element as Image)?.Source as UriImageSource)?.Uri.ToString();
 
     /// <summary>
     /// The visible Forms elements of the app's pages, the drawer's only while it is open.

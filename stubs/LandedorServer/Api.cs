@@ -134,6 +134,7 @@ namespace LandedorServer
                     return Results.BadRequest();
                 }
                 U(c)["avatar"] = (string)b["EncodedString"];
+                U(c)["avatar_v"] = ((int?)U(c)["avatar_v"] ?? 0) + 1;
                 return Results.Json(s.AvatarUrl(U(c)));
             });
             app.MapGet("images/{**path}", (string path) =>

@@ -63,7 +63,8 @@ namespace LandedorServer
 
         public List<JsonObject> Feed(int id) => Feeds.TryGetValue(id, out var f) ? f : Feeds[id] = new List<JsonObject>();
 
-        public string AvatarUrl(JsonObject u) => BaseUrl + "images/avatar/" + Uri.EscapeDataString((string)u["user_name"]) + "?size=large";
+        /// <summary>Each upload gives the avatar a new URL, so a client shows the new picture.</summary>
+        public string AvatarUrl(JsonObject u) => BaseUrl + "images/avatar/" + Uri.EscapeDataString((string)u["user_name"]) + "?size=large" + (u["avatar_v"] == null ? "" : "&v=" + u["avatar_v"]);
 
         public IEnumerable<JsonObject> Levels => Seed["rewards"].AsArray().Select(l => l.AsObject()).OrderBy(l => (int)l["level_order"]);
 

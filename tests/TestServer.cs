@@ -41,7 +41,7 @@ namespace TellaLor.Tests
         /// </summary>
         public static async Task<string[]> SignIn(string user, string password)
         {
-            var response = await Http().PostAsync("brandedlogin.aspx", new FormUrlEncodedContent(new[] { KeyValuePair("username", user), KeyValuePair("password", password) }));
+            var response = await Http().PostAsync("brandedlogin.aspx", new FormUrlEncodedContent(new[] { System.Collections.Generic.KeyValuePair.Create("username", user), System.Collections.Generic.KeyValuePair.Create("password", password) }));
             return response.Headers.TryGetValues("Set-Cookie", out var cookies) ? cookies.Select(c => c.Split(';')[0]).ToArray() : new string[0];
         }
 
@@ -58,8 +58,6 @@ namespace TellaLor.Tests
             var json = Newtonsoft.Json.JsonConvert.SerializeObject(new { path, status, count, body });
             return Http().PostAsync("_test/fault", new StringContent(json, Encoding.UTF8, "application/json"));
         }
-
-        static System.Collections.Generic.KeyValuePair<string, string> KeyValuePair(string key, string value) => new System.Collections.Generic.KeyValuePair<string, string>(key, value);
     }
 
     /// <summary>

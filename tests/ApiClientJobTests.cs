@@ -33,8 +33,20 @@ namespace TellaLor.Tests
         {
             var (client, _, _) = await TestUserAuthInfo.Client();
             var steps = await client.GetChallengeAsync("101");
+            var levels = new System.Collections.Concurrent.ConcurrentQueue<LevelUpEventArgs>();
+            client.DidLevelUp += (s, e) => levels.Enqueue(e);
             var tracked = await client.AddActivityEntryAsync(steps, 2500f, null, DateTime.Today);
-            Assert.NotNull(tracked);
+            while (tracked.TotalPoints < 500)
+            {
+                tracked = await client.AddActivityEntryAsync(steps, 2500f, null, DateTime.Today);
+            }
+            for (int i = 0; i < 100 && levels.IsEmpty; i++)
+            {
+                await Task.Delay(50);
+            }
+            var levelUp = Assert.Single(levels);
+            Assert.Equal("Gold", levelUp.LevelEarned.Name);
+            Assert.Equal("Silver", levelUp.PreviousLevelEarned.Name);
 
             var entry = (await client.GetActivityFeedForChallengeAsync(steps, ActivityFilter.Me, 1)).First();
             Assert.True(await client.AddActivityCommentAsync(entry, steps, "Nice \"walk\""));

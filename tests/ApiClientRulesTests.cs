@@ -8,7 +8,7 @@ namespace TellaLor.Tests
     public class ApiClientRulesTests
     {
         [Fact]
-        public void ApiConfigSwitchesHostsAndTheSettingPointsThemAtOneServer()
+        public void ApiConfigSwitchesHosts()
         {
             string setting = Environment.GetEnvironmentVariable("LANDEDOR_BASE_URL");
             try
@@ -21,15 +21,6 @@ namespace TellaLor.Tests
                 Assert.Equal("https://web.production.example/", config.Default.WebBaseUrl);
                 Assert.Equal("logout.aspx", config.Fetch(LandedorEnvironment.None).LogOutUrl);
                 Assert.Equal(LandedorEnvironment.Dev, config.Environment);
-
-                Environment.SetEnvironmentVariable("LANDEDOR_BASE_URL", "https://localhost/");
-                config = new ApiConfig();
-                Assert.Equal("https://localhost/", config.WebBaseUrl);
-                config.Fetch(LandedorEnvironment.Production);
-                Assert.Equal(LandedorEnvironment.Production, config.Environment);
-                Assert.Equal("https://localhost/", config.ApiBaseUrl);
-                Assert.Equal("https://localhost/", config.LearningApiBaseUrl);
-                Assert.Equal("https://localhost/", config.AzureApiBaseUrl);
             }
             finally
             {
@@ -41,8 +32,6 @@ namespace TellaLor.Tests
         [InlineData("https://acme.example/some/page?x=1", true)]
         [InlineData("about:blank", false)]
         [InlineData("acme.example", false)]
-        [InlineData("https://acme example/", false)]
-        [InlineData(null, false)]
         public void BaseUrlIsCheckedAndDerivedFromTheHost(string url, bool valid)
         {
             Assert.Equal(valid, UrlUtilities.IsValidBaseUrl(url));

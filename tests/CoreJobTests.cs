@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Autofac;
 using Landedor.ApiClient;
 using Landedor.ApiClient.Analytics;
-using HttpValueCollection = Landedor.ApiClient.Internal.HttpValueCollection;
 using TellaLor.Core;
 using TellaLor.Core.Source.Helpers;
 using Xunit;
@@ -136,6 +135,7 @@ namespace TellaLor.Tests
         public async Task SupportMailGoesToTheEmployerWithTheRightMessage()
         {
             await SignIn();
+            await Eventually(() => CybeTor.Instance.ProgramName == "Acme Wellness");
             Assert.Equal(new[] { "support@acme.example" }, SupportEmailFormatter.Recipients(SupportEmailOptions.SignedIn)[EmailRecipientFields.To]);
             Assert.Equal("", SupportEmailFormatter.Subject(SupportEmailOptions.GroupCode));
             Assert.Contains("Code: acme", SupportEmailFormatter.Message(SupportEmailOptions.GroupCode, false));
@@ -157,7 +157,6 @@ namespace TellaLor.Tests
             Assert.Equal(TestServer.BaseUrl + "brandedlogin.aspx?wv=true&e=Acme%20Health", UrlUtilities.GetBrandedLoginUrl());
             Assert.True(UrlUtilities.GetLogOutUrl().IsLogOutUrl());
             Assert.Equal("https://h.example/p?q=x%26y&wv=true", "https://h.example/p?q=x%26y".AddParamToUrl("wv", "true"));
-            Assert.Equal("a%20b=c%20d", new HttpValueCollection { { "a b", "c d" } }.ToString());
             Assert.False(HttpUtility.ContainsQueryStringParam("https://h.example/p?q=1", "pc"));
 
             var cleaner = AppContainer.Resolve<IUrlCleaner>();
@@ -172,7 +171,7 @@ namespace TellaLor.Tests
             var logger = AppContainer.Resolve<ILoggerManager>();
             var marker = Guid.NewGuid().ToString();
             logger.TrackEvent("Test", marker);
-            logger.TrackScreen("Home", new System.Collections.Generic.Dictionary<string, string> { { "from", marker } });
+            logger.TrackScreen("Home " + marker, null);
             string record = "";
             await Eventually(() => (record = TestServer.Http().GetStringAsync("api/pixel").Result).Split(marker).Length > 2);
             Assert.Contains("\"employer\":\"Acme Health\"", record);

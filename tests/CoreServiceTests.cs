@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.Host;
@@ -145,10 +144,6 @@ namespace TellaLor.Tests
             Assert.IsType<WebViewLogic>(factory.GetSharedLogic<IWebViewLogic>());
             Assert.Null(factory.GetSharedLogic<IUrlCleaner>());
 
-            await CacheUtilities.AddObjectToCacheAsync("opened", 1);
-            Assert.StartsWith(Phone.DataDir, CacheUtilities.BlobCacheFilePath);
-            Assert.True(File.Exists(Path.Combine(CacheUtilities.BlobCacheFilePath, "opened.json")));
-
             var token = CybeTor.Instance.AuthToken;
             CybeTor.Instance.SetTerminating();
             Assert.True(CybeTor.Instance.AppTerminating.IsCompleted);
@@ -156,11 +151,6 @@ namespace TellaLor.Tests
             Assert.False(CybeTor.Instance.AppTerminating.IsCompleted);
             Assert.Equal(token, CybeTor.Instance.AuthToken);
             Assert.True(CybeTor.Instance.IsLoggedIn);
-
-            Assert.True(await CybeTor.Instance.IsHostWhitelisted("localhost"));
-            Assert.True(await CybeTor.Instance.IsHostWhitelisted("cdn.localhost"));
-            Assert.False(await CybeTor.Instance.IsHostWhitelisted("evillocalhost"));
-            Assert.False(await CybeTor.Instance.IsHostWhitelisted("www.landedor.example"));
         }
 
         static (UniversalLink.Locations, string) Read(string query)

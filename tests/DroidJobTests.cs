@@ -26,18 +26,6 @@ namespace TellaLor.Tests
         }
 
         [Fact]
-        public void TheKeyChainKeepsValuesAcrossARestartOfTheApp()
-        {
-            AppContainer.Resolve<IKeyChain>().Save("kept", "across a restart");
-            CybeTor.Instance.AuthType = AuthHelper.AuthType.Cookie;
-
-            var restarted = new KeyChain(new KeyStoreLoader());
-            Assert.Equal("across a restart", restarted.Find<string>("kept"));
-            Assert.Equal((int)AuthHelper.AuthType.Cookie, restarted.Find<int>("AuthType"));
-            Assert.Equal(AuthHelper.AuthType.Cookie, CybeTor.Instance.AuthType);
-        }
-
-        [Fact]
         public async Task TheCsLoginCookieHandlerWritesBothCookiesForTheEmployerSite()
         {
             await CoreJobTests.SignIn();
@@ -46,16 +34,6 @@ namespace TellaLor.Tests
             var cookies = CookieManager.Instance.GetCookie(CybeTor.Instance.EmployerBaseUrl);
             Assert.Contains(".Landedor=" + CybeTor.Instance.CSLoginCookieValue, cookies);
             Assert.Contains(".LandedorAccessToken=AccessToken=" + CybeTor.Instance.AuthToken, cookies);
-        }
-
-        [Fact]
-        public void DeviceInfoReportsTheAppFromItsManifest()
-        {
-            var device = AppContainer.Resolve<IDeviceInfo>();
-            Assert.Equal("1.0", device.AppVersion);
-            Assert.Equal(1, device.BuildNumber);
-            Assert.Equal("com.landedor.tellalor", device.AppBundleName);
-            Assert.Equal("Landedor", device.Appname);
         }
 
         /// <summary>

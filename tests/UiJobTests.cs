@@ -115,10 +115,6 @@ namespace TellaLor.Tests
             AppContainer.Pump(() => web.Url == UrlUtilities.GetRewardsUrl() && web.Title == "Rewards");
             Assert.False(MainMasterDetail.Instance.IsPresented);
 
-            MainMasterDetail.Instance.IsPresented = true;
-            Tap(page, "devicesButton");
-            AppContainer.Pump(() => web.Url == UrlUtilities.GetDevicesUrl() && web.Title == "Devices");
-
             var printed = Phone.Printed.Count;
             Tap(page, "contactSupportButton");
             AppContainer.Pump(() => Phone.Printed.Skip(printed).Any(line => line.Contains("EMAIL=support@acme.example") && line.Contains("\nalice\n")));

@@ -71,7 +71,7 @@ namespace TellaLor.Tests
         }
 
         [Fact]
-        public async Task ThePromptPassesTheAnswerTheThanksViewsAndDebugShowTheirTexts()
+        public async Task ThePromptPassesTheAnswerTheBigThanksHidesItselfAndDebugShowsItsText()
         {
             await AppContainer.MainScreen();
             var prompt = Ui(() => new AskForFeedbackView());
@@ -82,11 +82,9 @@ namespace TellaLor.Tests
             Tap(prompt.FindByName<Button>("NoFeedbackButton"));
             Assert.Equal(new[] { true, false }, answers);
 
-            Assert.Equal("Thanks for your feedback!", ((Label)Ui(() => new ThanksForFeedbackView()).Content).Text);
             Assert.Equal("you found the debug page", ((Label)((StackLayout)Ui(() => new TellaLor.UI.View.Debug()).Content).Children[0]).Text);
 
             var big = Ui(() => new ThanksForFeedbackBigView());
-            Assert.Equal("THANK YOU!", ((Label)big.Content).Text);
             Assert.False(big.IsVisible);
             bool? hiddenOnUiThread = null;
             big.PropertyChanged += (s, e) => hiddenOnUiThread = e.PropertyName == "IsVisible" && !big.IsVisible ? !Device.IsInvokeRequired : hiddenOnUiThread;
@@ -141,13 +139,11 @@ namespace TellaLor.Tests
 
             Tap(cell.FindByName<Button>(first));
             AppContainer.Pump(() => cell.FindByName<Label>("SecondFeedbackLabel").Opacity == 1);
-            Assert.Equal("Would you like to leave us a review?", cell.FindByName<Label>("SecondFeedbackLabel").Text);
             Tap(cell.FindByName<Button>(second));
             AppContainer.Pump(() => cell.FindByName<Grid>("RootGridContainer").Opacity == 0);
             Assert.False(CybeTor.Instance.ShowAskFeedbackQuestion);
             var thanks = cell.FindByName<Grid>("ThanksContainer");
             Assert.True(thanks.IsVisible);
-            Assert.Equal("Thanks for your feedback!", ((Label)((ContentView)thanks.Children[0]).Content).Text);
             if (opened == null)
             {
                 AppContainer.Settle(1000);

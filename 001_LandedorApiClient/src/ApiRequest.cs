@@ -49,15 +49,15 @@ namespace Landedor.ApiClient
             MainHttpClient = SetUpHttpClient();
         }
 
-        /// <summary>
-        /// The checks run before anything is sent, so a bad URL, missing token or migrated program
-        /// fails without network traffic.
-        /// </summary>
         public Task<ApiResponse> MakeApiRequestAsync(string urlPath)
         {
             return MakeApiRequestAsync(urlPath, true, HttpMethod.Get);
         }
 
+        /// <summary>
+        /// The checks run before anything is sent, so a bad URL, missing token or migrated program
+        /// fails without network traffic.
+        /// </summary>
         public async Task<ApiResponse> MakeApiRequestAsync(string urlPath, bool shouldAuthenticate, HttpMethod method, string postData = null, CancellationToken cancellationToken = default(CancellationToken))
         {
             // Need url to get root of host for referrer header

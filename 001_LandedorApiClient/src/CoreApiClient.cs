@@ -778,10 +778,10 @@ namespace Landedor.ApiClient
         /// <summary>
         /// Runs without being awaited, so DidLevelUp can fire after AddActivityEntryAsync has
         /// already returned. The rewards list is fetched again, sorted by LevelOrder, and scanned
-        /// from index 1 for the first entry whose status is not Future. The entry just before it is
+        /// from index 1 for the first entry whose status is NotStarted. The entry just before it is
         /// the current level, and the one before that is the previous level. Example: with four
-        /// rewards whose statuses at indexes 1..3 are all Future, nothing is found, so current is
-        /// rewards[3] and previous is rewards[2]. If index 2 is the first non-Future entry, current
+        /// rewards with no NotStarted status at indexes 1..3, nothing is found, so current is
+        /// rewards[3] and previous is rewards[2]. If index 2 is the first NotStarted entry, current
         /// is rewards[1] and previous is rewards[0]. If index 1 is, current is rewards[0] and
         /// previous is null.
         /// </summary>
@@ -805,13 +805,13 @@ namespace Landedor.ApiClient
                 // level.
                 for(var k = 1; k < rewards.Count; k++)
                 {
-                    if(rewards[k].Status != RewardStatus.NotStarted)
+                    if(rewards[k].Status == RewardStatus.NotStarted)
                     {
                         userLevelIndex = k;
                         break;
                     }
                 }
-                // Zero here means no non-Future entry was found past index 0, so the last reward
+                // Zero here means no NotStarted entry was found past index 0, so the last reward
                 // is taken as the current level.
                 if(userLevelIndex == 0)
                 {

@@ -15,9 +15,12 @@ namespace TellaLor.Core
 
         }
 
+        /// <summary>
+        /// The action argument is accepted but not forwarded; only the screen name is tracked.
+        /// </summary>
         public void TrackAnalytics(string screenName, string action = null)
         {
-            pixelAPI?.TrackScreenView(screenName, action);
+            pixelAPI?.TrackScreenView(screenName);
         }
 
         public void TrackEvent(string category, string action, string label, string property, double value, List<Dictionary<string, object>> extras)

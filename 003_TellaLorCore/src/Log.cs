@@ -87,20 +87,20 @@ namespace TellaLor.Core
             
         }
 
-        public void Write(Exception exception, string message, LogLevel logLevel)
-        {
-            Write($"{message} {exception}", logLevel);
-        }
+		public void Write(Exception exception, string message, LogLevel logLevel)
+		{
+			Write($"{message} {exception}", logLevel);
+		}
 
-        public void Write(string message, Type type, LogLevel logLevel)
-        {
-            Write($"{type?.Name}: {message}", logLevel);
-        }
+		public void Write(string message, Type type, LogLevel logLevel)
+		{
+			Write($"{type?.Name}: {message}", logLevel);
+		}
 
-        public void Write(Exception exception, string message, Type type, LogLevel logLevel)
-        {
-            Write(exception, $"{type?.Name}: {message}", logLevel);
-        }
+		public void Write(Exception exception, string message, Type type, LogLevel logLevel)
+		{
+			Write(exception, $"{type?.Name}: {message}", logLevel);
+		}
 
 		// Truncate AppCenter insights payload to 1024 chars
 	    private string TruncateToAllowedPayloadSize(string data)

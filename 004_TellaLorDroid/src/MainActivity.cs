@@ -324,6 +324,18 @@ namespace TellaLor.Droid
             base.OnPause();
         }
 
+        protected override void OnDestroy()
+        {
+            if (this.ApiClient != null)
+            {
+                this.ApiClient.AuthenticationRequired -= ApiClient_AuthenticationRequired;
+            }
+            MessagingCenter.Unsubscribe<MainMasterPage>(this, "AllowUserToAddStoreReview");
+            MessagingCenter.Unsubscribe<MainMasterPage>(this, "AllowUserToSendBadReview");
+            MessagingCenter.Unsubscribe<AndroidExceptionHandler>(this, "ProgramMigrated");
+            base.OnDestroy();
+        }
+
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
             if (requestCode == FILECHOOSER_RESULTCODE)

@@ -1,5 +1,6 @@
-// Stand-in for the program's server: the REST API the client calls (shared/notes/api-client.md
-// 2.1-2.4), answered from and changing State; plus pixel records and test fault injection.
+// Stand-in for the program's server: the REST API that Landedor.ApiClient calls (challenges,
+// tracking, rewards, devices, profile, branding, employer, feedback), answered from and changing
+// State; plus pixel records and test fault injection.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

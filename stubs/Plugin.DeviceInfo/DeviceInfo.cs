@@ -1,4 +1,4 @@
-// Stand-in for the device-info plugin: describes this machine as the phone.
+// Stand-in for the device-info plugin: a fixed model, with this machine's name and OS version.
 using Plugin.DeviceInfo.Abstractions;
 
 namespace Plugin.DeviceInfo.Abstractions

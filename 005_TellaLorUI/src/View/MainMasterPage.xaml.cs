@@ -139,7 +139,14 @@ namespace TellaLor.UI.View
                 profileGroup.HeaderSeparatorColor = Color.Transparent;
                 
                 // if the feature flag landingPageV2 is on, change up the items and visibility
-                rewardsBtnContainer.IsVisible = !FeatureFlagService.GetFlagStatus(Landedor.ApiClient.Model.FeatureFlags.landingPageV2);
+                if (FeatureFlagService.GetFlagStatus(Landedor.ApiClient.Model.FeatureFlags.landingPageV2))
+                {
+                    rewardsBtnContainer.IsVisible = false;
+                }
+                else
+                {
+                    devicesButton.IsVisible = true;
+                }
 
                 if (FeatureFlagService.GetFlagStatus(Landedor.ApiClient.Model.FeatureFlags.landingPageV2))
                 {
@@ -162,6 +169,8 @@ namespace TellaLor.UI.View
 
                 // The feedback block is shown only while the app context still asks for the
                 // question. Answering either second question clears that setting.
+                RootGridContainer.IsVisible = CybeTor.Instance.ShowAskFeedbackQuestion;
+
                 RootGridContainer.IsVisible = CybeTor.Instance.ShowAskFeedbackQuestion;
 
                 // This call is fire-and-forget: its task is not awaited, so failures are not
@@ -395,7 +404,7 @@ namespace TellaLor.UI.View
                     logoutButton.Unfocus();
                     key = MasterDetailItem.Keys.SignOut;
 
-                    bool confirm = await DisplayAlert(null,
+                    bool confirm = await DisplayAlert(Strings.SignOutYes,
                         Strings.SignOutDescription,
                         Strings.SignOutYes, Strings.SignOutNo);
 

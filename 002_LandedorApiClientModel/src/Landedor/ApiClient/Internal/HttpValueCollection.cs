@@ -91,7 +91,7 @@ namespace Landedor.ApiClient.Internal
                     string value = httpValue.Value;
                     if (urlencoded)
                     {
-                        key = Uri.EscapeDataString(key);
+                        key = WebUtility.UrlDecode(key);
                     }
 
                     if (builder.Length > 0)

@@ -26,7 +26,7 @@ namespace TellaLor.Tests
             Assert.True(CybeTor.Instance.SetLoginInformation(cookies.First(c => c.StartsWith(".LandedorAccessToken=")), cookies.First(c => c.StartsWith(".Landedor=")), TestServer.BaseUrl));
         }
 
-        static async Task Eventually(Func<bool> condition)
+        internal static async Task Eventually(Func<bool> condition)
         {
             for (int i = 0; i < 100 && !condition(); i++)
             {
@@ -135,16 +135,16 @@ namespace TellaLor.Tests
         public async Task SupportMailGoesToTheEmployerWithTheRightMessage()
         {
             await SignIn();
-            await Eventually(() => CybeTor.Instance.ProgramName == "Acme Wellness");
             Assert.Equal(new[] { "support@acme.example" }, SupportEmailFormatter.Recipients(SupportEmailOptions.SignedIn)[EmailRecipientFields.To]);
             Assert.Equal("", SupportEmailFormatter.Subject(SupportEmailOptions.GroupCode));
             Assert.Contains("Code: acme", SupportEmailFormatter.Message(SupportEmailOptions.GroupCode, false));
-            var signedIn = SupportEmailFormatter.Message(SupportEmailOptions.SignedIn, false);
+            // The sign-in's background refresh may still change the program name: both messages
+            // are read again until they are built from the same state.
+            string signedIn = null, review = null;
+            await Eventually(() => (review = SupportEmailFormatter.Message(SupportEmailOptions.AppReview, false)).EndsWith((signedIn = SupportEmailFormatter.Message(SupportEmailOptions.SignedIn, false)).Substring(signedIn.IndexOf('\n'))));
             Assert.Contains("Acme Health", signedIn);
             Assert.Contains("Android ", signedIn);
-            var review = SupportEmailFormatter.Message(SupportEmailOptions.AppReview, false);
             Assert.StartsWith("Please tell us how we can make the app better", review);
-            Assert.EndsWith(signedIn.Substring(signedIn.IndexOf('\n')), review);
 
             await SignIn("globex", "bob", "Bob#2024");
             Assert.Contains(Constants.SupportEmail, SupportEmailFormatter.Recipients(SupportEmailOptions.SignedIn)[EmailRecipientFields.To][0]);

@@ -29,6 +29,8 @@ namespace TellaLor.Tests
             var alarm = Assert.Single(Phone.Alarms);
             Assert.Equal(12, alarm.At.Hour);
             Assert.InRange(alarm.At - DateTime.Now, TimeSpan.Zero, TimeSpan.FromDays(1));
+            // The mark that it was announced is written in the background.
+            await CoreJobTests.Eventually(() => CacheUtilities.GetObjectFromCacheAsync<string>("ActivityStarted:102").Result != null);
             Assert.False(await publisher.FetchAndPublish());
             Assert.Single(Phone.Alarms);
 

@@ -40,10 +40,7 @@ namespace TellaLor.Tests
             {
                 tracked = await client.AddActivityEntryAsync(steps, 2500f, null, DateTime.Today);
             }
-            for (int i = 0; i < 100 && levels.IsEmpty; i++)
-            {
-                await Task.Delay(50);
-            }
+            await CoreJobTests.Eventually(() => !levels.IsEmpty);
             var levelUp = Assert.Single(levels);
             Assert.Equal("Gold", levelUp.LevelEarned.Name);
             Assert.Equal("Silver", levelUp.PreviousLevelEarned.Name);

@@ -98,6 +98,8 @@ namespace TellaLor.Tests
 
             Assert.Null(await employer.GetCorrectedSignInUrl(TestServer.BaseUrl + "brandedlogin.aspx?wv=true"));
             Assert.Null(await employer.GetCorrectedSignInUrl(TestServer.BaseUrl + "brandedlogin.aspx?pc=ACME"));
+            Assert.Null(await employer.GetCorrectedSignInUrl(TestServer.BaseUrl + "brandedlogin.aspx?pc=nosuchcode"));
+            Assert.Equal(("acme", "Acme Health"), (CybeTor.Instance.GroupCode, CybeTor.Instance.EmployerOrganization));
             var corrected = await employer.GetCorrectedSignInUrl(TestServer.BaseUrl + "brandedlogin.aspx?pc=globex");
             Assert.Equal(TestServer.BaseUrl + "brandedlogin.aspx?e=Globex&wv=true&pc=globex", corrected);
             Assert.Equal("globex", CybeTor.Instance.GroupCode);
@@ -185,6 +187,15 @@ namespace TellaLor.Tests
             Assert.Contains(Microsoft.AppCenter.AppCenter.Log, line => line.Contains("error " + offline));
             Plugin.Connectivity.CrossConnectivity.Device.SetConnected(true);
             await Eventually(() => TestServer.Http().GetStringAsync("api/pixel").Result.Contains(offline));
+
+            // The rolling verbose log keeps its newest 1024 characters.
+            string verbose = null;
+            for (int i = 0; i < 30; i++)
+            {
+                AppContainer.Resolve<Splat.ILogger>().Write(marker + i + ".".PadRight(40, '.'), Splat.LogLevel.Debug);
+                await Eventually(() => (verbose = CacheUtilities.GetObjectFromCacheAsync<string>("VerboseCrashLogCacheKey").Result ?? "").Contains(marker + i + "."));
+            }
+            Assert.Equal(1024, verbose.Length);
         }
     }
 }

@@ -418,7 +418,7 @@ namespace TellaLor.Core
             var challengeToStore = new CacheableChallenge(challengeToCache.Json, hasFullData);
 
             //Learning challenges need to store thumbnail url and talkcontents
-            if (challengeToCache.IsLearningChallenge)
+            if (challengeToCache.IsLearningChallenge && challengeToCache.LearningDetails != null)
             {
                 challengeToStore.LearningTalkContents = (int)challengeToCache.LearningDetails.TalkContents;
                 challengeToStore.LearningThumbnailUrl = challengeToCache.LearningDetails.ThumbnailUrl;

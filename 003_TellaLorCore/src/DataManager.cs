@@ -216,7 +216,7 @@ namespace TellaLor.Core
             var l = challengesToUpdate.Where(c => c.IsLearningChallenge).ToList();
             // Deferred query; it is enumerated several times below. Learning challenges without a
             // talk name are left out of the request.
-            var learningItemsToFetch = l.Where(l1 => !string.IsNullOrWhiteSpace(l1.LearningDetails.TalkName)).Select(l12 => l12.LearningDetails.TalkName);
+            var learningItemsToFetch = l.Where(l1 => !string.IsNullOrWhiteSpace(l1.LearningDetails?.TalkName)).Select(l12 => l12.LearningDetails.TalkName);
 
             if (l == null || l.Count() == 0)
             {
@@ -306,9 +306,8 @@ namespace TellaLor.Core
         public async Task<List<UserChallenge>> FetchChallengesAsync()
         {
             var result = await base.GetChallengesDataAsync();
-            if (result != null)
+            if (result?.Challenges != null)
             {
-                // Assumes Challenges is non-null whenever the response is.
                 for (var i = 0; i < result.Challenges.Count; i++)
                 {
                     await CacheUtilities.PutChallenge(result.Challenges[i], true);

@@ -91,9 +91,14 @@ namespace TellaLor.Core
                 if (!string.IsNullOrWhiteSpace(newGroupCode) && !newGroupCode.Equals(CybeTor.Instance.GroupCode, StringComparison.OrdinalIgnoreCase))
                 {
                     var response = await apiClient.GetEmployerName(newGroupCode);
+                    // A code the API does not recognise switches nothing, and the URL is left as
+                    // it is.
+                    if (string.IsNullOrWhiteSpace(response?.EmployerName))
+                    {
+                        return null;
+                    }
 
-                    // The group code is stored before the settings are applied, and even if the
-                    // response is null.
+                    // The group code is stored before the settings are applied.
                     CybeTor.Instance.GroupCode = newGroupCode;
                     SetEmployerSettings(response);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using global::Akavache;
 using Landedor.ApiClient;
@@ -69,20 +70,28 @@ namespace TellaLor.Core
 				LoggerManager.Report(new Exception(TruncateToAllowedPayloadSize(message)), null, loggingSeverity);
 			}
 
-			// Fire-and-forget; concurrent writes can interleave read and insert, so appended
-			// entries may be lost.
+			// Fire-and-forget; concurrent writes take turns on the read and insert, so no appended
+			// entry is lost.
 			Task.Run(async () =>
 			{
-				// append log message to rolling verbose log
-				var cachedLog = await BlobCache.LocalMachine.GetOrCreateObject(VerboseCrashLogCacheKey, () => string.Empty);
-				cachedLog += $"{logLevel} {message}\n";
-
-				// Keeps the last 1024 characters, so the oldest entries make room for new ones.
-				if (cachedLog.Length > MaxInsightsPayloadLength)
+				await VerboseLogLock.WaitAsync();
+				try
 				{
-					cachedLog = cachedLog.Substring(cachedLog.Length - MaxInsightsPayloadLength);
+					// append log message to rolling verbose log
+					var cachedLog = await BlobCache.LocalMachine.GetOrCreateObject(VerboseCrashLogCacheKey, () => string.Empty);
+					cachedLog += $"{logLevel} {message}\n";
+
+					// Keeps the last 1024 characters, so the oldest entries make room for new ones.
+					if (cachedLog.Length > MaxInsightsPayloadLength)
+					{
+						cachedLog = cachedLog.Substring(cachedLog.Length - MaxInsightsPayloadLength);
+					}
+					await BlobCache.LocalMachine.InsertObject(VerboseCrashLogCacheKey, cachedLog);
 				}
-				await BlobCache.LocalMachine.InsertObject(VerboseCrashLogCacheKey, cachedLog);
+				finally
+				{
+					VerboseLogLock.Release();
+				}
 			});
             
         }
@@ -114,6 +123,7 @@ namespace TellaLor.Core
 	    }
 
 		private ILoggerManager LoggerManager;
+		private static readonly SemaphoreSlim VerboseLogLock = new SemaphoreSlim(1, 1);
 		private const string LoggingKey = "Log";
         private const string VerboseCrashLogCacheKey = "VerboseCrashLogCacheKey";
 	    private const int MaxInsightsPayloadLength = 1024;

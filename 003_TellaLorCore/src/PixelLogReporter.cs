@@ -50,7 +50,10 @@ namespace TellaLor.Core
             }
             else
             {
-                exceptions.Add(new ExceptionInfo() { Ex = ex, ExtraInfo = extraInfo, Level = level });
+                lock (exceptions)
+                {
+                    exceptions.Add(new ExceptionInfo() { Ex = ex, ExtraInfo = extraInfo, Level = level });
+                }
                 // Unsubscribing first keeps a single handler however many offline exceptions
                 // arrive.
                 CrossConnectivity.Current.ConnectivityChanged -= Current_ConnectivityChanged;
@@ -65,8 +68,11 @@ namespace TellaLor.Core
             {
                 // Queued exceptions are sent in the order they were reported, then the queue is
                 // emptied.
-                exceptions.ForEach(x => TrackEvent(Category.Exception.ToString(), x.Ex.Message, x.ExtraInfo));
-                exceptions.Clear();
+                lock (exceptions)
+                {
+                    exceptions.ForEach(x => TrackEvent(Category.Exception.ToString(), x.Ex.Message, x.ExtraInfo));
+                    exceptions.Clear();
+                }
                 // The handler is removed once the backlog is flushed, so later reconnects do
                 // nothing until another offline report.
                 CrossConnectivity.Current.ConnectivityChanged -= Current_ConnectivityChanged;

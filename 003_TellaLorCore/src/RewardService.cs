@@ -49,7 +49,7 @@ namespace TellaLor.Core
 
             // The current level is the lowest-ordered reward not yet completed, e.g. levels 1 and
             // 2 completed, 3 and 4 open gives level 3.
-            Reward firstIncomplete = rewards
+            Reward firstIncomplete = rewards?
                 .Where(r => r.Status != RewardStatus.Complete)
                 .OrderBy(r => r.LevelOrder)
                 .FirstOrDefault();
@@ -57,7 +57,7 @@ namespace TellaLor.Core
             // CurrentReward null.
             if (firstIncomplete == null)
             {
-                firstIncomplete = rewards
+                firstIncomplete = rewards?
                     .OrderByDescending(r => r.LevelOrder)
                     .FirstOrDefault();
             }

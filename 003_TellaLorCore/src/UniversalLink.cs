@@ -33,7 +33,7 @@ namespace TellaLor.Core
             var query = HttpUtility.ParseQueryString(Query);
             if ((query).ContainsKey(key))
             {
-                // A key present without a value can leave this null, and Match would then throw.
+                // A key present without a value can leave this null; Match treats that as no match.
                 value = query[key]?.ToString();
             }
             return value;
@@ -126,7 +126,7 @@ namespace TellaLor.Core
         private bool Match(string key, string value)
         {
             // Campaign names are compared ordinal and case-insensitively.
-            return GetValue(key).Equals(value, StringComparison.OrdinalIgnoreCase);
+            return string.Equals(GetValue(key), value, StringComparison.OrdinalIgnoreCase);
         }
     }
 }

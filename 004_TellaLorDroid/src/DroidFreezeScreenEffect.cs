@@ -18,16 +18,17 @@ namespace TellaLor.Droid
     {
         private bool isFreezing = false;
         private FrameLayout FrozenView;
+        private FreezeScreenEffect effect;
 
         protected override void OnAttached()
         {
             try
             {
-                var effect = (FreezeScreenEffect)Element.Effects.FirstOrDefault(e => e is FreezeScreenEffect);
+                effect = (FreezeScreenEffect)Element.Effects.FirstOrDefault(e => e is FreezeScreenEffect);
                 if (effect != null)
                 {
                     // Nothing is done until the shared effect raises StateChanged; OnDetached
-                    // leaves the handler attached.
+                    // removes the handler.
                     effect.StateChanged += Effect_StateChanged;
                 }
             }
@@ -39,7 +40,10 @@ namespace TellaLor.Droid
 
         protected override void OnDetached()
         {
-
+            if (effect != null)
+            {
+                effect.StateChanged -= Effect_StateChanged;
+            }
         }
 
         private void Effect_StateChanged(object sender, FreezeScreenEffectEventArgs e)

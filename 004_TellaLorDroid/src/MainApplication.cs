@@ -106,7 +106,9 @@ namespace TellaLor.Droid
 
         public void OnActivityResumed(Activity activity)
         {
+            CrossConnectivity.Current.ConnectivityTypeChanged -= Current_ConnectivityTypeChanged;
             CrossConnectivity.Current.ConnectivityTypeChanged += Current_ConnectivityTypeChanged;
+            CrossConnectivity.Current.ConnectivityChanged -= Current_ConnectivityChanged;
             CrossConnectivity.Current.ConnectivityChanged += Current_ConnectivityChanged;
             CrossCurrentActivity.Current.Activity = activity;
             // Every activity is locked to portrait when it comes to the front.

@@ -16,6 +16,7 @@ namespace TellaLor.Droid
             MemoryStream outputStream = new MemoryStream();
             var bitmap = await BitmapFactory.DecodeFileAsync(imagePath);
             await bitmap.CompressAsync(Bitmap.CompressFormat.Jpeg, quality, outputStream);
+            bitmap.Dispose();
             return await Task.FromResult(outputStream);
         }
     }

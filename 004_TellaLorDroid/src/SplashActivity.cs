@@ -26,6 +26,7 @@ namespace TellaLor.Droid
 
         bool minimumTimeReached;
         bool doneLoadingApp;
+        int transitionStarted;
 
         bool splashScreenIsComplete => minimumTimeReached && doneLoadingApp;
 
@@ -181,7 +182,7 @@ namespace TellaLor.Droid
 
         private void StartTransitionToDestination()
         {
-            if (!splashScreenIsComplete)
+            if (!splashScreenIsComplete || Interlocked.Exchange(ref transitionStarted, 1) == 1)
             {
                 return;
             }

@@ -321,6 +321,10 @@ namespace TellaLor.Droid
         {
             base.OnAttachedToWindow();
             isActivityActive = true;
+            MainMasterDetail.Instance.MainMenuItemSelected -= Instance_MainMenuItemSelected;
+            MainMasterDetail.Instance.MainMenuItemSelected += Instance_MainMenuItemSelected;
+            CrossConnectivity.Current.ConnectivityChanged -= WebViewLoaded_ConnectivityChanged;
+            CrossConnectivity.Current.ConnectivityChanged += WebViewLoaded_ConnectivityChanged;
         }
 
         protected override void OnDetachedFromWindow()
@@ -329,6 +333,8 @@ namespace TellaLor.Droid
 
             currentUrl = webView.Url == null || UrlUtilities.IsMaintenanceUrl(webView.Url) ? homeUrl : webView.Url;
             isActivityActive = false;
+            MainMasterDetail.Instance.MainMenuItemSelected -= Instance_MainMenuItemSelected;
+            CrossConnectivity.Current.ConnectivityChanged -= WebViewLoaded_ConnectivityChanged;
         }
     }
 
@@ -433,9 +439,9 @@ namespace TellaLor.Droid
                 for (int i = 0; i < toolbar.ChildCount; i++)
                 {
                     Android.Widget.ImageButton button = toolbar.GetChildAt(i) as Android.Widget.ImageButton;
-                    Button = button;
                     if (button?.Drawable is Android.Support.V7.Graphics.Drawable.DrawerArrowDrawable)
                     {
+                        Button = button;
                         ChangeIcon(button);
                     }
                 }

@@ -504,6 +504,7 @@ namespace Android.Support.V7.Widget
         public RecyclerView(Context context) : base(context) { }
 
         public void AddOnScrollListener(OnScrollListener listener) => ScrollListeners.Add(listener);
+        public void RemoveOnScrollListener(OnScrollListener listener) => ScrollListeners.Remove(listener);
 
         public abstract class OnScrollListener : Java.Lang.Object
         {

@@ -168,7 +168,7 @@ namespace TellaLor.Droid.Helpers
                 if (extraIntents == null || !this.extraIntents.Contains(packageName)) //just in case a 2nd intent is called.
                 {
 
-                    extraIntents.Add(packageName);
+                    extraIntents?.Add(packageName);
                     var intentingri = new Intent(intent);
                     intentingri.SetPackage(packageName);
                     list.Add(intentingri);

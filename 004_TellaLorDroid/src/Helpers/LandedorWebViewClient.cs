@@ -192,7 +192,8 @@ namespace TellaLor.Droid.Helpers
             {
                 // Swaps only the host text and keeps path and query. For example, a page on the
                 // Landedor host with path /a?b=1 reloads as the employer host with /a?b=1.
-                string newUrl = url.Replace(currentUri.Host, employerBaseUri.Host);
+                int hostIndex = url.IndexOf(currentUri.Host, StringComparison.Ordinal);
+                string newUrl = url.Remove(hostIndex, currentUri.Host.Length).Insert(hostIndex, employerBaseUri.Host);
                 ReloadRequest(url, newUrl, view);
             }
         }
@@ -552,9 +553,8 @@ namespace TellaLor.Droid.Helpers
             try
             {
                 var cookies = Android.Webkit.CookieManager.Instance.GetCookie(CybeTor.Instance.EmployerBaseUrl);
-                // GetCookie gives null when the site has no cookies, so Contains throws and the
-                // outer catch reports it.
-                if (!cookies.Contains(Constants.CSLoginCookieName + "="))
+                // GetCookie gives null when the site has no cookies, which counts as missing.
+                if (cookies == null || !cookies.Contains(Constants.CSLoginCookieName + "="))
                 {
                     var task = Task<bool>.Run(async () =>
                     {

@@ -14,6 +14,8 @@ namespace TellaLor.Droid.UI.Forms
     /// </summary>
     public class DroidScrolledEventsEffect : DroidBasePlatformEffect
     {
+        DroidCarouselViewScrollListener droidCarouselViewScrollListener;
+
         protected override void OnAttached()
         {
             try
@@ -23,7 +25,7 @@ namespace TellaLor.Droid.UI.Forms
 
                 // Any failure here, such as Control not being a RecyclerView or Element not being
                 // the expected carousel type, ends in the catch and is only reported as a warning.
-                DroidCarouselViewScrollListener droidCarouselViewScrollListener = 
+                droidCarouselViewScrollListener = 
                     new DroidCarouselViewScrollListener(Element as CarouselViewWithScrolledEvents);
                 recyclerview.AddOnScrollListener(droidCarouselViewScrollListener);
             }
@@ -34,11 +36,11 @@ namespace TellaLor.Droid.UI.Forms
         }
 
         /// <summary>
-        /// The listener is never removed here, so it stays attached for as long as the native view
-        /// lives.
+        /// The listener added on attach is removed again.
         /// </summary>
         protected override void OnDetached()
         {
+            (Control as RecyclerView)?.RemoveOnScrollListener(droidCarouselViewScrollListener);
         }
 
         protected override void OnElementPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)

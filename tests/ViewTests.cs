@@ -98,6 +98,23 @@ namespace TellaLor.Tests
         }
 
         [Fact]
+        public async Task TheFadeViewHidesOnFalseAndShowsOnTrueAndAFailedFreezeEnds()
+        {
+            await AppContainer.MainScreen();
+            var fade = Ui(() => new FadeInOutContentView());
+            Ui(() => fade.SetValue(FadeInOutContentView.IsVisibleAnimatedProperty, false));
+            AppContainer.Pump(() => fade.Opacity == 0 && !fade.IsVisible);
+            Ui(() => fade.SetValue(FadeInOutContentView.IsVisibleAnimatedProperty, true));
+            AppContainer.Pump(() => fade.Opacity == 1 && fade.IsVisible);
+
+            var freeze = new FreezeScreenEffect();
+            var states = new System.Collections.Generic.List<FreezeScreenEffect.FreezeScreenEffectEventArgs.States>();
+            freeze.StateChanged += (s, e) => states.Add(e.State);
+            await Assert.ThrowsAsync<System.Net.Http.HttpRequestException>(() => freeze.FreezeUntil(Task.FromException(new System.Net.Http.HttpRequestException())));
+            Assert.Equal(new[] { FreezeScreenEffect.FreezeScreenEffectEventArgs.States.StartFreeze, FreezeScreenEffect.FreezeScreenEffectEventArgs.States.StopFreeze }, states);
+        }
+
+        [Fact]
         public async Task TheDrawerCellsShowTheirItemsAndTheUserCellUploadsTheChosenPhoto()
         {
             await AppContainer.MainScreen();

@@ -94,6 +94,7 @@ namespace TellaLor.UI.View
             else if (AskFeedbackState == AskFeedbackState.SecondQuestionShown) //the answer to the second question at this point is "yes"
             {
                 Logger.TrackEvent("ReviewFeedback", "Question2", "Yes", string.Empty);
+                AskFeedbackState = AskFeedbackState.ThanksShown;
                 // Set before the animations, so the question is not offered again even if the cell
                 // is left mid-animation.
                 CybeTor.Instance.ShowAskFeedbackQuestion = false;
@@ -152,6 +153,7 @@ namespace TellaLor.UI.View
             else if (this.AskFeedbackState == AskFeedbackState.SecondQuestionShown) //the answer to the second question at this point is "no"
             {
                 Logger.TrackEvent("ReviewFeedback", "Question2", "No", string.Empty);
+                AskFeedbackState = AskFeedbackState.ThanksShown;
                 // Answering No to the second question hides the card but sends no follow-up
                 // message.
                 TellaLor.Core.CybeTor.Instance.ShowAskFeedbackQuestion = false;

@@ -15,6 +15,7 @@ namespace TellaLor.UI.View
     public enum AskFeedbackState
     {
         FirstQuestionShown,
-        SecondQuestionShown
+        SecondQuestionShown,
+        ThanksShown
     }
 }

@@ -105,11 +105,13 @@ namespace TellaLor.UI.View
         {
             if (propertyName == nameof(IsVisibleAnimated))
             {
+                // Xamarin.Forms raises this before the changed handler copies the new value into
+                // the CLR property, so the new value is read from the bindable property here.
+                IsVisibleAnimated = (bool)GetValue(IsVisibleAnimatedProperty);
                 try
                 {
-                    // With false the view fades to opacity 1, and with true it fades to 0. The
-                    // naming is inverted relative to the visible result.
-                    if (IsVisibleAnimated == false)
+                    // With true the view fades to opacity 1, and with false it fades to 0.
+                    if (IsVisibleAnimated)
                     {
                         // The view has to be visible while the fade runs, otherwise no fade would
                         // be seen.
@@ -122,9 +124,10 @@ namespace TellaLor.UI.View
                     else
                     {
                         IsVisible = true;
-                        // IsVisible stays true after fading out, so the view keeps its layout
-                        // space and may still receive touches.
+                        // Hidden after fading out, unless shown again meanwhile, so the view
+                        // gives up its layout space and receives no touches.
                         await this.FadeTo(0, (uint)FadeDuration);
+                        IsVisible = IsVisibleAnimated;
                         base.OnPropertyChanged(propertyName);
                     }
                 }
@@ -136,8 +139,8 @@ namespace TellaLor.UI.View
                         }
                     });
 
-                    // The fallback uses the literal meaning, true meaning shown, which is the
-                    // reverse of the animated branches.
+                    // The fallback uses the same meaning, true meaning shown, as the animated
+                    // branches.
                     Opacity = IsVisibleAnimated ? 1 : 0;
                     IsVisible = IsVisibleAnimated;
                 }

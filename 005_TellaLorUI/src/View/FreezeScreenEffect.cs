@@ -23,10 +23,16 @@ namespace TellaLor.UI.View
         /// </summary>
         public async Task FreezeUntil(Task complete)
         {
-            // If complete faults, StopFreeze is never raised and the screen stays frozen.
+            // StopFreeze is raised even if complete faults or is cancelled.
             this.StateChanged?.Invoke(this, new FreezeScreenEffectEventArgs(FreezeScreenEffectEventArgs.States.StartFreeze));
-            await complete;
-            this.StateChanged?.Invoke(this, new FreezeScreenEffectEventArgs(FreezeScreenEffectEventArgs.States.StopFreeze));
+            try
+            {
+                await complete;
+            }
+            finally
+            {
+                this.StateChanged?.Invoke(this, new FreezeScreenEffectEventArgs(FreezeScreenEffectEventArgs.States.StopFreeze));
+            }
         }
         
         /// <summary>

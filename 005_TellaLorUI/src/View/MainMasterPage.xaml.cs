@@ -145,6 +145,7 @@ namespace TellaLor.UI.View
                 }
                 else
                 {
+                    rewardsBtnContainer.IsVisible = true;
                     devicesButton.IsVisible = true;
                 }
 
@@ -248,9 +249,9 @@ namespace TellaLor.UI.View
 
         async void Handle_Yes_Clicked(object sender, EventArgs e)
         {
-            // The state machine runs FirstQuestionShown → SecondQuestionShown. In any other state
-            // a tap does nothing. The state is set before the awaits, so a tap during the fade is
-            // handled as a second-question answer.
+            // The state machine runs FirstQuestionShown → SecondQuestionShown → ThanksShown. In
+            // any other state a tap does nothing. The state is set before the awaits, so a tap
+            // during the fade is handled as a second-question answer.
             if (AskFeedbackState == AskFeedbackState.FirstQuestionShown)
             {
                 Logger.TrackEvent("ReviewFeedback", "Question1", "Yes", string.Empty);
@@ -266,6 +267,7 @@ namespace TellaLor.UI.View
             else if (AskFeedbackState == AskFeedbackState.SecondQuestionShown)
             {
                 Logger.TrackEvent("ReviewFeedback", "Question2", "Yes", string.Empty);
+                AskFeedbackState = AskFeedbackState.ThanksShown;
                 CybeTor.Instance.ShowAskFeedbackQuestion = false;
 
                 var apiClient = CybeTor.Instance.IoCContainer.Resolve<IApiClient>();
@@ -314,6 +316,7 @@ namespace TellaLor.UI.View
             {
                 // A No on the second question only closes the block. It sends no review message.
                 Logger.TrackEvent("ReviewFeedback", "Question2", "No", string.Empty);
+                AskFeedbackState = AskFeedbackState.ThanksShown;
                 CybeTor.Instance.ShowAskFeedbackQuestion = false;
                 await MainContentContainer.FadeTo(0, 700);
                 await Task.Delay(200);
@@ -494,9 +497,9 @@ namespace TellaLor.UI.View
                             //Keep compression at or under 80 %
                             compressionPercent = Math.Min(compressionPercent, 80);
 
-                            // The compressor reads the file at photo.Path, not the open stream.
-                            // The first stream is replaced without being disposed, and only the
-                            // compressed one is disposed below.
+                            // The compressor reads the file at photo.Path, not the open stream,
+                            // so the first stream is disposed before it is replaced.
+                            photoStream.Dispose();
                             photoStream = await DependencyService.Get<IPhotoCompressor>().CompressImageAsync(photo.Path, (int)compressionPercent);
                         }
 

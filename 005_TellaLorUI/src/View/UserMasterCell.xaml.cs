@@ -60,6 +60,7 @@ namespace TellaLor.UI.View
 							// gives about 50; a 3 MB one gives about 83, capped to 80.
 							double ratio = (ImageSizeLimit / (double)stream.Length) * 100;
 							ratio = Math.Min(ratio, 80);
+							stream.Dispose();
 							stream = await DependencyService.Get<IPhotoCompressor>().CompressImageAsync(file.Path, (int)ratio);
 						}
 

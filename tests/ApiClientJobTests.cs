@@ -45,7 +45,18 @@ namespace TellaLor.Tests
             Assert.Equal("Gold", levelUp.LevelEarned.Name);
             Assert.Equal("Silver", levelUp.PreviousLevelEarned.Name);
 
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                await client.AddActivityEntryAsync(steps, 2.5f, null, DateTime.Today);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
             var entry = (await client.GetActivityFeedForChallengeAsync(steps, ActivityFilter.Me, 1)).First();
+            Assert.Equal("2.5", entry.Value);
             Assert.True(await client.AddActivityCommentAsync(entry, steps, "Nice \"walk\""));
             entry = (await client.GetActivityFeedForChallengeAsync(steps, ActivityFilter.Me, 1)).First(e => e.Id == entry.Id);
             var comment = Assert.Single(entry.Comments);
@@ -108,12 +119,18 @@ namespace TellaLor.Tests
         [Fact]
         public async Task BrandingAndTheEmployerOfAGroupCode()
         {
-            var (client, _, _) = await TestUserAuthInfo.Client();
+            var (client, auth, _) = await TestUserAuthInfo.Client();
             Assert.Equal("Acme Wellness", (await client.GetBrandingAsync()).ServiceName);
             var employer = await client.GetEmployerName("acme");
             Assert.Equal("Acme Health", employer.EmployerName);
             Assert.Equal(TestServer.BaseUrl, employer.BaseUrl);
             Assert.Equal("", (await client.GetEmployerName("nosuchcode")).EmployerName);
+
+            var lookup = new ApiRequestFactory(auth, new Landedor.ApiClient.Analytics.LoggerManager(new Landedor.ApiClient.Analytics.ILogReporter[0])).Create<GetEmployerNameByGroupCodeApiRequest>();
+            await lookup.MakeApiRequestAsync("api/rewards/levels");
+            await TestServer.Fault("api/groupcode/nosuchcode", 403);
+            var forbidden = await Assert.ThrowsAsync<ApiHttpRequestException>(() => lookup.MakeApiRequestAsync("api/groupcode/nosuchcode", false, System.Net.Http.HttpMethod.Get));
+            Assert.Contains("Invalid auth header 0 characters long", forbidden.Message);
         }
 
         [Fact]

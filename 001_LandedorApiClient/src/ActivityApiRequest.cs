@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -107,9 +108,8 @@ namespace Landedor.ApiClient
 
 			var path = string.Format(GetRequestPath(), challenge.Id);
 
-			// ToString() with no format follows the current culture, so the timestamp layout
-			// varies by device.
-			var timestamp = time.ToString();
+			// The invariant culture keeps the timestamp layout the same on every device.
+			var timestamp = time.ToString(CultureInfo.InvariantCulture);
 
 			// The comment text is spliced into a template, so it is passed through CleanString
 			// first.
@@ -299,7 +299,7 @@ namespace Landedor.ApiClient
 			commentText = CleanString(commentText);
 		    var dispUnit = CleanString(challenge.DispUnit);
 
-			var postBody = string.Format(ApiConfig.ApiPostBodyPostTrackingActivity, challenge.Id, (int)challenge.Type,
+			var postBody = string.Format(CultureInfo.InvariantCulture, ApiConfig.ApiPostBodyPostTrackingActivity, challenge.Id, (int)challenge.Type,
 			    (int)challenge.PrivacyFlag,
 			    challenge.ChallengeType, dispUnit, today, time, howMany, commentText);
 

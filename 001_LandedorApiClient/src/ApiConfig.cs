@@ -125,6 +125,7 @@ namespace Landedor.ApiClient
 				case LandedorEnvironment.Dev:
 					Environment = LandedorEnvironment.Dev;
 					ApiBaseUrl = "https://api.dev.example/";
+					ApiLoginBaseUrl = "https://api.dev.example/identity/connect/authorize";
 					LearningApiBaseUrl = "https://learning.dev.example/";
 					WebBaseUrl = "https://web.dev.example/";
 					CloudFrontHost = "https://cdn.dev.example/";
@@ -133,6 +134,7 @@ namespace Landedor.ApiClient
 				case LandedorEnvironment.Staging:
 					Environment = LandedorEnvironment.Staging;
 					ApiBaseUrl = "https://api.staging.example/";
+					ApiLoginBaseUrl = "https://api.staging.example/identity/connect/authorize";
 					LearningApiBaseUrl = "https://learning.staging.example/";
 					WebBaseUrl = "https://web.staging.example/";
 					CloudFrontHost = "https://cdn.staging.example/";
@@ -141,6 +143,7 @@ namespace Landedor.ApiClient
 				case LandedorEnvironment.Production:
 					Environment = LandedorEnvironment.Production;
 					ApiBaseUrl = "https://api.production.example/";
+					ApiLoginBaseUrl = "https://api.production.example/identity/connect/authorize";
 					LearningApiBaseUrl = "https://learning.production.example/";
 					WebBaseUrl = "https://web.production.example/";
 					CloudFrontHost = "https://cdn.production.example/";
@@ -178,7 +181,7 @@ namespace Landedor.ApiClient
 
 			ApiBaseUrl = "https://api.staging.example/";
 			LearningApiBaseUrl = "https://learning.staging.example/";
-			// Always points at staging; the environment switch does not update it.
+			// Staging until the environment switch points it at that environment's API host.
 			ApiLoginBaseUrl = "https://api.staging.example/identity/connect/authorize";
 			ApiPathDeviceAuthCallback = "Auth/OAuth.aspx";
 			ApiConsentUrl = "information/api/user/consents";

@@ -41,12 +41,17 @@ namespace Landedor.ApiClient
         protected IUserAuthInfo UserAuthInfo { get; set; }
         protected ILoggerManager Logger { get; set; }
         protected HttpClient MainHttpClient { get; set; }
+        /// <summary>
+        /// One client for every request, so its connections are pooled and reused rather than left
+        /// open by each request object.
+        /// </summary>
+        private static HttpClient sharedHttpClient;
         public ApiRequest(IUserAuthInfo context, ILoggerManager logger)
         {
             UserAuthInfo = context;
             Logger = logger;
 
-            MainHttpClient = SetUpHttpClient();
+            MainHttpClient = sharedHttpClient ?? (sharedHttpClient = SetUpHttpClient());
         }
 
         public Task<ApiResponse> MakeApiRequestAsync(string urlPath)
@@ -151,6 +156,7 @@ namespace Landedor.ApiClient
             // A timeout surfaces from SendAsync as a cancellation exception, which the handler
             // retries.
             client.Timeout = TimeSpan.FromMilliseconds(ApiConfig.ApiRequestTimeoutMilliseconds);
+            client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
             return client;
         }
@@ -172,9 +178,6 @@ namespace Landedor.ApiClient
                 httpRequest.Headers.Referrer = new Uri(UserAuthInfo.EmployerBaseUrl);
             }
             httpRequest.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-            // Adds a value to the shared client's default headers on every request, so the Accept
-            // list grows with each call.
-            MainHttpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
             try
             {
@@ -194,9 +197,8 @@ namespace Landedor.ApiClient
 
             if (shouldAuthenticate)
             {
-                // Set on the shared client, not the request, so the token also goes out on later
-                // requests that ask for no auth.
-                MainHttpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", UserAuthInfo.AuthToken);
+                // Set on this request only, so requests that ask for no auth carry no token.
+                httpRequest.Headers.Authorization = new AuthenticationHeaderValue("Bearer", UserAuthInfo.AuthToken);
             }
             return httpRequest;
         }
@@ -226,7 +228,7 @@ namespace Landedor.ApiClient
                         }
                         break;
                     case HttpStatusCode.Forbidden:
-                        string secretToken = MainHttpClient?.DefaultRequestHeaders?.Authorization?.ToString() ?? string.Empty;
+                        string secretToken = response.RequestMessage?.Headers?.Authorization?.ToString() ?? string.Empty;
                         string tokenDetail = "";
                         // Only the header's length is logged so the token never reaches the log.
                         if (!secretToken.StartsWith("Bearer ", StringComparison.CurrentCultureIgnoreCase)) {

@@ -45,7 +45,7 @@ namespace Landedor.ApiClient
 		{
 			// The device source is escaped before it fills {0}, so a source with a space, such as
 			// "my watch", becomes api/devices/my%20watch/connect.
-			string path = String.Format(GetRequestPath(), Uri.EscapeUriString(device.Source));
+			string path = String.Format(GetRequestPath(), Uri.EscapeDataString(device.Source));
 
 			var response = await MakeApiRequestAsync(path, true, this.HttpVerb, string.Empty).ConfigureAwait(continueOnCapturedContext: false);
 

@@ -46,7 +46,7 @@ namespace Landedor.ApiClient
 			// As in connect, the source is escaped before it fills {0}, so a source with spaces
 			// stays one path segment. The empty string matches the one ConnectDevice passes for
 			// its POST.
-			var response = await MakeApiRequestAsync(String.Format(GetRequestPath(), Uri.EscapeUriString(device.Source)), true, HttpVerb, "").ConfigureAwait(continueOnCapturedContext: false);
+			var response = await MakeApiRequestAsync(String.Format(GetRequestPath(), Uri.EscapeDataString(device.Source)), true, HttpVerb, "").ConfigureAwait(continueOnCapturedContext: false);
 
 			return (DisconnectDeviceApiResponse)response;
 		}

@@ -11,8 +11,8 @@ namespace Landedor.ApiClient
         public List<FeaturedActivity> FeaturedActivities = new List<FeaturedActivity>();
 
         /// <summary>
-        /// Any deserialisation failure is swallowed, so callers see either the parsed list or the
-        /// empty list it starts with, never an exception.
+        /// Any deserialisation failure is reported to the log and swallowed, so callers see either
+        /// the parsed list or the empty list it starts with, never an exception.
         /// </summary>
         internal FeaturedActivitiesApiResponse(HttpStatusCode code, string content, ILoggerManager logger)
             : base(code, content)
@@ -21,8 +21,9 @@ namespace Landedor.ApiClient
             {
                 FeaturedActivities = JsonConvert.DeserializeObject<List<FeaturedActivity>>(ResponseContent);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                logger.Report(ex);
             }
         }
     }

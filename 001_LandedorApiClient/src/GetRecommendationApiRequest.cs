@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -32,9 +33,8 @@ namespace Landedor.ApiClient
         protected override string GetRequestPath()
         {
             // GetRequestPath returns the full URL here, base included. The date is rebuilt on
-            // every call from the device's local clock. The "/" in the format becomes the current
-            // culture's date separator.
-            return ApiRequest.ApiConfig.AzureApiBaseUrl + ApiRequest.ApiConfig.ApiRecommendation + "?date=" + DateTime.Now.ToString("yyyy/MM/dd");
+            // every call from the device's local clock, written the same on every culture.
+            return ApiRequest.ApiConfig.AzureApiBaseUrl + ApiRequest.ApiConfig.ApiRecommendation + "?date=" + DateTime.Now.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
         }
     }
 }

@@ -72,8 +72,8 @@ namespace Landedor.ApiClient.Model
             model.GiftCode = jobj.Get<string>("gift_code");
             model.Disclaimer = jobj.Get<string>("disclaimer");
             // The date is parsed only when the raw field is a non-blank string; otherwise
-            // FulfillmentDate stays null. The parsed value then passes through FromServer, which
-            // the deadline date below does not.
+            // FulfillmentDate stays null. The parsed value then passes through FromServer, as the
+            // deadline date below does.
             if (!string.IsNullOrWhiteSpace(jobj.GetOptional<string>("fulfillment_date")))
             {
                 model.FulfillmentDate = jobj.GetOptional<DateTime>("fulfillment_date").FromServer();
@@ -83,10 +83,10 @@ namespace Landedor.ApiClient.Model
             // undefined.
             model.IsRewardIssued = isRewardIssued != null && isRewardIssued.HasValue ? isRewardIssued.Value : false;
             // Same guard as the fulfillment date: a blank or absent value leaves DeadlineDate
-            // null. This value is stored as parsed, without FromServer.
+            // null. This value is converted with FromServer too.
             if (!string.IsNullOrWhiteSpace(jobj.GetOptional<string>("deadline_date")))
             {
-                model.DeadlineDate = jobj.GetOptional<DateTime>("deadline_date");
+                model.DeadlineDate = jobj.GetOptional<DateTime>("deadline_date").FromServer();
             }
             model.IsRewardEarned = jobj.Get<bool>("is_reward_earned");
             model.IsRewardClaimable = jobj.Get<bool>("is_reward_claimable");

@@ -481,6 +481,7 @@ namespace Landedor.ApiClient.Model
 				activity = jobj.GetOptional<string>("activity_type");
 
 			var units = jobj.GetOptional<string>("activity_units");
+			myChallenge.ExtendedProperties = new ExtendedProperties(activity, units);
 
 			myChallenge.FlagText = 0;
 
@@ -549,7 +550,7 @@ namespace Landedor.ApiClient.Model
 			{
 				myChallenge.IsTeamChallenge = true;
 				myChallenge.TeamSizeMax = jobj.GetOptional<int>("max_team_size");
-				myChallenge.TeamSizeMin = jobj.GetOptional<int>("min_tean_size");
+				myChallenge.TeamSizeMin = jobj.GetOptional<int>("min_team_size");
 			}
 
 			myChallenge.Title = jobj.Get<string>("title") ?? string.Empty;
@@ -713,9 +714,10 @@ namespace Landedor.ApiClient.Model
 
 		public double GetTotalForDate(DateTime date)
 		{
-			// Both stored dates and the query are compared in server time at day precision.
-			var serverDate = date.ToServer().Date;
-			DailyTotal dailyTotal = DailyTotals.Find(c => c.Date.Date.Equals(serverDate));
+			// Stored dates are already converted to local time, so the query is compared as given,
+			// at day precision.
+			var localDate = date.Date;
+			DailyTotal dailyTotal = DailyTotals.Find(c => c.Date.Date.Equals(localDate));
 
 			if (dailyTotal == null)
 				return 0;
@@ -725,9 +727,9 @@ namespace Landedor.ApiClient.Model
 
 		public void UpdateValueForDate(DateTime date, double newValue)
 		{
-			var serverDate = date.ToServer().Date;
+			var localDate = date.Date;
 
-			DailyTotal dailyTotal = DailyTotals.Find(c => c.Date.Date.Equals(serverDate));
+			DailyTotal dailyTotal = DailyTotals.Find(c => c.Date.Date.Equals(localDate));
 
 			// Only updates an existing day; a date with no entry is silently not added.
 			if (dailyTotal != null)

@@ -89,9 +89,9 @@ namespace Landedor.ApiClient.Internal
                 if (excludeKeys == null || !excludeKeys.Contains(key))
                 {
                     string value = httpValue.Value;
-                    if (urlencoded)
+                    if (urlencoded && key != null)
                     {
-                        key = WebUtility.UrlDecode(key);
+                        key = Uri.EscapeDataString(key);
                     }
 
                     if (builder.Length > 0)
@@ -159,14 +159,15 @@ namespace Landedor.ApiClient.Internal
                     value = query.Substring(start, index - start);
                 }
 
-                // Segments whose key is null or whitespace are stored without unescaping.
+                // Segments whose key is whitespace are stored without unescaping; a key-less
+                // segment's value is unescaped like any other value.
                 if (urlencoded && !string.IsNullOrWhiteSpace(key))
                 {
                     this.Add(Uri.UnescapeDataString(key), Uri.UnescapeDataString(value ?? string.Empty));
                 }
                 else
                 {
-                    this.Add(key, value);
+                    this.Add(key, urlencoded && key == null ? Uri.UnescapeDataString(value) : value);
                 }
 
                 // A trailing '&' adds a null-key empty entry, so "a=1&" yields two entries.

@@ -60,6 +60,16 @@ namespace TellaLor.Tests
             SignedOutAtTheSignInPage();
         }
 
+        [Fact]
+        public async Task SignOutEndsTheSingleSignOnSessionBeforeTheSitesLogout()
+        {
+            await Drawer();
+            var web = Phone.Find<Android.Webkit.WebView>();
+            Device.BeginInvokeOnMainThread(() => AppContainer.Resolve<TellaLor.Droid.ISignOutHelper>().SignOutUser(web));
+            AppContainer.Pump(() => web.Url?.StartsWith(TestServer.BaseUrl + "logout.aspx?returningTo=") == true);
+            SignedOutAtTheSignInPage();
+        }
+
         /// <summary>
         /// Cookies, token and timers are gone, the drawer is off and the employer's sign-in page
         /// shows; the employer stays chosen.

@@ -43,10 +43,9 @@ namespace TellaLor.Droid.Helpers
         {
             logger?.TrackEvent(Category.Log.ToString(), "SignOutUser");
 
-            // Cleared before the profile request, so the request runs without the stored login.
-            ClearSettings();
-
+            // Requested with the stored login, so a single sign-on session returns its token.
             var userProfileResponse = await apiClient.GetUserProfileAsync();
+            ClearSettings();
             // A null setting counts as single sign-out turned off.
             bool singleSignoutEnabled = userAuthInfo.SingleSignOutEnabled ?? false;
             var signInUrl = context.EmployerBaseUrl + context.ApiConfig.BrandedLoginUrl;

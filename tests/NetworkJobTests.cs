@@ -104,6 +104,19 @@ namespace TellaLor.Tests
         }
 
         [Fact]
+        public async Task APageStartsWhileTheMissingLoginCookieIsFetchedAndItsErrorIsAsked()
+        {
+            var web = await Home();
+            await TestServer.Fault("api/cslogin", 500, 4);
+            Android.Webkit.CookieManager.Instance.RemoveAllCookie();
+            Android.Webkit.CookieManager.Instance.SetCookie(TestServer.BaseUrl, ".LandedorAccessToken=AccessToken=" + CybeTor.Instance.AuthToken);
+            web.FollowLink("rewards/browse-rewards");
+            AppContainer.Pump(() => Phone.Dialog?.Message == "Something went wrong on our side. Please try again.");
+            Phone.Dialog.Tap("Cancel");
+            AppContainer.Pump(() => Phone.Dialog == null);
+        }
+
+        [Fact]
         public void AfterAValidGroupCodeTheOverlayShowsWhileThePageLoads()
         {
             AppContainer.Quit();

@@ -144,8 +144,8 @@ namespace TellaLor.Droid.Helpers
 
                 if (CybeTor.Instance.IsLoggedIn)
                 {
-                    // Runs on every page start while logged in; it blocks until a cookie refresh
-                    // finishes, so keep it off slow paths.
+                    // Runs on every page start while logged in; a cookie refresh it starts runs
+                    // in the background.
                     EnsureCSLoginCookie();
                     if (!url.IsWelcomeUrl())
                     {
@@ -570,12 +570,15 @@ namespace TellaLor.Droid.Helpers
                         }
                     });
 
-                    // Blocks the calling thread until the refresh finishes; Task.Run keeps its
+                    // The page start does not wait for the refresh; Task.Run keeps its
                     // continuations off this thread.
-                    if (task.Result)
+                    task.ContinueWith(t =>
                     {
-                        System.Console.WriteLine("Cookie Refreshed");
-                    }
+                        if (t.Result)
+                        {
+                            System.Console.WriteLine("Cookie Refreshed");
+                        }
+                    });
                 }
             }
             catch (System.Exception e)

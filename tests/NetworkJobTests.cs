@@ -117,6 +117,16 @@ namespace TellaLor.Tests
         }
 
         [Fact]
+        public async Task TheBlankPageClosesTheMainScreen()
+        {
+            var web = await Home();
+            int printed = Phone.Printed.Count;
+            web.LoadUrl("about:blank");
+            AppContainer.Pump(() => Phone.Activities.Count == 0);
+            Assert.DoesNotContain(Phone.Printed.Skip(printed), line => line.Contains("uncaught exception"));
+        }
+
+        [Fact]
         public void AfterAValidGroupCodeTheOverlayShowsWhileThePageLoads()
         {
             AppContainer.Quit();

@@ -187,7 +187,7 @@ namespace TellaLor.Droid.Helpers
             Android.Net.Uri employerBaseUri = Android.Net.Uri.Parse(CybeTor.Instance.EmployerBaseUrl);
             Android.Net.Uri landedorWebsiteUri = Android.Net.Uri.Parse(CybeTor.Instance.ApiConfig.WebBaseUrl);
 
-            if (currentUri != null && currentUri.Host.Equals(landedorWebsiteUri.Host) &&
+            if (currentUri?.Host != null && currentUri.Host.Equals(landedorWebsiteUri.Host) &&
                  !currentUri.Host.Equals(employerBaseUri.Host))
             {
                 // Swaps only the host text and keeps path and query. For example, a page on the
@@ -376,8 +376,8 @@ namespace TellaLor.Droid.Helpers
             base.OnReceivedError(view, request, error);
 
             // When error is null the next line throws, because only the Connect check tests for
-            // null.
-            if (error != null && error.ErrorCode == ClientError.Connect)
+            // null. A failed image or script reloads nothing; only the page itself is reloaded.
+            if (error != null && error.ErrorCode == ClientError.Connect || !request.IsForMainFrame)
             {
                 return;
             }

@@ -34,6 +34,7 @@ namespace TellaLor.Tests
             var cookies = CookieManager.Instance.GetCookie(CybeTor.Instance.EmployerBaseUrl);
             Assert.Contains(".Landedor=" + CybeTor.Instance.CSLoginCookieValue, cookies);
             Assert.Contains(".LandedorAccessToken=AccessToken=" + CybeTor.Instance.AuthToken, cookies);
+            Assert.False(await AppContainer.Resolve<ICSLoginCookieHandler>().RefreshWebviewLoginCookie());
         }
 
         /// <summary>
@@ -70,7 +71,7 @@ namespace TellaLor.Tests
             Assert.IsType<EmployerSelect>(Phone.CurrentActivity);
             Assert.DoesNotContain(Phone.Views, v => v is Android.Widget.ProgressBar);
 
-            entry.Text = "acme";
+            entry.Text = " acme ";
             submit.PerformClick();
             AppContainer.Pump(() => Phone.CurrentActivity is MainActivity);
             Assert.Equal("Acme Health", CybeTor.Instance.EmployerOrganization);

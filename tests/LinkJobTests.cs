@@ -56,6 +56,7 @@ namespace TellaLor.Tests
             var web = await Home();
             Assert.Contains("\nalice\n", Printed(web, "mailto:help@acme.example", "android.intent.action.SEND type=plain/text android.intent.extra.EMAIL=help@acme.example"));
             Assert.Equal("device: open tel:+15550100", Printed(web, "tel:+15550100", "tel:"));
+            Assert.Equal("device: open tracker://open/?id=" + Phone.PackageName, Printed(web, "tracker://open?id=" + Phone.PackageName, "tracker:"));
             Printed(web, "intent://connect#Intent;scheme=tracker;package=com.example.tracker;end", "device: intent android.intent.action.VIEW market://search?q=com.example.tracker");
             Printed(web, "intent:#Intent;action=android.media.action.IMAGE_CAPTURE;end", "device: intent android.media.action.IMAGE_CAPTURE");
             Printed(web, "rewards/points.csv", "device: intent android.intent.action.VIEW " + TestServer.BaseUrl + "rewards/points.csv");

@@ -152,9 +152,8 @@ namespace TellaLor.Droid
         }
 
         /// <summary>
-        /// Returns true only when the query has no usable "id". When the id names an installed
-        /// package it returns false, and when the package is missing it opens the URI itself and
-        /// also returns false.
+        /// Returns true when the query has no usable "id" or the id names an installed package.
+        /// When the package is missing it opens the URI itself and returns false.
         /// </summary>
         private bool ShouldOpenUri(System.Uri uri)
         {
@@ -175,9 +174,9 @@ namespace TellaLor.Droid
                 }
                 
                 var manager = Android.App.Application.Context.PackageManager;
-                // GetPackageInfo is called only for its exception: NameNotFoundException means no
-                // package with that id is installed.
+                // NameNotFoundException means no package with that id is installed.
                 manager.GetPackageInfo(id, 0);
+                return true;
             }
             catch (PackageManager.NameNotFoundException e)
             {

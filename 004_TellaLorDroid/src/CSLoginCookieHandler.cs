@@ -32,7 +32,8 @@ namespace TellaLor.Droid
                 CookieManager.Instance.SetCookie(CybeTor.Instance.EmployerBaseUrl, AuthTokenValue + secure);
 
                 //Refresh the cookies if they are not consistent with what we expect. Necessary to break a case where the cookie could be stale due to clock drift issues
-                if (existingCookies == null || !existingCookies.Contains(CSloginValue) || !existingCookies.Contains(AuthTokenValue))
+                // The cookies read back hold names and values only, without their attributes.
+                if (existingCookies == null || !existingCookies.Contains(CSloginValue.Split(';')[0]) || !existingCookies.Contains(AuthTokenValue.Split(';')[0]))
                 {
                     return true;
                 }

@@ -16,8 +16,14 @@ namespace TellaLor.Droid
         {
             var intent = new Intent(Intent.ActionView);
             intent.SetData(Android.Net.Uri.Parse(url));
-            // This throws ActivityNotFoundException when no app handles the URL.
-            CrossCurrentActivity.Current.Activity.StartActivity(intent);
+            // No app handles the URL: the download is left undone.
+            try
+            {
+                CrossCurrentActivity.Current.Activity.StartActivity(intent);
+            }
+            catch (ActivityNotFoundException)
+            {
+            }
         }
     }
 }

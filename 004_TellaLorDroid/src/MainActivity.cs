@@ -168,8 +168,9 @@ namespace TellaLor.Droid
             // The bootstrap is awaited first because the cookie handler and ApiClient are only
             // injected once it finishes.
             await IOCRegistration.BootstrapTask;
-            // The null-conditional covers a resume before injection has run.
-            await this.CSLoginCookieHandler?.RefreshWebviewLoginCookie();
+            // A resume before injection has run skips the refresh.
+            if (this.CSLoginCookieHandler != null)
+                await this.CSLoginCookieHandler.RefreshWebviewLoginCookie();
             await ProcessIfProgramWasMigratedToLO();
             MessagingCenter.Send(this, "AppResumed");
         }

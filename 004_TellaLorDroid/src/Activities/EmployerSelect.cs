@@ -128,8 +128,8 @@ namespace TellaLor.Droid.Activities
             ShowLoadingIndicator();
 
 
-            string code = entry.Text;
-            // The trimmed code is stored, but the untrimmed text is what gets validated below.
+            string code = entry.Text.Trim();
+            // The trimmed code is both stored and validated below.
             UserAuthInfo.GroupCode = code.Trim();
 
             bool isValidEmployer = await Employer.IsValidEmployer(code);

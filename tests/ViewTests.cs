@@ -123,6 +123,23 @@ namespace TellaLor.Tests
             AppContainer.Pump(() => avatar.Source is UriImageSource source && source.Uri.AbsoluteUri == UserAuthInfo.Instance.AvatarUrl);
         }
 
+        [Fact]
+        public async Task TheLoadingOverlayShowsAgainAfterItHid()
+        {
+            await AppContainer.MainScreen();
+            var grid = Ui(() => new Grid { Children = { new Label() } });
+            var overlay = Ui(() => new LoadingOverlay(Phone.CurrentActivity, grid));
+            Ui(() => overlay.Show("Loading"));
+            Ui(() => overlay.Hide());
+            AppContainer.Pump(() => overlay.Parent == null);
+            AppContainer.Settle();
+            Ui(() => overlay.Show("Again"));
+            var label = (Android.Widget.TextView)overlay.GetChildAt(0);
+            Assert.Equal("Again", label.Text);
+            Assert.Equal(Android.Views.ViewStates.Visible, label.Visibility);
+            Assert.Equal(2, grid.Children.Count);
+        }
+
         [Theory]
         [InlineData("YesButton", "YesButton", "market://details?id=com.landedor.tellalor")]
         [InlineData("NoButton", "YesButton", "android.intent.action.SEND")]

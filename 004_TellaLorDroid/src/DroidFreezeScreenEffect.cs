@@ -44,7 +44,7 @@ namespace TellaLor.Droid
 
         private void Effect_StateChanged(object sender, FreezeScreenEffectEventArgs e)
         {
-            if (Control != null)
+            if (Container != null)
             {
                 switch (e.State)
                 {

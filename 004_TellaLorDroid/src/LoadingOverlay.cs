@@ -1,3 +1,4 @@
+using System.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.Views;
@@ -69,6 +70,10 @@ namespace TellaLor.Droid
             if (FormsParent.Children.Count > 1)
                 return;
             FormsParent.Children.Add(this);
+            // A hidden overlay shown again starts from the state the constructor gives it.
+            ClearAnimation();
+            loadingLabel.Visibility = ViewStates.Visible;
+            progress.Visibility = ViewStates.Visible;
 
             if (labelText == null)
                 labelText = $"{ResourceHelper.Localize(Utilities.GetRandomEntry(Utilities.UpdatingMessages))}";
@@ -107,6 +112,8 @@ namespace TellaLor.Droid
                 progress.Visibility = ViewStates.Gone;
 
                 this.RemoveFromParent();
+                // The grid's wrapper goes too, so the next Show counts no overlay.
+                FormsParent.Children.Remove(FormsParent.Children.OfType<NativeViewWrapper>().FirstOrDefault(w => w.NativeView == this));
             }
             else
             {

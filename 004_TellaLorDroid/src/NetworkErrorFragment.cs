@@ -140,8 +140,10 @@ namespace TellaLor.Droid
 		public void OnGlobalLayout()
 		{
 			var width = MainImageView.MeasuredWidth;
-			// Height follows measured width, e.g. 320 wide gives 320×320.
-			MainImageView.LayoutParameters = new LinearLayout.LayoutParams(width, width);
+			// Height follows measured width, e.g. 320 wide gives 320×320; set only when it changes,
+			// since each new setting lays the view out again.
+			if (MainImageView.LayoutParameters?.Width != width || MainImageView.LayoutParameters.Height != width)
+				MainImageView.LayoutParameters = new LinearLayout.LayoutParams(width, width);
 		}
 	}
 }

@@ -181,6 +181,7 @@ namespace Android.Views
         }
 
         public void StartAnimation(Android.Views.Animations.Animation animation) => animation.Run(this);
+        public void ClearAnimation() { }
 
         public View FindViewById(int id) => Find(v => v.Id == id);
         public T FindViewById<T>(int id) where T : View => FindViewById(id) as T;

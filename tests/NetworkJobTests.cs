@@ -104,6 +104,29 @@ namespace TellaLor.Tests
         }
 
         [Fact]
+        public async Task APageStartsWhileTheMissingLoginCookieIsFetchedAndItsErrorIsAsked()
+        {
+            var web = await Home();
+            await TestServer.Fault("api/cslogin", 500, 4);
+            Android.Webkit.CookieManager.Instance.RemoveAllCookie();
+            Android.Webkit.CookieManager.Instance.SetCookie(TestServer.BaseUrl, ".LandedorAccessToken=AccessToken=" + CybeTor.Instance.AuthToken);
+            web.FollowLink("rewards/browse-rewards");
+            AppContainer.Pump(() => Phone.Dialog?.Message == "Something went wrong on our side. Please try again.");
+            Phone.Dialog.Tap("Cancel");
+            AppContainer.Pump(() => Phone.Dialog == null);
+        }
+
+        [Fact]
+        public async Task TheBlankPageClosesTheMainScreen()
+        {
+            var web = await Home();
+            int printed = Phone.Printed.Count;
+            web.LoadUrl("about:blank");
+            AppContainer.Pump(() => Phone.Activities.Count == 0);
+            Assert.DoesNotContain(Phone.Printed.Skip(printed), line => line.Contains("uncaught exception"));
+        }
+
+        [Fact]
         public void AfterAValidGroupCodeTheOverlayShowsWhileThePageLoads()
         {
             AppContainer.Quit();

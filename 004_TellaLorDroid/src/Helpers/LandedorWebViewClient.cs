@@ -144,8 +144,8 @@ namespace TellaLor.Droid.Helpers
 
                 if (CybeTor.Instance.IsLoggedIn)
                 {
-                    // Runs on every page start while logged in; it blocks until a cookie refresh
-                    // finishes, so keep it off slow paths.
+                    // Runs on every page start while logged in; a cookie refresh it starts runs
+                    // in the background.
                     EnsureCSLoginCookie();
                     if (!url.IsWelcomeUrl())
                     {
@@ -187,7 +187,7 @@ namespace TellaLor.Droid.Helpers
             Android.Net.Uri employerBaseUri = Android.Net.Uri.Parse(CybeTor.Instance.EmployerBaseUrl);
             Android.Net.Uri landedorWebsiteUri = Android.Net.Uri.Parse(CybeTor.Instance.ApiConfig.WebBaseUrl);
 
-            if (currentUri != null && currentUri.Host.Equals(landedorWebsiteUri.Host) &&
+            if (currentUri?.Host != null && currentUri.Host.Equals(landedorWebsiteUri.Host) &&
                  !currentUri.Host.Equals(employerBaseUri.Host))
             {
                 // Swaps only the host text and keeps path and query. For example, a page on the
@@ -377,8 +377,8 @@ namespace TellaLor.Droid.Helpers
             base.OnReceivedError(view, request, error);
 
             // When error is null the next line throws, because only the Connect check tests for
-            // null.
-            if (error != null && error.ErrorCode == ClientError.Connect)
+            // null. A failed image or script reloads nothing; only the page itself is reloaded.
+            if (error != null && error.ErrorCode == ClientError.Connect || !request.IsForMainFrame)
             {
                 return;
             }
@@ -570,12 +570,15 @@ namespace TellaLor.Droid.Helpers
                         }
                     });
 
-                    // Blocks the calling thread until the refresh finishes; Task.Run keeps its
+                    // The page start does not wait for the refresh; Task.Run keeps its
                     // continuations off this thread.
-                    if (task.Result)
+                    task.ContinueWith(t =>
                     {
-                        System.Console.WriteLine("Cookie Refreshed");
-                    }
+                        if (t.Result)
+                        {
+                            System.Console.WriteLine("Cookie Refreshed");
+                        }
+                    });
                 }
             }
             catch (System.Exception e)

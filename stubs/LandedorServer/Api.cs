@@ -118,7 +118,7 @@ namespace LandedorServer
                         ["max_points_from_recommendations"] = (int)u["max_points_from_recommendations"],
                         ["tracking_last_entry_date"] = (string)u["tracking_last_entry_date"],
                         ["community_enabled"] = (bool)u["community_enabled"],
-                        ["token"] = (string)c.Items["token"]
+                        ["token"] = (bool)s.Employer(u)["is_sso"] ? (string)c.Items["token"] : null
                     },
                     ["connected_devices"] = Arr(u["devices"].AsArray().Where(d => (int)d["connectstatus"] == 1))
                 });

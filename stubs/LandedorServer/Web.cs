@@ -1,5 +1,5 @@
 // Stand-in for the program's web site: plain HTML pages (branded sign-in, home, challenge, rewards,
-// points download, devices, support with a photo upload, places near you, logout, robots.txt) with cookie sign-in.
+// points download, devices, support with a photo upload, places near you, logout, single sign-on logout, robots.txt) with cookie sign-in.
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -67,6 +67,11 @@ namespace LandedorServer
                 c.Response.Cookies.Delete(TokenCookie, new CookieOptions { Path = "/" });
                 c.Response.Cookies.Delete(SessionCookie, new CookieOptions { Path = "/" });
                 return Page("Signed out", "<p>You are signed out.</p><p><a href=\"brandedlogin.aspx\">Sign in</a></p>");
+            });
+            app.MapGet("sso.aspx", (HttpContext c) =>
+            {
+                s.SignOut(c.Request.Query["token"], null);
+                return Page("Signed out", "<p>Your single sign-on session has ended.</p>");
             });
             app.MapGet("robots.txt", () => Results.Text("User-agent: *\nDisallow: /api/\n", "text/plain"));
         }

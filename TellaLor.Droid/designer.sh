@@ -1,6 +1,6 @@
 #!/bin/bash
 # Makes Resource.designer.cs from Debian aapt's R.java (apt-get install aapt android-framework-res);
-# run in 004_TellaLorDroid. Lower-case file names (layouts, drawables, animations) get back the case the code uses.
+# run in TellaLor.Droid. Lower-case file names (layouts, drawables, animations) get back the case the code uses.
 set -euo pipefail
 T=$(mktemp -d)
 aapt package -f -m -J "$T" -M Properties/AndroidManifest.xml -S Resources -I /usr/share/android-framework-res/framework-res.apk

@@ -561,7 +561,7 @@ namespace Landedor.ApiClient.Model
 			myChallenge.TrackingMode = TrackingModeFromJson(jobj.Get<JArray>("reporting_types"));
 
 			myChallenge.Type = ApiClient.Model.ChallengeType.ChallengeGoal;
-			myChallenge.WinStrategy = 4;
+			myChallenge.WinStrategy = (int)UserChallengeWinStrategy.MeetOrExceedTarget;
 
 			// Newer refactored API shaves off some attributes (this path will be a bit different then the challenges/available/details path)
 			myChallenge.ActiveParticipantCount = 0;
@@ -697,13 +697,13 @@ namespace Landedor.ApiClient.Model
 			switch (activityPeriod)
 			{
 				case "Daily":
-					val = 0;
+					val = (int)UserChallengeFrequency.Daily;
 					break;
 				case "Weekly":
-					val = 1;
+					val = (int)UserChallengeFrequency.Weekly;
 					break;
 				case "None":
-					val = 5;
+					val = (int)UserChallengeFrequency.None;
 					break;
 			}
 
@@ -848,7 +848,7 @@ namespace Landedor.ApiClient.Model
 
 			// For frequency 1 or 1001 the first progress item covering the date decides the
 			// result; later items are not checked.
-			if (this.Frequency == 1 || this.Frequency == 1001)
+			if (this.Frequency == (int)UserChallengeFrequency.Weekly || this.Frequency == (int)UserChallengeFrequency.SpecificDate)
 			{
 				if (this.Progress != null && this.Progress.Count > 0)
 				{

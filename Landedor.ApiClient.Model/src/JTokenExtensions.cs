@@ -57,15 +57,15 @@ namespace Landedor.ApiClient.Model
                     {
                         // Arrays and objects are not convertible, so they land here and come back
                         // as the token itself.
-                        var isNullable = typeof(T);
+                        var targetType = typeof(T);
                         var valToRet = valToken.Value<T>();
                         if (valToRet == null)
                             return default(T);
 
-                        if (isNullable.IsGenericType && isNullable.GetGenericTypeDefinition().Equals(typeof(Nullable<>))) //Value types that are nullable.
+                        if (targetType.IsGenericType && targetType.GetGenericTypeDefinition().Equals(typeof(Nullable<>))) //Value types that are nullable.
                         {
-                            isNullable = Nullable.GetUnderlyingType(isNullable);
-                            return (T)Convert.ChangeType(valToRet, isNullable);
+                            targetType = Nullable.GetUnderlyingType(targetType);
+                            return (T)Convert.ChangeType(valToRet, targetType);
                         }
                         else //Reference types that cannot be nullable.
                         {

@@ -273,8 +273,7 @@ namespace Landedor.ApiClient.Model
 					activity = jobj.GetOptional<string>("Activity");
 
 				var units = ((JObject)ep).GetOptional<string>("Units");
-				var extendedProperties = new ExtendedProperties(activity, units);
-				c.ExtendedProperties = extendedProperties;
+				c.ExtendedProperties = new ExtendedProperties(activity, units);
 			}
 
 			c.FlagText = jobj.Get<int>("FlagText");
@@ -575,8 +574,7 @@ namespace Landedor.ApiClient.Model
 			{
 				foreach (JToken dimension in dimensionsArr)
 				{
-					string dimensionString = ((string)dimension);
-					dimensions.Add(dimensionString);
+					dimensions.Add((string)dimension);
 				}
 			}
 
@@ -593,8 +591,7 @@ namespace Landedor.ApiClient.Model
 			{
 				foreach (JToken label in labelsArr)
 				{
-					string labelString = ((string)label);
-					myChallenge.Labels.Add(labelString);
+					myChallenge.Labels.Add((string)label);
 				}
 			}
 
@@ -743,8 +740,7 @@ namespace Landedor.ApiClient.Model
 		{
 			if (Progress.Count > 0)
 			{
-				var progress = Progress[0];
-				progress.Value = newValue;
+				Progress[0].Value = newValue;
 			}
 		}
 		public void UpdateTeamProgress(double newTeamValue, double increase)
@@ -794,9 +790,7 @@ namespace Landedor.ApiClient.Model
 
 			var uri = new Uri(targetUrl);
 			char[] charsToTrim = { '/' };
-			var talkName = uri.Segments[uri.Segments.Length-1].Trim(charsToTrim);
-
-			return talkName;
+			return uri.Segments[uri.Segments.Length-1].Trim(charsToTrim);
 		}
 
 		public bool IsValidLearningUrl(string urlString)
@@ -900,8 +894,7 @@ namespace Landedor.ApiClient.Model
 		{
 			if (this.Progress.Count > 0)
 			{
-				var prog = this.Progress[0];
-				return prog.Value;
+				return this.Progress[0].Value;
 			}
 			return 0;
 		}
@@ -927,17 +920,15 @@ namespace Landedor.ApiClient.Model
 		{
 			if (this.Progress.Count > 0)
 			{
-				var prog = this.Progress[0];
-				return prog.TeamValue;
+				return this.Progress[0].TeamValue;
 			}
 			return 0;
 		}
 
 		public bool IsWinnerTakeAll()
 		{
-			var challengeType = this.Type;
 			// Only goal challenges can be winner-take-all, decided by the listed win strategies.
-			if (challengeType.HasFlag(ApiClient.Model.ChallengeType.ChallengeGoal))
+			if (this.Type.HasFlag(ApiClient.Model.ChallengeType.ChallengeGoal))
 			{
 				switch ((UserChallengeWinStrategy)WinStrategy)
 				{
@@ -957,8 +948,7 @@ namespace Landedor.ApiClient.Model
 		public bool IsPastEndDateFor(DateTime currentlySelectedDate)
 		{
 			// Compares dates only, so the end date itself is not past; the day after is.
-			var result = DateTime.Compare(currentlySelectedDate.Date, this.EndDate.Date);
-			return result > 0;
+			return DateTime.Compare(currentlySelectedDate.Date, this.EndDate.Date) > 0;
 		}
 
 		public bool UserDidProgress

@@ -40,8 +40,7 @@ namespace Landedor.ApiClient.Model
 				{
 					if(a != null)
 					{
-						var comment = Comment.FromJson((JObject)a);
-						comments.Add(comment);
+						comments.Add(Comment.FromJson((JObject)a));
 					}
 				}
 			}
@@ -59,8 +58,7 @@ namespace Landedor.ApiClient.Model
 				{
 					if(j != null)
 					{
-						string v = (string)j;
-						sources.Add(v);
+						sources.Add((string)j);
 					}
 				}
 			}

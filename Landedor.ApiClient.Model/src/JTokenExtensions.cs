@@ -45,8 +45,7 @@ namespace Landedor.ApiClient.Model
                     // the default.
                     if (typeof(T).IsEnum)
                     {
-                        var val = valToken.Value<int>();
-                        return (T)(object)(val);
+                        return (T)(object)valToken.Value<int>();
                     }
 
                     try

@@ -54,8 +54,7 @@ namespace Landedor.ApiClient.Model
 				    // null.
 				    if (myEntry != null && myEntry.HasValues)
 				    {
-					    var me = LeaderboardEntry.FromJson(myEntry, false);
-					    corpLeaderboard.MyEntry = me;
+					    corpLeaderboard.MyEntry = LeaderboardEntry.FromJson(myEntry, false);
 				    }
 
 

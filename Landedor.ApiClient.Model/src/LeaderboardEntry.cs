@@ -47,10 +47,8 @@ namespace Landedor.ApiClient.Model
                     val = avatarM + ".jpg";
                 }
 
-                var fullAvatarUrl = Model.IocContainer.Resolve<IModelDataCleaner>()
+                item.AvatarUrl = Model.IocContainer.Resolve<IModelDataCleaner>()
 					.GetAvatarUrl(val, UserAvatarSize.large, team);
-				
-				item.AvatarUrl = fullAvatarUrl;
 			}
 			// Without a date, TrackingLastEntryDate stays DateTime.MinValue and is not converted.
 			var dateM = jobj.GetOptional<string>("TrackingLastEntryDate");

@@ -35,9 +35,7 @@ namespace Landedor.ApiClient.Model
 
                 if (thumbnailQuery.ContainsKey("s"))
                 {
-                    var rawThumbnail = thumbnailQuery["s"];
-                    rawThumbnail = WebUtility.UrlDecode(rawThumbnail);
-                    item.ThumbnailUrl = rawThumbnail;
+                    item.ThumbnailUrl = WebUtility.UrlDecode(thumbnailQuery["s"]);
                 }
             }
             catch (Exception)

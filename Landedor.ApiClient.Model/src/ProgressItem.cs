@@ -18,14 +18,12 @@ namespace Landedor.ApiClient.Model
 		public static ProgressItem FromJson(JObject jobj)
 		{
 
-			var item = new ProgressItem{
+			return new ProgressItem{
 				StartDate = jobj.Get<DateTime>("Start").FromServer(),
 				EndDate = jobj.Get<DateTime>("End").FromServer(),
 				Value = jobj.Get<double>("Value"),
                 TeamValue = jobj.Get<double>("TeamValue")
 			};
-
-			return item;
 		}
 
         /// <summary>
@@ -33,14 +31,12 @@ namespace Landedor.ApiClient.Model
         /// </summary>
         public static ProgressItem GetDefaultProgressItem()
         {
-            var item = new ProgressItem{
+            return new ProgressItem{
                 StartDate = DateTime.MinValue,
                 EndDate = DateTime.MaxValue,
                 Value = 0.0,
                 TeamValue = 0.0
             };
-
-            return item;
         }
 
         /// <summary>

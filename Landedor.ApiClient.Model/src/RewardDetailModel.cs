@@ -102,8 +102,7 @@ namespace Landedor.ApiClient.Model
                 // non-object element throws InvalidCastException.
                 foreach (JObject c in (JArray)cjobj)
                 {
-                    var criteria = RewardLevelCriteria.FromJson(c);
-                    model.Criteria.Add(criteria);
+                    model.Criteria.Add(RewardLevelCriteria.FromJson(c));
                 }
             }
 

@@ -65,15 +65,15 @@ namespace TellaLor.UI.View
         /// </summary>
         public static void UpdateDrawerEnabled()
         {
-            var thisForPlugin = Instance;
-            if (thisForPlugin == null)
+            var instance = Instance;
+            if (instance == null)
                 return;
             
-            bool shouldEnableToolbarIcons = thisForPlugin.ShouldEnableToolbarIcons;
-            if (shouldEnableToolbarIcons && thisForPlugin.IsGestureEnabled != shouldEnableToolbarIcons) {
-                thisForPlugin.ReloadMasterPage();
+            bool shouldEnableToolbarIcons = instance.ShouldEnableToolbarIcons;
+            if (shouldEnableToolbarIcons && instance.IsGestureEnabled != shouldEnableToolbarIcons) {
+                instance.ReloadMasterPage();
             }
-            thisForPlugin.IsGestureEnabled = shouldEnableToolbarIcons;
+            instance.IsGestureEnabled = shouldEnableToolbarIcons;
         }
 
         /// <summary>

@@ -49,14 +49,14 @@ namespace TellaLor.UI.View
             IRewardService rewardService,
             TellaLor.Core.IUserAuthInfo userAuthInfo,
             IDeviceInfo deviceInfo,
-            IApiClient apiCient
+            IApiClient apiClient
             )
         {
             this.FeatureFlagService = featureFlagService;
             this.DeviceInfo = deviceInfo;
             this.UserAuthInfo = userAuthInfo;
             this.RewardService = rewardService;
-            this.ApiClient = apiCient;
+            this.ApiClient = apiClient;
 
             // The drawer page must have a title.
             this.Title = "Menu";

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
+using Autofac;
 using Landedor.ApiClient;
 using Landedor.ApiClient.Analytics;
 using TellaLor.Core;
@@ -34,8 +35,7 @@ namespace TellaLor.UI.View
         /// Resolved lazily, on the first failed animation, so the IoC container must be built by
         /// then.
         /// </summary>
-        private ILoggerManager Logger => _logger ?? (_logger = Autofac.ResolutionExtensions
-                                            .Resolve<ILoggerManager>(CybeTor.Instance.IoCContainer));
+        private ILoggerManager Logger => _logger ?? (_logger = CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>());
 
         //// ------------------------ //
         //// Attached BindableProperties

@@ -67,8 +67,7 @@ namespace TellaLor.UI.View
 		/// </summary>
 		public Command<int> ClickedCommand => new Command<int>((i) =>
 		{
-			var newPosition = i;
-			dashboardCarouselView.Position = newPosition;
+			dashboardCarouselView.Position = i;
 		});
 	}
 }

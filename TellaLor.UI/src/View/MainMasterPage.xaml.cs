@@ -493,7 +493,7 @@ namespace TellaLor.UI.View
                         if (photoStream.Length > ImageSizeLimit)
                         {
                             //Calc by ratio to compress
-                            double compressionPercent = (double)ImageSizeLimit / (double)photoStream.Length * 100;
+                            double compressionPercent = ImageSizeLimit / (double)photoStream.Length * 100;
                             //Keep compression at or under 80 %
                             compressionPercent = Math.Min(compressionPercent, 80);
 
@@ -527,9 +527,7 @@ namespace TellaLor.UI.View
                             // The avatar and the stored AvatarUrl change only when the server
                             // returns an absolute, well-formed URL. Any other status or body
                             // leaves the old avatar in place.
-                            bool urlCheck = Uri.IsWellFormedUriString(response_url, UriKind.Absolute);
-
-                            if (urlCheck)
+                            if (Uri.IsWellFormedUriString(response_url, UriKind.Absolute))
                             {
                                 var uri = new Uri(response_url);
                                 //load image

@@ -261,7 +261,7 @@ namespace TellaLor.UI.View
                 }
 
                 var dotIndicator = (PositionIndicatorView)bindable;
-                dotIndicator.IndicatorType = (string)newValue;
+                dotIndicator.IndicatorType = value;
             }
         }
 

@@ -6,7 +6,7 @@ namespace TellaLor.UI
 	/// <summary>
 	/// Receives the old card container and the item it showed.
 	/// </summary>
-	public delegate void ItemViewDelegate<TItem>(CardViewContainer oldView, TItem answeredQuestion);
+	public delegate void ItemViewDelegate<TItem>(CardViewContainer oldView, TItem item);
 
 	/// <summary>
 	/// Builds the card view for one carousel item.

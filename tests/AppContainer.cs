@@ -20,9 +20,9 @@ namespace TellaLor.Tests
             var context = SynchronizationContext.Current;
             Phone.Boot(typeof(TellaLor.Droid.MainApplication).Assembly);
             SynchronizationContext.SetSynchronizationContext(context);
-            Pump(() => IOCRegistration.BootstrapTask.IsCompleted && CybeTor.Instance.IoCContainer != null && !(Phone.CurrentActivity is TellaLor.Droid.SplashActivity));
+            Pump(() => IOCRegistration.BootstrapTask.IsCompleted && AppSettings.Instance.IoCContainer != null && !(Phone.CurrentActivity is TellaLor.Droid.SplashActivity));
             FirstScreen = Phone.CurrentActivity.GetType();
-            return CybeTor.Instance.IoCContainer;
+            return AppSettings.Instance.IoCContainer;
         });
 
         public static ILifetimeScope Container => built.Value;

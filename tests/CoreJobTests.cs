@@ -19,11 +19,11 @@ namespace TellaLor.Tests
         public static async Task SignIn(string code = "acme", string user = "alice", string password = "Alice#2024")
         {
             AppContainer.Resolve<IEmployer>();
-            CybeTor.Instance.ClearUserSettings();
+            AppSettings.Instance.ClearUserSettings();
             AppContainer.Resolve<TellaLor.Core.IUserAuthInfo>().GroupCode = code;
             Assert.True(await AppContainer.Resolve<IEmployer>().IsValidEmployer(code));
             var cookies = await TestServer.SignIn(user, password);
-            Assert.True(CybeTor.Instance.SetLoginInformation(cookies.First(c => c.StartsWith(".LandedorAccessToken=")), cookies.First(c => c.StartsWith(".Landedor=")), TestServer.BaseUrl));
+            Assert.True(AppSettings.Instance.SetLoginInformation(cookies.First(c => c.StartsWith(".LandedorAccessToken=")), cookies.First(c => c.StartsWith(".Landedor=")), TestServer.BaseUrl));
         }
 
         internal static async Task Eventually(Func<bool> condition)
@@ -39,7 +39,7 @@ namespace TellaLor.Tests
         public async Task SessionStateIsKeptAndCleared()
         {
             await SignIn();
-            var settings = CybeTor.Instance;
+            var settings = AppSettings.Instance;
             Assert.True(settings.IsLoggedIn);
             Assert.False(string.IsNullOrEmpty(settings.AuthToken));
             Assert.DoesNotContain(settings.AuthToken, settings.EncryptedAuthToken);
@@ -61,16 +61,16 @@ namespace TellaLor.Tests
         public async Task TheTokenStaysReadableWhenThePassphraseChangesAndAnUnreadableOneSignsOut()
         {
             await SignIn();
-            var token = CybeTor.Instance.AuthToken;
-            var passphrase = CybeTor.Instance.TokenEncryptionPassphrase;
-            CybeTor.Instance.ResetAppTerminatingState();
-            Assert.NotEqual(passphrase, CybeTor.Instance.TokenEncryptionPassphrase);
-            Assert.Equal(token, CybeTor.Instance.AuthToken);
+            var token = AppSettings.Instance.AuthToken;
+            var passphrase = AppSettings.Instance.TokenEncryptionPassphrase;
+            AppSettings.Instance.ResetAppTerminatingState();
+            Assert.NotEqual(passphrase, AppSettings.Instance.TokenEncryptionPassphrase);
+            Assert.Equal(token, AppSettings.Instance.AuthToken);
 
             bool signedOut = false;
             AppContainer.Resolve<IApiClient>().AuthenticationRequired += (s, e) => signedOut = true;
-            CybeTor.Instance.TokenEncryptionPassphrase = passphrase;
-            Assert.Null(CybeTor.Instance.AuthToken);
+            AppSettings.Instance.TokenEncryptionPassphrase = passphrase;
+            Assert.Null(AppSettings.Instance.AuthToken);
             Assert.True(signedOut);
         }
 
@@ -81,7 +81,7 @@ namespace TellaLor.Tests
             TimedEventsHelper.RemoveAllTimers();
             var value = await CookieHelper.FetchCSLoginCookieValue();
             Assert.False(string.IsNullOrWhiteSpace(value));
-            Assert.Equal(value, CybeTor.Instance.CSLoginCookieValue);
+            Assert.Equal(value, AppSettings.Instance.CSLoginCookieValue);
             CookieHelper.SetUpCSLoginHeartbeat();
             Assert.True(TimedEventsHelper.TimerExists(Constants.CSLoginCookieName));
             TimedEventsHelper.RemoveAllTimers();
@@ -93,17 +93,17 @@ namespace TellaLor.Tests
             await SignIn();
             var employer = AppContainer.Resolve<IEmployer>();
             Assert.False(await employer.IsValidEmployer("nosuchcode"));
-            Assert.Equal("Acme Health", CybeTor.Instance.EmployerOrganization);
-            Assert.True(CybeTor.Instance.CcSupportEmailEnabled);
+            Assert.Equal("Acme Health", AppSettings.Instance.EmployerOrganization);
+            Assert.True(AppSettings.Instance.CcSupportEmailEnabled);
 
             Assert.Null(await employer.GetCorrectedSignInUrl(TestServer.BaseUrl + "brandedlogin.aspx?wv=true"));
             Assert.Null(await employer.GetCorrectedSignInUrl(TestServer.BaseUrl + "brandedlogin.aspx?pc=ACME"));
             Assert.Null(await employer.GetCorrectedSignInUrl(TestServer.BaseUrl + "brandedlogin.aspx?pc=nosuchcode"));
-            Assert.Equal(("acme", "Acme Health"), (CybeTor.Instance.GroupCode, CybeTor.Instance.EmployerOrganization));
+            Assert.Equal(("acme", "Acme Health"), (AppSettings.Instance.GroupCode, AppSettings.Instance.EmployerOrganization));
             var corrected = await employer.GetCorrectedSignInUrl(TestServer.BaseUrl + "brandedlogin.aspx?pc=globex");
             Assert.Equal(TestServer.BaseUrl + "brandedlogin.aspx?e=Globex&wv=true&pc=globex", corrected);
-            Assert.Equal("globex", CybeTor.Instance.GroupCode);
-            Assert.True(CybeTor.Instance.IsDualLogin);
+            Assert.Equal("globex", AppSettings.Instance.GroupCode);
+            Assert.True(AppSettings.Instance.IsDualLogin);
         }
 
         [Fact]

@@ -45,7 +45,7 @@ namespace TellaLor.Tests
 
             var service = AppContainer.Resolve<INotificationService>();
             var keyChain = AppContainer.Resolve<IKeyChain>();
-            CybeTor.Instance.UserPreConsentedToNotifications = NotificationsConsent.PreConsentAccepted;
+            AppSettings.Instance.UserPreConsentedToNotifications = NotificationsConsent.PreConsentAccepted;
             Assert.True(service.UserPreConsented);
             Assert.True(service.IsTypeEnabled(NotificationType.Reminder));
             keyChain.Save("preference_Reminder", "0");
@@ -146,13 +146,13 @@ namespace TellaLor.Tests
             Assert.IsType<WebViewLogic>(factory.GetSharedLogic<IWebViewLogic>());
             Assert.Null(factory.GetSharedLogic<IUrlCleaner>());
 
-            var token = CybeTor.Instance.AuthToken;
-            CybeTor.Instance.SetTerminating();
-            Assert.True(CybeTor.Instance.AppTerminating.IsCompleted);
-            CybeTor.Instance.ResetAppTerminatingState();
-            Assert.False(CybeTor.Instance.AppTerminating.IsCompleted);
-            Assert.Equal(token, CybeTor.Instance.AuthToken);
-            Assert.True(CybeTor.Instance.IsLoggedIn);
+            var token = AppSettings.Instance.AuthToken;
+            AppSettings.Instance.SetTerminating();
+            Assert.True(AppSettings.Instance.AppTerminating.IsCompleted);
+            AppSettings.Instance.ResetAppTerminatingState();
+            Assert.False(AppSettings.Instance.AppTerminating.IsCompleted);
+            Assert.Equal(token, AppSettings.Instance.AuthToken);
+            Assert.True(AppSettings.Instance.IsLoggedIn);
         }
 
         static (UniversalLink.Locations, string) Read(string query)

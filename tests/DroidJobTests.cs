@@ -22,7 +22,7 @@ namespace TellaLor.Tests
             await AppContainer.MainScreen();
             AppContainer.Pump(() => Phone.Find<WebView>()?.Title == "Home");
             AppContainer.Settle();
-            Assert.True(CybeTor.Instance.IsLoggedIn);
+            Assert.True(AppSettings.Instance.IsLoggedIn);
         }
 
         [Fact]
@@ -31,9 +31,9 @@ namespace TellaLor.Tests
             await CoreJobTests.SignIn();
             CookieManager.Instance.RemoveAllCookie();
             Assert.True(await AppContainer.Resolve<ICSLoginCookieHandler>().RefreshWebviewLoginCookie());
-            var cookies = CookieManager.Instance.GetCookie(CybeTor.Instance.EmployerBaseUrl);
-            Assert.Contains(".Landedor=" + CybeTor.Instance.CSLoginCookieValue, cookies);
-            Assert.Contains(".LandedorAccessToken=AccessToken=" + CybeTor.Instance.AuthToken, cookies);
+            var cookies = CookieManager.Instance.GetCookie(AppSettings.Instance.EmployerBaseUrl);
+            Assert.Contains(".Landedor=" + AppSettings.Instance.CSLoginCookieValue, cookies);
+            Assert.Contains(".LandedorAccessToken=AccessToken=" + AppSettings.Instance.AuthToken, cookies);
             Assert.False(await AppContainer.Resolve<ICSLoginCookieHandler>().RefreshWebviewLoginCookie());
         }
 
@@ -43,8 +43,8 @@ namespace TellaLor.Tests
         static void ProgramCodeScreen()
         {
             AppContainer.Quit();
-            CybeTor.Instance.ClearUserSettings();
-            CybeTor.Instance.ClearEmployerOrganizationSettings();
+            AppSettings.Instance.ClearUserSettings();
+            AppSettings.Instance.ClearEmployerOrganizationSettings();
             Phone.Application.StartActivity(new Intent(Phone.Application, typeof(SplashActivity)));
             AppContainer.Pump(() => Phone.CurrentActivity is EmployerSelect);
         }
@@ -74,10 +74,10 @@ namespace TellaLor.Tests
             entry.Text = " acme ";
             submit.PerformClick();
             AppContainer.Pump(() => Phone.CurrentActivity is MainActivity);
-            Assert.Equal("Acme Health", CybeTor.Instance.EmployerOrganization);
-            Assert.Equal("acme", CybeTor.Instance.GroupCode);
-            Assert.Equal(TestServer.BaseUrl, CybeTor.Instance.EmployerBaseUrl);
-            Assert.Equal("support@acme.example", CybeTor.Instance.SupportEmailReplyAddress);
+            Assert.Equal("Acme Health", AppSettings.Instance.EmployerOrganization);
+            Assert.Equal("acme", AppSettings.Instance.GroupCode);
+            Assert.Equal(TestServer.BaseUrl, AppSettings.Instance.EmployerBaseUrl);
+            Assert.Equal("support@acme.example", AppSettings.Instance.SupportEmailReplyAddress);
         }
 
         [Fact]
@@ -93,10 +93,10 @@ namespace TellaLor.Tests
             web.SubmitForm("username=alice&password=wrong");
             AppContainer.Pump(() => web.Html.Contains("Invalid user name or password"));
             AppContainer.Settle();
-            Assert.False(CybeTor.Instance.IsLoggedIn);
+            Assert.False(AppSettings.Instance.IsLoggedIn);
 
             web.SubmitForm("username=alice&password=Alice#2024");
-            AppContainer.Pump(() => web.Title == "Home" && CybeTor.Instance.IsLoggedIn);
+            AppContainer.Pump(() => web.Title == "Home" && AppSettings.Instance.IsLoggedIn);
             AppContainer.Pump(() => TellaLor.UI.View.MainMasterDetail.Instance.IsGestureEnabled);
             AppContainer.Settle();
             Assert.False(web.CanGoBack());

@@ -69,7 +69,7 @@ namespace TellaLor.Tests
             web = Reopened(web, "landedor://home", "Home");
 
             web.FollowLink("brandedlogin.aspx?uid=7&wv=false");
-            AppContainer.Pump(() => web.Url == TestServer.BaseUrl + "brandedlogin.aspx?wv=true" && web.Title == "Landedor - Sign in" && CybeTor.Instance.UserName == null);
+            AppContainer.Pump(() => web.Url == TestServer.BaseUrl + "brandedlogin.aspx?wv=true" && web.Title == "Landedor - Sign in" && AppSettings.Instance.UserName == null);
             Assert.Contains("Code: acme", Printed(web, "mailto:help@acme.example", "android.intent.extra.EMAIL=help@acme.example"));
         }
 

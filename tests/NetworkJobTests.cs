@@ -109,7 +109,7 @@ namespace TellaLor.Tests
             var web = await Home();
             await TestServer.Fault("api/cslogin", 500, 4);
             Android.Webkit.CookieManager.Instance.RemoveAllCookie();
-            Android.Webkit.CookieManager.Instance.SetCookie(TestServer.BaseUrl, ".LandedorAccessToken=AccessToken=" + CybeTor.Instance.AuthToken);
+            Android.Webkit.CookieManager.Instance.SetCookie(TestServer.BaseUrl, ".LandedorAccessToken=AccessToken=" + AppSettings.Instance.AuthToken);
             web.FollowLink("rewards/browse-rewards");
             AppContainer.Pump(() => Phone.Dialog?.Message == "Something went wrong on our side. Please try again.");
             Phone.Dialog.Tap("Cancel");
@@ -130,8 +130,8 @@ namespace TellaLor.Tests
         public void AfterAValidGroupCodeTheOverlayShowsWhileThePageLoads()
         {
             AppContainer.Quit();
-            CybeTor.Instance.ClearUserSettings();
-            CybeTor.Instance.ClearEmployerOrganizationSettings();
+            AppSettings.Instance.ClearUserSettings();
+            AppSettings.Instance.ClearEmployerOrganizationSettings();
             Phone.Application.StartActivity(new Android.Content.Intent(Phone.Application, typeof(SplashActivity)));
             AppContainer.Pump(() => Phone.CurrentActivity is EmployerSelect);
             ((EditText)Phone.Find("GroupCodeEntry")).Text = "acme";

@@ -77,14 +77,14 @@ namespace TellaLor.Tests
         public static void SignedOutAtTheSignInPage()
         {
             var web = Phone.Find<Android.Webkit.WebView>();
-            AppContainer.Pump(() => web.Title == "Acme Health - Sign in" && !CybeTor.Instance.IsLoggedIn);
+            AppContainer.Pump(() => web.Title == "Acme Health - Sign in" && !AppSettings.Instance.IsLoggedIn);
             AppContainer.Settle(2000);
             Assert.StartsWith(TestServer.BaseUrl + "brandedlogin.aspx", web.Url);
             Assert.Null(Android.Webkit.CookieManager.Instance.GetCookie(TestServer.BaseUrl));
-            Assert.Null(CybeTor.Instance.AuthToken);
+            Assert.Null(AppSettings.Instance.AuthToken);
             Assert.False(TellaLor.Core.Source.Helpers.TimedEventsHelper.TimerExists(Constants.CSLoginCookieName));
             Assert.False(MainMasterDetail.Instance.IsGestureEnabled);
-            Assert.Equal("Acme Health", CybeTor.Instance.EmployerOrganization);
+            Assert.Equal("Acme Health", AppSettings.Instance.EmployerOrganization);
         }
 
         [Fact]
@@ -102,7 +102,7 @@ namespace TellaLor.Tests
         [InlineData("NoButton", "android.intent.action.SEND")]
         public async Task TheFeedbackBlockAsksTwiceThenThanksAndHides(string firstAnswer, string opened)
         {
-            CybeTor.Instance.ShowAskFeedbackQuestion = true;
+            AppSettings.Instance.ShowAskFeedbackQuestion = true;
             var page = await Drawer();
             page.ResetAskFeedbackUI();
             var printed = Phone.Printed.Count;
@@ -111,7 +111,7 @@ namespace TellaLor.Tests
             AppContainer.Pump(() => page.FindByName<Label>("SecondFeedbackLabel").Opacity == 1);
             Tap(page, "YesButton");
             AppContainer.Pump(() => page.FindByName<Grid>("RootGridContainer").Opacity == 0);
-            Assert.False(CybeTor.Instance.ShowAskFeedbackQuestion);
+            Assert.False(AppSettings.Instance.ShowAskFeedbackQuestion);
             Assert.True(page.FindByName<Grid>("ThanksContainer").IsVisible);
             AppContainer.Pump(() => Phone.Printed.Skip(printed).Any(line => line.Contains(opened)));
         }

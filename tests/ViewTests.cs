@@ -164,7 +164,7 @@ namespace TellaLor.Tests
         public async Task TheFeedbackCellAsksTwiceThenThanksAndItsAnswerReachesMainActivity(string first, string second, string opened)
         {
             await AppContainer.MainScreen();
-            CybeTor.Instance.ShowAskFeedbackQuestion = true;
+            AppSettings.Instance.ShowAskFeedbackQuestion = true;
             var item = new AskFeedbackMasterDetailItem();
             var cell = Ui(() => new AskFeedbackMasterCell { BindingContext = item });
             Ui(item.ResetUI);
@@ -175,7 +175,7 @@ namespace TellaLor.Tests
             AppContainer.Pump(() => cell.FindByName<Label>("SecondFeedbackLabel").Opacity == 1);
             Tap(cell.FindByName<Button>(second));
             AppContainer.Pump(() => cell.FindByName<Grid>("RootGridContainer").Opacity == 0);
-            Assert.False(CybeTor.Instance.ShowAskFeedbackQuestion);
+            Assert.False(AppSettings.Instance.ShowAskFeedbackQuestion);
             var thanks = cell.FindByName<Grid>("ThanksContainer");
             Assert.True(thanks.IsVisible);
             if (opened == null)

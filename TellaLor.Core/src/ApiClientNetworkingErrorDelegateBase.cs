@@ -22,7 +22,7 @@ namespace TellaLor.Core
             try
             {
                 // Despite the variable name, this resolves the alert service.
-                var loggerManager = CybeTor.Instance.IoCContainer.Resolve<IAlertService>();
+                var loggerManager = AppSettings.Instance.IoCContainer.Resolve<IAlertService>();
 
                 // maintenance mode errors
                 if (e is ApiNetworkingErrorEventArgs apiNetworkingErrorEventArgs)
@@ -74,7 +74,7 @@ namespace TellaLor.Core
                 // rather than thrown.
                 if (e.TaskCompletionSource != null && !e.TaskCompletionSource.TrySetResult(!dismissedByClose))
                 {
-                    CybeTor.Instance.IoCContainer.Resolve<ILogger>().Write("multiple api calls resuming", LogLevel.Debug);
+                    AppSettings.Instance.IoCContainer.Resolve<ILogger>().Write("multiple api calls resuming", LogLevel.Debug);
                 }
             }
         }

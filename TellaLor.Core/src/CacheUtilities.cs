@@ -23,7 +23,7 @@ namespace TellaLor.Core
         /// Resolved on first use and then kept, so the IoC container must be built before the first
         /// cache call that logs.
         /// </summary>
-        private static ILoggerManager Logger => _logger ?? (_logger = CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>());
+        private static ILoggerManager Logger => _logger ?? (_logger = AppSettings.Instance.IoCContainer.Resolve<ILoggerManager>());
 
         public static string BlobCacheFilePath { get; set; }
         public static string SecureBlobCacheFilePath { get; set; }
@@ -466,7 +466,7 @@ namespace TellaLor.Core
 
         /// <summary>
         /// The list comes from GetCurrentlyStoredChallengeIDs, which can hand back the same
-        /// instance held in CybeTor, so Add or Remove changes the in-memory copy before
+        /// instance held in AppSettings, so Add or Remove changes the in-memory copy before
         /// the write happens.
         /// </summary>
         public static async Task AmendStoredChallengeIDsList(String id, DataManager.AddOrRemove addID)
@@ -493,14 +493,14 @@ namespace TellaLor.Core
                 }
             }
             await AddObjectToCacheAsync("StoredChallengeData", storedChallengeIDs, true);
-            CybeTor.Instance.CurrentlyStoredChallengeIDs = storedChallengeIDs;
+            AppSettings.Instance.CurrentlyStoredChallengeIDs = storedChallengeIDs;
         }
 
         public static async Task SetCurrentlyStoredChallengeIDs(List<String> idsToStore)
         {
             // Memory is updated before the store, so reads in this process see the new list even
             // if the write fails.
-            CybeTor.Instance.CurrentlyStoredChallengeIDs = idsToStore;
+            AppSettings.Instance.CurrentlyStoredChallengeIDs = idsToStore;
             await AddObjectToCacheAsync("StoredChallengeData", idsToStore, true);
         }
 
@@ -511,11 +511,11 @@ namespace TellaLor.Core
         /// </summary>
         public static async Task<List<String>> GetCurrentlyStoredChallengeIDs()
         {
-            List<String> ids = CybeTor.Instance.CurrentlyStoredChallengeIDs;
+            List<String> ids = AppSettings.Instance.CurrentlyStoredChallengeIDs;
             if (ids == null)
             {
                 ids = await GetObjectFromCacheAsync<List<String>>("StoredChallengeData", true);
-                CybeTor.Instance.CurrentlyStoredChallengeIDs = ids;
+                AppSettings.Instance.CurrentlyStoredChallengeIDs = ids;
             }
             return ids;
         }

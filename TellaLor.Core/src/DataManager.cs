@@ -29,7 +29,7 @@ namespace TellaLor.Core
         {
             try
             {
-                var userLastSynced = CybeTor.Instance.UserLastSyncedActiveChallengesDateTime;
+                var userLastSynced = AppSettings.Instance.UserLastSyncedActiveChallengesDateTime;
                 // AddSeconds can throw when the result passes DateTime.MaxValue; the catch turns
                 // that into "not synced lately".
                 var expirationDate = userLastSynced.AddSeconds(Constants.ChallengesTimeToLiveInSeconds);
@@ -50,7 +50,7 @@ namespace TellaLor.Core
         {
             try
             {
-                var userLastSynced = CybeTor.Instance.UserLastSyncedJoinableChallengesDateTime;
+                var userLastSynced = AppSettings.Instance.UserLastSyncedJoinableChallengesDateTime;
                 var expirationDate = userLastSynced.AddSeconds(Constants.ChallengesTimeToLiveInSeconds);
                 return DateTime.Compare(DateTime.UtcNow, expirationDate) <= 0;
             }
@@ -100,7 +100,7 @@ namespace TellaLor.Core
 
                 // Stamped only after a non-null header fetch; a failed fetch leaves the old time,
                 // so HasSyncedChallengesLately stays false once it expires.
-                CybeTor.Instance.UserLastSyncedActiveChallengesDateTime = DateTime.UtcNow;
+                AppSettings.Instance.UserLastSyncedActiveChallengesDateTime = DateTime.UtcNow;
 
                 return resultList;
             }
@@ -346,7 +346,7 @@ namespace TellaLor.Core
             }
 
             //this will let the challenges list fetch all challenges the next time it gets populated
-            CybeTor.Instance.UserLastSyncedActiveChallengesDateTime = DateTime.MinValue;
+            AppSettings.Instance.UserLastSyncedActiveChallengesDateTime = DateTime.MinValue;
 
             return result;
         }
@@ -400,9 +400,9 @@ namespace TellaLor.Core
             // then left as it was.
             if (result != null && !string.IsNullOrWhiteSpace(result.LinkColor))
             {
-                CybeTor.Instance.ProgramName = result.ServiceName;
-                CybeTor.Instance.BrandedColor = result.LinkColor;
-                CybeTor.Instance.EmployerLogoUrl = result.AppLogoUrl;
+                AppSettings.Instance.ProgramName = result.ServiceName;
+                AppSettings.Instance.BrandedColor = result.LinkColor;
+                AppSettings.Instance.EmployerLogoUrl = result.AppLogoUrl;
             }
 
             return result;
@@ -415,14 +415,14 @@ namespace TellaLor.Core
             // defaults the server sends.
             if (result != null)
             {
-                CybeTor.Instance.UserName = result.UserName;
-                CybeTor.Instance.UserEmail = result.Email;
-                CybeTor.Instance.UserTotalPointsEarned = result.UserTotalPointsEarned;
-                CybeTor.Instance.UserLastTrackedTime = result.LastTrackedDateTime;
-                CybeTor.Instance.ConnectedDevices = result.ConnectedDevices;
-                CybeTor.Instance.CommunityFeedEnabled = result.CommunityFeedEnabled;
-                CybeTor.Instance.UserThresholdPointsForReco = result.max_points_from_recommendations;
-                CybeTor.Instance.RecoPointsEarned = result.points_from_recommendations;
+                AppSettings.Instance.UserName = result.UserName;
+                AppSettings.Instance.UserEmail = result.Email;
+                AppSettings.Instance.UserTotalPointsEarned = result.UserTotalPointsEarned;
+                AppSettings.Instance.UserLastTrackedTime = result.LastTrackedDateTime;
+                AppSettings.Instance.ConnectedDevices = result.ConnectedDevices;
+                AppSettings.Instance.CommunityFeedEnabled = result.CommunityFeedEnabled;
+                AppSettings.Instance.UserThresholdPointsForReco = result.max_points_from_recommendations;
+                AppSettings.Instance.RecoPointsEarned = result.points_from_recommendations;
             }
             return result;
         }

@@ -11,7 +11,7 @@ namespace TellaLor.Core
         public enum Locations { None, RewardsPage, ChallengePage, ExplorePage, ActiveTracker, Home, Web }
 
         private ILoggerManager _logger;
-        ILoggerManager Logger => _logger ?? (_logger = CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>());
+        ILoggerManager Logger => _logger ?? (_logger = AppSettings.Instance.IoCContainer.Resolve<ILoggerManager>());
 
         private const string GenericPath = "deeplink";
         private const string ChallengeKey = "challenge";

@@ -34,16 +34,16 @@ namespace TellaLor.Core
             }
 
             userAuthInfo.EmployerOrganization = response.EmployerName;
-            CybeTor.Instance.CcSupportEmailEnabled = response.CcSupportEmailEnabled;
-            CybeTor.Instance.SupportEmailReplyAddress = response.EmailReplyAddress;
-            CybeTor.Instance.IsDualLogin = response.IsDualLogin;
-            CybeTor.Instance.IsSSO = response.IsSSO;
-            CybeTor.Instance.SingleSignOutEnabled = response.SingleSignOutEnabled;
-            CybeTor.Instance.InitialSignInUrl = response.SignInUrl;
+            AppSettings.Instance.CcSupportEmailEnabled = response.CcSupportEmailEnabled;
+            AppSettings.Instance.SupportEmailReplyAddress = response.EmailReplyAddress;
+            AppSettings.Instance.IsDualLogin = response.IsDualLogin;
+            AppSettings.Instance.IsSSO = response.IsSSO;
+            AppSettings.Instance.SingleSignOutEnabled = response.SingleSignOutEnabled;
+            AppSettings.Instance.InitialSignInUrl = response.SignInUrl;
             // The branded login URL is built after the base URL is stored, so this order must
             // stay.
             userAuthInfo.EmployerBaseUrl = Landedor.ApiClient.Internal.UrlUtilities.GetBaseUrl(response.BaseUrl);
-            CybeTor.Instance.FinalSignInUrl = UrlUtilities.GetBrandedLoginUrl();
+            AppSettings.Instance.FinalSignInUrl = UrlUtilities.GetBrandedLoginUrl();
         }
 
         public async Task<bool> IsValidEmployer(string input)
@@ -69,7 +69,7 @@ namespace TellaLor.Core
 
         public async Task UpdateEmployerSettings()
         {
-            var response = await apiClient.GetEmployerName(CybeTor.Instance.GroupCode);
+            var response = await apiClient.GetEmployerName(AppSettings.Instance.GroupCode);
             // The event is logged even when no response came back and nothing was updated.
             if (response != null)
             {
@@ -88,7 +88,7 @@ namespace TellaLor.Core
                 
                 // The same code in a different letter case is treated as unchanged and yields
                 // null.
-                if (!string.IsNullOrWhiteSpace(newGroupCode) && !newGroupCode.Equals(CybeTor.Instance.GroupCode, StringComparison.OrdinalIgnoreCase))
+                if (!string.IsNullOrWhiteSpace(newGroupCode) && !newGroupCode.Equals(AppSettings.Instance.GroupCode, StringComparison.OrdinalIgnoreCase))
                 {
                     var response = await apiClient.GetEmployerName(newGroupCode);
                     // A code the API does not recognise switches nothing, and the URL is left as
@@ -99,15 +99,15 @@ namespace TellaLor.Core
                     }
 
                     // The group code is stored before the settings are applied.
-                    CybeTor.Instance.GroupCode = newGroupCode;
+                    AppSettings.Instance.GroupCode = newGroupCode;
                     SetEmployerSettings(response);
 
                     // The new employer's host is whitelisted before its login URL is handed back.
-                    CybeTor.Instance.AddHostsToWhitelist(CybeTor.Instance.EmployerBaseUrl);
+                    AppSettings.Instance.AddHostsToWhitelist(AppSettings.Instance.EmployerBaseUrl);
 
                     // The employer name is URL-encoded because it can contain spaces or symbols;
                     // the program code is appended as given.
-                    return CybeTor.Instance.EmployerBaseUrl + Constants.BrandedLoginPath + "?e=" + System.Web.HttpUtility.UrlEncode(CybeTor.Instance.EmployerOrganization) + "&wv=true&pc=" + newGroupCode;
+                    return AppSettings.Instance.EmployerBaseUrl + Constants.BrandedLoginPath + "?e=" + System.Web.HttpUtility.UrlEncode(AppSettings.Instance.EmployerOrganization) + "&wv=true&pc=" + newGroupCode;
                 }
             }
 

@@ -36,7 +36,7 @@ namespace TellaLor.Core
                 RecommendationId = id,
                 RecommendationType = type,
                 UserRating = converter.ToRating(feedbackResponse),
-                UserID = CybeTor.Instance.UserName,
+                UserID = AppSettings.Instance.UserName,
                 Date = DateTime.UtcNow
             };
             var response = await apiClient.PostFeedback(apiConfig.AzureApiBaseUrl + apiConfig.ApiRecommendationFeedback, feedback);

@@ -87,9 +87,9 @@ namespace TellaLor.Core
             requestUrl = AddParamToUrl(requestUrl, Constants.WebViewParamKey, Constants.WebViewParamValue, replaceIfExists);
 
             // The employer marker is added only when an organization is set.
-            if (!string.IsNullOrWhiteSpace(CybeTor.Instance.EmployerOrganization))
+            if (!string.IsNullOrWhiteSpace(AppSettings.Instance.EmployerOrganization))
             {
-                requestUrl = AddParamToUrl(requestUrl, Constants.WebViewEmployerKey, CybeTor.Instance.EmployerOrganization, replaceIfExists);
+                requestUrl = AddParamToUrl(requestUrl, Constants.WebViewEmployerKey, AppSettings.Instance.EmployerOrganization, replaceIfExists);
             }
 
             return requestUrl;

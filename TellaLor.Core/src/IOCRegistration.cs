@@ -56,7 +56,7 @@ namespace TellaLor.Core
             builder.RegisterType<LandedorPixel>()
                 .AsImplementedInterfaces()
                 .AsSelf();
-            builder.RegisterInstance(CybeTor.Instance).AsSelf();
+            builder.RegisterInstance(AppSettings.Instance).AsSelf();
             builder.RegisterType<NotificationLogic>().As<INotificationLogic>().SingleInstance();
             builder.RegisterType<FeedbackService>().SingleInstance().As<IFeedbackService>();
             builder.RegisterType<FeedbackConverter>().SingleInstance().As<IFeedbackConverter>();

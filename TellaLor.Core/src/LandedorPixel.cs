@@ -11,7 +11,7 @@ namespace TellaLor.Core
 
         public LandedorPixel()
         {
-            pixelAPI = new TrackAnalyticsApiRequest(CybeTor.Instance);
+            pixelAPI = new TrackAnalyticsApiRequest(AppSettings.Instance);
 
         }
 

@@ -7,7 +7,7 @@ namespace TellaLor.Core
         public OSVersionHelper() { }
 
         /// <summary>
-        /// Cached on first use; needs CybeTor to have its IoCContainer configured before
+        /// Cached on first use; needs AppSettings to have its IoCContainer configured before
         /// any check runs.
         /// </summary>
         static IDeviceInfo deviceInfo;
@@ -15,7 +15,7 @@ namespace TellaLor.Core
         private static IDeviceInfo DeviceInfo {
             get {
                 if(deviceInfo == null) {
-                    deviceInfo = CybeTor.Instance.IoCContainer.Resolve<IDeviceInfo>();
+                    deviceInfo = AppSettings.Instance.IoCContainer.Resolve<IDeviceInfo>();
                 }
 
                 return deviceInfo;

@@ -29,7 +29,7 @@ namespace TellaLor.Core
         private static readonly int MessageStartPosition = BlockBitSize / 8 + IVStartPosition;
 
         /**
-         * passphrase is generated and saved in CybeTor with first encryption
+         * passphrase is generated and saved in AppSettings with first encryption
          */
         public static String Encrypt(String message, String password)
         {
@@ -42,9 +42,9 @@ namespace TellaLor.Core
             {
                 // A blank password falls back to the stored passphrase, or a new random one that
                 // is then stored, so later decryption must pass the same stored value.
-                password = CybeTor.Instance.TokenEncryptionPassphrase ?? GetRandomPhrase(Constants.PhraseLength);
+                password = AppSettings.Instance.TokenEncryptionPassphrase ?? GetRandomPhrase(Constants.PhraseLength);
                 // Save the key to login storage
-                CybeTor.Instance.TokenEncryptionPassphrase = password;
+                AppSettings.Instance.TokenEncryptionPassphrase = password;
             }
 
             var encryptedMessage = Encrypt(Encoding.UTF8.GetBytes(message), password);

@@ -14,9 +14,9 @@ namespace TellaLor.Core
         public static Dictionary<EmailRecipientFields, string[]> Recipients(SupportEmailOptions options)
         {
             var recipients = new Dictionary<EmailRecipientFields, string[]>();
-            if (CybeTor.Instance.CcSupportEmailEnabled && !string.IsNullOrWhiteSpace(CybeTor.Instance.SupportEmailReplyAddress))
+            if (AppSettings.Instance.CcSupportEmailEnabled && !string.IsNullOrWhiteSpace(AppSettings.Instance.SupportEmailReplyAddress))
             {
-                recipients.Add(EmailRecipientFields.To, new[] {CybeTor.Instance.SupportEmailReplyAddress});
+                recipients.Add(EmailRecipientFields.To, new[] {AppSettings.Instance.SupportEmailReplyAddress});
                 return recipients;
             }
             recipients.Add(EmailRecipientFields.To, new[] { $"Landedor App Support <{Constants.SupportEmail}>" });
@@ -30,16 +30,16 @@ namespace TellaLor.Core
 
         public static string Message(SupportEmailOptions options, bool ios = true)
         {
-            var device = CybeTor.Instance.IoCContainer.Resolve<IDeviceInfo>();
+            var device = AppSettings.Instance.IoCContainer.Resolve<IDeviceInfo>();
             var appname = device.Appname;
             var appversion = device.AppVersion;
             var osVersion = device.OsVersion;
             var deviceNickname = device.DeviceName;
             var deviceModel = device.DeviceModelNumber;
-            var groupCode = CybeTor.Instance.GroupCode;
-            var username = CybeTor.Instance.UserName;
-            var employerOrg = CybeTor.Instance.EmployerOrganization;
-            var programName = CybeTor.Instance.ProgramName;
+            var groupCode = AppSettings.Instance.GroupCode;
+            var username = AppSettings.Instance.UserName;
+            var employerOrg = AppSettings.Instance.EmployerOrganization;
+            var programName = AppSettings.Instance.ProgramName;
 
             switch (options)
             {
@@ -66,7 +66,7 @@ namespace TellaLor.Core
             var recipients = new Dictionary<EmailRecipientFields, string[]>();
             recipients.Add(EmailRecipientFields.To, new[] { email });
             // Support is copied only under the same condition that redirects Recipients.
-            if (CybeTor.Instance.CcSupportEmailEnabled && !string.IsNullOrWhiteSpace(CybeTor.Instance.SupportEmailReplyAddress))
+            if (AppSettings.Instance.CcSupportEmailEnabled && !string.IsNullOrWhiteSpace(AppSettings.Instance.SupportEmailReplyAddress))
             {
                 recipients.Add(EmailRecipientFields.Cc, new[] { Constants.SupportEmail });
                 return recipients;

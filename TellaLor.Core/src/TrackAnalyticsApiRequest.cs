@@ -15,12 +15,12 @@ namespace TellaLor.Core
     /// </summary>
     public class TrackAnalyticsApiRequest : ApiRequest
     {
-        private readonly CybeTor cybeTor;
+        private readonly AppSettings appSettings;
         private bool shutDown;
 
-        public TrackAnalyticsApiRequest(CybeTor cybeTor) : base(null, null)
+        public TrackAnalyticsApiRequest(AppSettings appSettings) : base(null, null)
         {
-            this.cybeTor = cybeTor;
+            this.appSettings = appSettings;
         }
 
         protected override HttpMethod HttpVerb => HttpMethod.Post;
@@ -79,9 +79,9 @@ namespace TellaLor.Core
             {
                 try
                 {
-                    UserAuthInfo = UserAuthInfo ?? cybeTor.IoCContainer?.Resolve<Landedor.ApiClient.IUserAuthInfo>();
-                    pixel["user"] = cybeTor.UserName;
-                    pixel["employer"] = cybeTor.EmployerOrganization;
+                    UserAuthInfo = UserAuthInfo ?? appSettings.IoCContainer?.Resolve<Landedor.ApiClient.IUserAuthInfo>();
+                    pixel["user"] = appSettings.UserName;
+                    pixel["employer"] = appSettings.EmployerOrganization;
                     await MakeApiRequestAsync(GetRequestPath(), UserAuthInfo.HasAuthToken, HttpVerb, JsonConvert.SerializeObject(pixel));
                 }
                 catch (Exception ex)

@@ -11,7 +11,7 @@ namespace TellaLor.Core
     public class UniversalLink : Uri
     {
         private ILoggerManager _logger;
-        ILoggerManager Logger => _logger ?? (_logger = CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>());
+        ILoggerManager Logger => _logger ?? (_logger = AppSettings.Instance.IoCContainer.Resolve<ILoggerManager>());
 
         public enum Locations { None, RewardsPage, ChallengePage, ExplorePage }
 

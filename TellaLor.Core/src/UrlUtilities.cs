@@ -9,7 +9,7 @@ namespace TellaLor.Core
 {
     /// <summary>
     /// Static helpers that build employer site links and classify web view URLs; every absolute
-    /// link is rooted at CybeTor.Instance.EmployerBaseUrl, so that value must be set
+    /// link is rooted at AppSettings.Instance.EmployerBaseUrl, so that value must be set
     /// before any call.
     /// </summary>
     public static class UrlUtilities
@@ -18,7 +18,7 @@ namespace TellaLor.Core
         /// <summary>
         /// Resolved lazily on first use so the class can be touched before the container is built.
         /// </summary>
-        private static ILoggerManager Logger => _logger ?? (_logger = CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>());
+        private static ILoggerManager Logger => _logger ?? (_logger = AppSettings.Instance.IoCContainer.Resolve<ILoggerManager>());
 
         public static string GetLogoUrl(string appLogoUrl)
         {
@@ -32,7 +32,7 @@ namespace TellaLor.Core
             // The base URL is concatenated directly, so a leading slash is dropped to avoid a
             // doubled slash, e.g. "/img/logo.png" becomes base + "img/logo.png".
             appLogoUrl = RemoveStartingForwardSlash(appLogoUrl);
-            return CybeTor.Instance.EmployerBaseUrl + appLogoUrl;
+            return AppSettings.Instance.EmployerBaseUrl + appLogoUrl;
         }
 
         public static string RemoveStartingForwardSlash(string url)
@@ -47,16 +47,16 @@ namespace TellaLor.Core
 
         public static string GetAvatarUrl(string username, UserAvatarSize avatarSize, bool team)
         {
-            string avatarUrl = CybeTor.Instance.EmployerBaseUrl;
+            string avatarUrl = AppSettings.Instance.EmployerBaseUrl;
             if (team)
             {
                 // Team names are inserted unescaped while user names are data-escaped, so a user
                 // name with spaces or slashes stays one path segment.
-                avatarUrl += string.Format(CybeTor.Instance.ApiConfig.ApiPathTeamAvatar, username, avatarSize);
+                avatarUrl += string.Format(AppSettings.Instance.ApiConfig.ApiPathTeamAvatar, username, avatarSize);
             }
             else
             {
-                avatarUrl += string.Format(CybeTor.Instance.ApiConfig.ApiPathUserAvatar, Uri.EscapeDataString(username), avatarSize);
+                avatarUrl += string.Format(AppSettings.Instance.ApiConfig.ApiPathUserAvatar, Uri.EscapeDataString(username), avatarSize);
             }
 
             return avatarUrl;
@@ -84,7 +84,7 @@ namespace TellaLor.Core
 
             var validUriHost = validatedUri.Host;
             var validUriAbsolutePath = validatedUri.AbsolutePath;
-            Uri employerBaseUri = new Uri(CybeTor.Instance.EmployerBaseUrl);
+            Uri employerBaseUri = new Uri(AppSettings.Instance.EmployerBaseUrl);
 
             return !string.IsNullOrEmpty(validUriHost)
                 && string.Equals(employerBaseUri.Host, validUriHost, StringComparison.CurrentCultureIgnoreCase)
@@ -129,7 +129,7 @@ namespace TellaLor.Core
                 return false;
             }
 
-            var employerBaseUri = new Uri(CybeTor.Instance.EmployerBaseUrl);
+            var employerBaseUri = new Uri(AppSettings.Instance.EmployerBaseUrl);
 
             // check request.Uri host is different than base landedor host (to account for SAML, where we temporarily have a while list request)
             // (request url is different and additional check isn't necessary to send parameter on white listed requests as those are partial URLs and redirect from those will always include landedor domain. Our whitelisted urls are those that don't come from a full URL or fully-qualified domain. In theory, they would come from Landedor URLs.
@@ -150,34 +150,34 @@ namespace TellaLor.Core
         {
             get
             {
-                return CybeTor.Instance.IsSSO && !CybeTor.Instance.IsLoggedIn;
+                return AppSettings.Instance.IsSSO && !AppSettings.Instance.IsLoggedIn;
             }
         }
 
         public static string GetBrandedLoginUrl()
         {
-            return string.Format("{0}{1}", CybeTor.Instance.EmployerBaseUrl, Constants.BrandedLoginPath).AddWebviewParamsToUrl(false);
+            return string.Format("{0}{1}", AppSettings.Instance.EmployerBaseUrl, Constants.BrandedLoginPath).AddWebviewParamsToUrl(false);
         }
 
         public static string GetLogOutUrl()
         {
-            string logOutUrl = (string.Format("{0}{1}", CybeTor.Instance.EmployerBaseUrl, CybeTor.Instance.ApiConfig.LogOutUrl)).AddWebviewParamsToUrl(false);
+            string logOutUrl = (string.Format("{0}{1}", AppSettings.Instance.EmployerBaseUrl, AppSettings.Instance.ApiConfig.LogOutUrl)).AddWebviewParamsToUrl(false);
             return logOutUrl;
         }
 
         public static string GetRewardsUrl()
         {
-            return string.Format("{0}{1}", CybeTor.Instance.EmployerBaseUrl, CybeTor.Instance.ApiConfig.RewardsUrl);
+            return string.Format("{0}{1}", AppSettings.Instance.EmployerBaseUrl, AppSettings.Instance.ApiConfig.RewardsUrl);
         }
 
         public static string GetDevicesUrl()
         {
-            return string.Format("{0}{1}", CybeTor.Instance.EmployerBaseUrl, CybeTor.Instance.ApiConfig.DevicesUrl);
+            return string.Format("{0}{1}", AppSettings.Instance.EmployerBaseUrl, AppSettings.Instance.ApiConfig.DevicesUrl);
         }
 
         public static string GetSupportUrl()
         {
-            return string.Format("{0}{1}", CybeTor.Instance.EmployerBaseUrl, CybeTor.Instance.ApiConfig.SupportUrl);
+            return string.Format("{0}{1}", AppSettings.Instance.EmployerBaseUrl, AppSettings.Instance.ApiConfig.SupportUrl);
         }
 
         public static bool IsAnyLoginUrl(this string url)
@@ -232,7 +232,7 @@ namespace TellaLor.Core
             }
 
             Uri validatedUri = BuildUriContainingJustHostAndPath(url);
-            Uri landedorBaseUri = new Uri(CybeTor.Instance.EmployerBaseUrl);
+            Uri landedorBaseUri = new Uri(AppSettings.Instance.EmployerBaseUrl);
 
             return validatedUri.Host.EndsWith(landedorBaseUri.Host, StringComparison.OrdinalIgnoreCase)
                 && validatedUri.AbsolutePath.Equals(path, StringComparison.OrdinalIgnoreCase);
@@ -269,7 +269,7 @@ namespace TellaLor.Core
         {
             // If we are given root url then prepend the landedor base url
             return url.StartsWith("/", StringComparison.OrdinalIgnoreCase)
-                ? CybeTor.Instance.EmployerBaseUrl + RemoveStartingForwardSlash(url)
+                ? AppSettings.Instance.EmployerBaseUrl + RemoveStartingForwardSlash(url)
                 : url;
         }
 

@@ -92,7 +92,7 @@ namespace TellaLor.Core
 
         #endregion stored fields
 
-        CybeTor Context { get; set; }
+        AppSettings Context { get; set; }
 
         IApiClient apiClient;
         /// <summary>
@@ -114,7 +114,7 @@ namespace TellaLor.Core
         /// <summary>
         /// Registers itself as Instance before the context is assigned.
         /// </summary>
-        public UserAuthInfo (CybeTor context)
+        public UserAuthInfo (AppSettings context)
 		{
             Instance = this;
             Context = context;

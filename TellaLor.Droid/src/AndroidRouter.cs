@@ -70,7 +70,7 @@ namespace TellaLor.Droid
                             {
                                 if (deepLink.Location == DeepLink.Locations.Home || deepLink.Location == DeepLink.Locations.Web || deepLink.ChallengeId > 0)
                                 {
-                                    path = CybeTor.Instance.EmployerBaseUrl + ApiConfig.HomeUrl;
+                                    path = AppSettings.Instance.EmployerBaseUrl + ApiConfig.HomeUrl;
                                 }
 
                                 // Add challenge ID if present
@@ -105,7 +105,7 @@ namespace TellaLor.Droid
 
                             // Signed-in users get the signed-in support mail, while users who are
                             // not signed in get the group code variant.
-                            var option = !string.IsNullOrWhiteSpace(CybeTor.Instance.UserName) ?
+                            var option = !string.IsNullOrWhiteSpace(AppSettings.Instance.UserName) ?
                                 SupportEmailOptions.SignedIn : SupportEmailOptions.GroupCode;
                             Helpers.EmailBuilder.GoToEmailClient(option, emailAddress);
                             return true;

@@ -18,7 +18,7 @@ namespace TellaLor.Droid
         /// </summary>
         public void Initialize(string key = null)
         {
-            AppCenter.Start(CybeTor.Instance.AppConfig.AppCenterAndroidApiKey, typeof(Analytics), typeof(Crashes));
+            AppCenter.Start(AppSettings.Instance.AppConfig.AppCenterAndroidApiKey, typeof(Analytics), typeof(Crashes));
         }
 
         public void ReportException(Exception ex, Dictionary<string, string> extraInfo, Landedor.ApiClient.Analytics.LogEnums.Severity level)
@@ -76,9 +76,9 @@ namespace TellaLor.Droid
         private void AddMissingPropertiesIfNeeded(Dictionary<string, string> properties)
         {
             if (!properties.ContainsKey("username") &&
-                                   !string.IsNullOrEmpty(CybeTor.Instance.UserName))
+                                   !string.IsNullOrEmpty(AppSettings.Instance.UserName))
             {
-                properties.Add("username", CybeTor.Instance.UserName);
+                properties.Add("username", AppSettings.Instance.UserName);
             }
         }
     }

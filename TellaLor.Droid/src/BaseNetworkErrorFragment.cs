@@ -13,7 +13,7 @@ namespace TellaLor.Droid
     {
         protected IConnectivity Connectivity => CrossConnectivity.Current;
 
-        protected ILoggerManager Logger => CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>();
+        protected ILoggerManager Logger => AppSettings.Instance.IoCContainer.Resolve<ILoggerManager>();
 
         public abstract void FinishWithAnimation();
     }

@@ -23,13 +23,13 @@ namespace TellaLor.Droid
                 var lifetime = $"Expires={DateTime.UtcNow.AddMinutes(Constants.CSLoginAndAuthLifeTimeInMinutes).ToString("R")}";
                 var secure = "; secure";
                 var CSloginValue = $"{Constants.CSLoginCookieName}={cookieString}; {lifetime}";
-                var AuthTokenValue = $"{Constants.LandedorAuthTokenCookieName}=AccessToken={CybeTor.Instance.AuthToken}; {lifetime}";
+                var AuthTokenValue = $"{Constants.LandedorAuthTokenCookieName}=AccessToken={AppSettings.Instance.AuthToken}; {lifetime}";
                 // Read before the writes below so the comparison sees the previous state, not the
                 // values just set.
-                var existingCookies = CookieManager.Instance.GetCookie(CybeTor.Instance.EmployerBaseUrl);
+                var existingCookies = CookieManager.Instance.GetCookie(AppSettings.Instance.EmployerBaseUrl);
 
-                CookieManager.Instance.SetCookie(CybeTor.Instance.EmployerBaseUrl, CSloginValue + secure);
-                CookieManager.Instance.SetCookie(CybeTor.Instance.EmployerBaseUrl, AuthTokenValue + secure);
+                CookieManager.Instance.SetCookie(AppSettings.Instance.EmployerBaseUrl, CSloginValue + secure);
+                CookieManager.Instance.SetCookie(AppSettings.Instance.EmployerBaseUrl, AuthTokenValue + secure);
 
                 //Refresh the cookies if they are not consistent with what we expect. Necessary to break a case where the cookie could be stale due to clock drift issues
                 // The cookies read back hold names and values only, without their attributes.

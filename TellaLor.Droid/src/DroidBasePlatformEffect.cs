@@ -10,6 +10,6 @@ namespace TellaLor.Droid
     /// </summary>
     public abstract class DroidBasePlatformEffect : PlatformEffect
     {
-        protected ILoggerManager Logger => CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>();
+        protected ILoggerManager Logger => AppSettings.Instance.IoCContainer.Resolve<ILoggerManager>();
     }
 }

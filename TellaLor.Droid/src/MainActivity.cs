@@ -59,7 +59,7 @@ namespace TellaLor.Droid
             // once or after the container is built.
             Action callContainer = () =>
             {
-                CybeTor.Instance.IoCContainer.InjectProperties(this);
+                AppSettings.Instance.IoCContainer.InjectProperties(this);
                 this.ApiClient.AuthenticationRequired += ApiClient_AuthenticationRequired;
                 LoadApplication(new App(App.FormsPages.Login));
                 MainMasterDetail.Instance.MainMenuItemSelected += Instance_MainMenuItemSelected;
@@ -75,7 +75,7 @@ namespace TellaLor.Droid
                 SetupUserAgent();
                 this.CSLoginCookieHandler.RefreshWebviewLoginCookie();
             };
-            if (CybeTor.Instance.IoCContainer != null)
+            if (AppSettings.Instance.IoCContainer != null)
             {
                 callContainer();
             }
@@ -113,7 +113,7 @@ namespace TellaLor.Droid
         {
             try
             {
-                IDeviceInfo deviceInfo = CybeTor.Instance.IoCContainer.Resolve<IDeviceInfo>();
+                IDeviceInfo deviceInfo = AppSettings.Instance.IoCContainer.Resolve<IDeviceInfo>();
                 string userAgentStr = $"{Constants.AndroidAppUserAgentPrefix}{deviceInfo.AppVersion}-{deviceInfo.BuildNumber}";
                 ApiConfig.UserAgent = userAgentStr;
             }
@@ -127,7 +127,7 @@ namespace TellaLor.Droid
         /// A null Connectivity counts as connected, so icons depend on sign-in alone until it is
         /// injected.
         /// </summary>
-        public bool ShouldEnableToolbarIcons => CybeTor.Instance.IsLoggedIn && (Connectivity == null || Connectivity.IsConnected);
+        public bool ShouldEnableToolbarIcons => AppSettings.Instance.IsLoggedIn && (Connectivity == null || Connectivity.IsConnected);
 
         /// <summary>
         /// Z-order decides which view is on top: when showing, the error container is raised last
@@ -489,7 +489,7 @@ namespace TellaLor.Droid
             try
             {
                 // Signed-out users are not checked, since the call needs authentication.
-                if (!CybeTor.Instance.IsLoggedIn)
+                if (!AppSettings.Instance.IsLoggedIn)
                 {
                     return;
                 }

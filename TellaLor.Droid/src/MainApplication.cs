@@ -69,7 +69,7 @@ namespace TellaLor.Droid
                 await IOCRegistration.BootstrapTask;
                 // Properties such as Logger are filled by injection only once bootstrap completes,
                 // so they are unset until then.
-                CybeTor.Instance.IoCContainer.InjectProperties(this);
+                AppSettings.Instance.IoCContainer.InjectProperties(this);
             });
         }
 
@@ -219,7 +219,7 @@ namespace TellaLor.Droid
                             // While offline the alert repeats, with a pause between tries.
                             while (!await CrossConnectivity.Current.IsConnectedExtended())
                             {
-                                await CybeTor.Instance.IoCContainer.Resolve<IAlertService>().ShowNetworkErrorAlertAsync(true);
+                                await AppSettings.Instance.IoCContainer.Resolve<IAlertService>().ShowNetworkErrorAlertAsync(true);
                                 // The pause is twice the platform's long animation time; for
                                 // example, 500 ms gives a 1000 ms wait.
                                 await Task.Delay(Resources.GetInteger(Android.Resource.Integer.ConfigLongAnimTime) * 2);

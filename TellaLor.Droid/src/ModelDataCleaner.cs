@@ -8,7 +8,7 @@ namespace TellaLor.Droid
     /// </summary>
     public class ModelDataCleaner : IModelDataCleaner
     {
-        public string WebBaseUrl => CybeTor.Instance.EmployerBaseUrl;
+        public string WebBaseUrl => AppSettings.Instance.EmployerBaseUrl;
 
         public string GetAvatarUrl(string username, UserAvatarSize avatarSize, bool team)
         {

@@ -61,7 +61,7 @@ namespace TellaLor.Droid
         {
             try
             {
-                IDeviceInfo deviceInfo = CybeTor.Instance.IoCContainer.Resolve<IDeviceInfo>();
+                IDeviceInfo deviceInfo = AppSettings.Instance.IoCContainer.Resolve<IDeviceInfo>();
                 string userAgent = $"{Core.Constants.AndroidAppUserAgentPrefix}{deviceInfo.AppVersion}-{deviceInfo.BuildNumber}";
                 ApiConfig.UserAgent = userAgent;
             }
@@ -92,7 +92,7 @@ namespace TellaLor.Droid
             {
                 // The container may already exist when the process is still alive, so registration
                 // only runs once.
-                if (CybeTor.Instance?.IoCContainer == null)
+                if (AppSettings.Instance?.IoCContainer == null)
                 {
                     KickOffIOC();
                 }
@@ -105,7 +105,7 @@ namespace TellaLor.Droid
                 SelectStartDestination();
                 SetupUserAgent();
 
-                await CybeTor.Instance.IoCContainer.Resolve<ICSLoginCookieHandler>().RefreshWebviewLoginCookie();
+                await AppSettings.Instance.IoCContainer.Resolve<ICSLoginCookieHandler>().RefreshWebviewLoginCookie();
 
                 doneLoadingApp = true;
                 RunOnUiThread(StartTransitionToDestination);
@@ -121,28 +121,28 @@ namespace TellaLor.Droid
         {
             // look for previous settings - keep these values throughout the app lifecycle
             CacheUtilities.InitializeCaches(FilesDir.AbsolutePath);
-            IDeviceInfo deviceInfo = CybeTor.Instance.IoCContainer.Resolve<IDeviceInfo>();
+            IDeviceInfo deviceInfo = AppSettings.Instance.IoCContainer.Resolve<IDeviceInfo>();
             // An empty stored version counts as a new install. Any change in version wipes the
             // cache before the new version is stored, so stale data from an older build is never
             // read.
-            if (string.IsNullOrWhiteSpace(CybeTor.Instance.CurrentVersion) || !CybeTor.Instance.CurrentVersion.Equals(deviceInfo.AppVersion))
+            if (string.IsNullOrWhiteSpace(AppSettings.Instance.CurrentVersion) || !AppSettings.Instance.CurrentVersion.Equals(deviceInfo.AppVersion))
             {
                 CacheUtilities.ClearCache();
-                CybeTor.Instance.CurrentVersion = deviceInfo.AppVersion;
+                AppSettings.Instance.CurrentVersion = deviceInfo.AppVersion;
             }
         }
 
         private void SelectStartDestination()
         {
-            if (!CybeTor.Instance.IsLoggedIn)
+            if (!AppSettings.Instance.IsLoggedIn)
             {
                 LogIn();
             }
             else
             {
-                string url = CybeTor.Instance.EmployerBaseUrl;
+                string url = AppSettings.Instance.EmployerBaseUrl;
                 // The employer host must be allowed before the main screen loads its pages.
-                CybeTor.Instance.AddHostsToWhitelist(url);
+                AppSettings.Instance.AddHostsToWhitelist(url);
                 destinationIntent = new Intent(this, typeof(MainActivity));
                 destinationIntent.AddFlags(ActivityFlags.NoAnimation);
             }
@@ -152,7 +152,7 @@ namespace TellaLor.Droid
         {
             // Without a chosen employer the user has to pick one first; otherwise the main screen
             // handles login.
-            if (string.IsNullOrWhiteSpace(CybeTor.Instance.EmployerOrganization))
+            if (string.IsNullOrWhiteSpace(AppSettings.Instance.EmployerOrganization))
             {
                 destinationIntent = new Intent(this, typeof(EmployerSelect));
             }

@@ -55,7 +55,7 @@ namespace TellaLor.Droid
         public IConnectivity Connectivity { get; set; }
         public ILoggerManager Logger { get; set; }
 
-        private string homeUrl => CybeTor.Instance.EmployerBaseUrl + ApiConfig.HomeUrl;
+        private string homeUrl => AppSettings.Instance.EmployerBaseUrl + ApiConfig.HomeUrl;
         public IWebViewLogic webViewLogic { get; set; }
         public IFeatureFlagService FeatureFlagService { get; set; }
         public IEmployer employer { get; set; }
@@ -67,7 +67,7 @@ namespace TellaLor.Droid
         {
             get
             {
-                return _log ?? (_log = CybeTor.Instance.IoCContainer.Resolve<Splat.ILogger>());
+                return _log ?? (_log = AppSettings.Instance.IoCContainer.Resolve<Splat.ILogger>());
             }
         }
 
@@ -95,7 +95,7 @@ namespace TellaLor.Droid
             }
 
             view = activity.LayoutInflater.Inflate(Resource.Layout.WebViewLayout, this, false);
-            CybeTor.Instance.IoCContainer.InjectProperties(this);
+            AppSettings.Instance.IoCContainer.InjectProperties(this);
 
             progressBar = view.FindViewById<Android.Widget.ProgressBar>(Resource.Id.progressBar);
             AddView(view);
@@ -187,7 +187,7 @@ namespace TellaLor.Droid
 
             CheckConnectivity();
 
-            if (CybeTor.Instance.IsLoggedIn)
+            if (AppSettings.Instance.IsLoggedIn)
             {
                 CrossCurrentActivity.Current.Activity.RunOnUiThread(() =>
                 {
@@ -209,7 +209,7 @@ namespace TellaLor.Droid
         private async Task InitializePageRequirements()
         {
             // A signed-in user starts at home; loading the sign-in page would sign them out.
-            currentUrl = string.IsNullOrWhiteSpace(currentUrl) ? (CybeTor.Instance.IsLoggedIn ? homeUrl : UrlUtilities.GetBrandedLoginUrl()) : currentUrl;
+            currentUrl = string.IsNullOrWhiteSpace(currentUrl) ? (AppSettings.Instance.IsLoggedIn ? homeUrl : UrlUtilities.GetBrandedLoginUrl()) : currentUrl;
 
             CookieHelper.SetUpCSLoginHeartbeat();
             await ReplaceLoginCookieAsync();
@@ -218,7 +218,7 @@ namespace TellaLor.Droid
 
         private void LogIfHPELoadedWithLandedorHost()
         {
-            if (CybeTor.Instance.EmployerOrganization.Equals("hpe", StringComparison.OrdinalIgnoreCase) &&
+            if (AppSettings.Instance.EmployerOrganization.Equals("hpe", StringComparison.OrdinalIgnoreCase) &&
                 currentUrl.StartsWith("https://vendor.example", StringComparison.OrdinalIgnoreCase))
             {
                 Logger.TrackEvent("Error", "Northwind customer loading vendor.example domain",
@@ -231,7 +231,7 @@ namespace TellaLor.Droid
 
         private void GetBrandingInformation()
         {
-            if (string.IsNullOrWhiteSpace(CybeTor.Instance.ProgramName))
+            if (string.IsNullOrWhiteSpace(AppSettings.Instance.ProgramName))
             {
                 webViewLogic.GetBranding();
             }
@@ -290,7 +290,7 @@ namespace TellaLor.Droid
 
         private async Task ReplaceLoginCookieAsync()
         {
-            if (CybeTor.Instance.IsLoggedIn && isActivityActive)
+            if (AppSettings.Instance.IsLoggedIn && isActivityActive)
             {
                 await webViewLogic.RefreshWebviewLoginCookie();
             }
@@ -572,7 +572,7 @@ namespace TellaLor.Droid
 
         private IUrlCleaner UrlCleaner
         {
-            get { return urlCleaner ?? (urlCleaner = CybeTor.Instance.IoCContainer.Resolve<IUrlCleaner>()); }
+            get { return urlCleaner ?? (urlCleaner = AppSettings.Instance.IoCContainer.Resolve<IUrlCleaner>()); }
         }
 
         public Task<Bitmap> LoadImageAsync(

@@ -18,7 +18,7 @@ namespace TellaLor.UI
         /// </summary>
         public App(FormsPages page)
         {
-            MainPage = CybeTor.Instance.IoCContainer.Resolve<MainMasterDetail>();
+            MainPage = AppSettings.Instance.IoCContainer.Resolve<MainMasterDetail>();
         }
 
         public void ClearMainPage()

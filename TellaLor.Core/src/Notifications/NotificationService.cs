@@ -21,8 +21,8 @@ namespace TellaLor.Core.Notifications
 		/// </summary>
 		public bool UserPreConsented
 		{
-			get => CybeTor.Instance.UserPreConsentedToNotifications == NotificationsConsent.PreConsentAccepted;
-			protected set => CybeTor.Instance.UserPreConsentedToNotifications = value ? NotificationsConsent.PreConsentAccepted : NotificationsConsent.PreConsentDeclined;
+			get => AppSettings.Instance.UserPreConsentedToNotifications == NotificationsConsent.PreConsentAccepted;
+			protected set => AppSettings.Instance.UserPreConsentedToNotifications = value ? NotificationsConsent.PreConsentAccepted : NotificationsConsent.PreConsentDeclined;
 		}
 
         public bool IsLandedorNotificationBeingShown { get; set; }

@@ -37,7 +37,7 @@ namespace TellaLor.Droid.Activities
             base.OnCreate(savedInstanceState);
             // Property injection has to happen before any handler runs, because Employer and
             // UserAuthInfo are only set by the container.
-            CybeTor.Instance.IoCContainer.InjectProperties(this);
+            AppSettings.Instance.IoCContainer.InjectProperties(this);
             SetContentView(Resource.Layout.EmployerSelectLayout);
 
             title = FindViewById<TextView>(Resource.Id.Title);

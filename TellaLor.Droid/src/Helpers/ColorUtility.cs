@@ -10,7 +10,7 @@ namespace TellaLor.Droid
         /// </summary>
         public static string BrandColor()
         {
-            return CybeTor.Instance.BrandedColor ?? "#" + ColorHelper.GetColor(Resource.Color.LandedorHeader).ToString("X8");
+            return AppSettings.Instance.BrandedColor ?? "#" + ColorHelper.GetColor(Resource.Color.LandedorHeader).ToString("X8");
         }
     }
 }

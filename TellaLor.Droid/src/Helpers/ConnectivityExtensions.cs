@@ -14,7 +14,7 @@ namespace TellaLor.Droid
         /// </summary>
         public static Task<bool> IsConnectedExtended(this IConnectivity connectivity)
         {
-            return NetworkHelper.IsLandedorReachable(connectivity, CybeTor.Instance.IoCContainer.Resolve<TellaLor.Core.IUserAuthInfo>());
+            return NetworkHelper.IsLandedorReachable(connectivity, AppSettings.Instance.IoCContainer.Resolve<TellaLor.Core.IUserAuthInfo>());
         }
 
         public static async Task<bool> IsConnectedExtended(this ConnectivityChangedEventArgs e)

@@ -25,8 +25,8 @@ namespace TellaLor.Droid.Helpers
             // Only these two sites are searched for the sign-in flag; the first match wins, and
             // the cookie is set back only for the URL where it was found.
             var urls = new List<string>() {
-                    CybeTor.Instance.EmployerBaseUrl,
-                    CybeTor.Instance.ApiConfig.WebBaseUrl
+                    AppSettings.Instance.EmployerBaseUrl,
+                    AppSettings.Instance.ApiConfig.WebBaseUrl
                 };
 
             foreach (var url in urls)

@@ -41,7 +41,7 @@ namespace TellaLor.Droid.Helpers
             // them are later handed to the logger manager.
             builder.RegisterAssemblyTypes(System.Reflection.Assembly.GetExecutingAssembly()).Where(x => typeof(ILogReporter).IsAssignableFrom(x)).InstancePerLifetimeScope().AsImplementedInterfaces().PropertiesAutowired();
 
-            var (client, exceptionHandler, retryService, loggerManager, apiConfig) = Landedor.ApiClient.ApiClient.Configure<DataManager, TellaLor.Droid.Implementations.AndroidExceptionHandler, NetworkRetryService, MobileLoggerManager>(CrossConnectivity.Current, new UserAuthInfo(CybeTor.Instance));
+            var (client, exceptionHandler, retryService, loggerManager, apiConfig) = Landedor.ApiClient.ApiClient.Configure<DataManager, TellaLor.Droid.Implementations.AndroidExceptionHandler, NetworkRetryService, MobileLoggerManager>(CrossConnectivity.Current, new UserAuthInfo(AppSettings.Instance));
 
             builder.RegisterInstance(client as DataManager).As<DataManager>().As<IApiClient>();
             builder.RegisterInstance(exceptionHandler).As<IExceptionHandler>();
@@ -53,19 +53,19 @@ namespace TellaLor.Droid.Helpers
 
             //Build AutoFac Containter
             builder = TellaLor.UI.IOCRegistration.Run(builder);
-            TellaLor.Core.CybeTor.Instance.IoCContainer = builder.Build();
+            TellaLor.Core.AppSettings.Instance.IoCContainer = builder.Build();
 
             // Reporters are attached only after the container exists, so anything logged before
             // this reaches none of them.
-            var logReporter = Autofac.ResolutionExtensions.Resolve<System.Collections.Generic.IEnumerable<ILogReporter>>(TellaLor.Core.CybeTor.Instance.IoCContainer);
+            var logReporter = Autofac.ResolutionExtensions.Resolve<System.Collections.Generic.IEnumerable<ILogReporter>>(TellaLor.Core.AppSettings.Instance.IoCContainer);
             loggerManager.AddReporter(logReporter.ToArray());
-            var eventHandlers = Autofac.ResolutionExtensions.Resolve<IGlobalEventHandlers>(TellaLor.Core.CybeTor.Instance.IoCContainer); //Important! Do not remove. Triggers event handler registration
-            var resourceServices = Autofac.ResolutionExtensions.Resolve<System.Collections.Generic.IEnumerable<ResourceServiceBase>>(TellaLor.Core.CybeTor.Instance.IoCContainer); //Initialize services that require events subscribe on instantiation so they don't miss events fired during initial app sequence
+            var eventHandlers = Autofac.ResolutionExtensions.Resolve<IGlobalEventHandlers>(TellaLor.Core.AppSettings.Instance.IoCContainer); //Important! Do not remove. Triggers event handler registration
+            var resourceServices = Autofac.ResolutionExtensions.Resolve<System.Collections.Generic.IEnumerable<ResourceServiceBase>>(TellaLor.Core.AppSettings.Instance.IoCContainer); //Initialize services that require events subscribe on instantiation so they don't miss events fired during initial app sequence
             // Tells code waiting on this task that the container is ready; TrySetResult does
             // nothing if the task has already been completed.
             TellaLor.Core.IOCRegistration.TaskCompletionSource.TrySetResult(true);
 
-            CybeTor.Instance.SetEnvironment(CybeTor.Instance.AppConfig.Environment);
+            AppSettings.Instance.SetEnvironment(AppSettings.Instance.AppConfig.Environment);
         }
     }
 }

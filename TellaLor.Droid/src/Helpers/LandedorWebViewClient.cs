@@ -64,7 +64,7 @@ namespace TellaLor.Droid.Helpers
 
         public LandedorWebViewClient()
         {
-            CybeTor.Instance.IoCContainer.InjectProperties(this);
+            AppSettings.Instance.IoCContainer.InjectProperties(this);
             // The handler is never removed, so the container keeps this client alive for as long
             // as the event source lives.
             ApiClient.AuthenticationRequired += ApiClient_AuthenticationRequired;
@@ -142,7 +142,7 @@ namespace TellaLor.Droid.Helpers
                 // starts comes later.
                 CorrectBadSignInUrl(url, view);
 
-                if (CybeTor.Instance.IsLoggedIn)
+                if (AppSettings.Instance.IsLoggedIn)
                 {
                     // Runs on every page start while logged in; a cookie refresh it starts runs
                     // in the background.
@@ -184,8 +184,8 @@ namespace TellaLor.Droid.Helpers
         private void ReloadRequestWithEmployerBaseUrl(string url, WebView view)
         {
             Android.Net.Uri currentUri = Android.Net.Uri.Parse(url);
-            Android.Net.Uri employerBaseUri = Android.Net.Uri.Parse(CybeTor.Instance.EmployerBaseUrl);
-            Android.Net.Uri landedorWebsiteUri = Android.Net.Uri.Parse(CybeTor.Instance.ApiConfig.WebBaseUrl);
+            Android.Net.Uri employerBaseUri = Android.Net.Uri.Parse(AppSettings.Instance.EmployerBaseUrl);
+            Android.Net.Uri landedorWebsiteUri = Android.Net.Uri.Parse(AppSettings.Instance.ApiConfig.WebBaseUrl);
 
             if (currentUri?.Host != null && currentUri.Host.Equals(landedorWebsiteUri.Host) &&
                  !currentUri.Host.Equals(employerBaseUri.Host))
@@ -259,7 +259,7 @@ namespace TellaLor.Droid.Helpers
                 // logged in and hides on the second. A failed login hides it at once.
                 if (isLoginStarted)
                 {
-                    if (CybeTor.Instance.IsLoggedIn)
+                    if (AppSettings.Instance.IsLoggedIn)
                     {
                         if (this.numberOfRequestsAfterLoginPage > 0)
                         {
@@ -329,7 +329,7 @@ namespace TellaLor.Droid.Helpers
 
                 // Waits 1.5 seconds so the sign-out started above can run before the branded login
                 // page replaces it.
-                string newUrl = CybeTor.Instance.EmployerBaseUrl + ApiConfig.BrandedLoginUrl;
+                string newUrl = AppSettings.Instance.EmployerBaseUrl + ApiConfig.BrandedLoginUrl;
                 MainMasterDetail.UpdateDrawerEnabled();
 
                 MainActivity.Instance.UpdateToolbarButtonVisibility();
@@ -436,7 +436,7 @@ namespace TellaLor.Droid.Helpers
         {
             // Skips the work once both the auth token and the CS login value are stored. Stored
             // login is replaced only after both have been cleared.
-            if (cookies == null || CybeTor.Instance.EncryptedAuthToken != null && CybeTor.Instance.CSLoginCookieValue != null)
+            if (cookies == null || AppSettings.Instance.EncryptedAuthToken != null && AppSettings.Instance.CSLoginCookieValue != null)
             {
                 return;
             }
@@ -459,7 +459,7 @@ namespace TellaLor.Droid.Helpers
             if (!string.IsNullOrWhiteSpace(dalbeZaSsoCookie) && !string.IsNullOrWhiteSpace(csLoginCookie))
             {
                 string domain = uri.Scheme + "://" + uri.Host + "/";
-                bool success = CybeTor.Instance.SetLoginInformation(dalbeZaSsoCookie, csLoginCookie, domain);
+                bool success = AppSettings.Instance.SetLoginInformation(dalbeZaSsoCookie, csLoginCookie, domain);
                 MainMasterDetail.UpdateDrawerEnabled();
                 MainActivity.Instance.UpdateToolbarButtonVisibility();
 
@@ -502,7 +502,7 @@ namespace TellaLor.Droid.Helpers
                     return false;
                 }
                 // The logout page on the employer site has nowhere to go back to.
-                if (webView.Url.StartsWith(CybeTor.Instance.EmployerBaseUrl, StringComparison.OrdinalIgnoreCase)
+                if (webView.Url.StartsWith(AppSettings.Instance.EmployerBaseUrl, StringComparison.OrdinalIgnoreCase)
                     && webView.Url.ToLower().Contains(Constants.LogoutPath.ToLower()))
                 {
                     //If is logged out will not go anywhere.
@@ -523,7 +523,7 @@ namespace TellaLor.Droid.Helpers
 
         private void HandleMenuStates(string url, WebView webView)
         {
-            var LoggedIn = CybeTor.Instance.IsLoggedIn;
+            var LoggedIn = AppSettings.Instance.IsLoggedIn;
         }
 
         private bool ShouldShowLandedorDailyButton(string url)
@@ -537,14 +537,14 @@ namespace TellaLor.Droid.Helpers
                 isWelcomePage = uri.AbsolutePath.Equals("/welcome.aspx", StringComparison.OrdinalIgnoreCase);
             }
 
-            return CybeTor.Instance.IsLoggedIn && !isWelcomePage;
+            return AppSettings.Instance.IsLoggedIn && !isWelcomePage;
         }
 
         private void ApiClient_AuthenticationRequired(object sender, AuthenticationRequiredEventArgs e)
         {
             // Runs on whatever thread raises the event; it signs out in the view that sent the
             // latest request.
-            SignOutUserAndLoadUrl(this.lastWebView, CybeTor.Instance.EmployerBaseUrl);
+            SignOutUserAndLoadUrl(this.lastWebView, AppSettings.Instance.EmployerBaseUrl);
         }
 
         private void EnsureCSLoginCookie()
@@ -552,7 +552,7 @@ namespace TellaLor.Droid.Helpers
             // WL-187380-0718
             try
             {
-                var cookies = Android.Webkit.CookieManager.Instance.GetCookie(CybeTor.Instance.EmployerBaseUrl);
+                var cookies = Android.Webkit.CookieManager.Instance.GetCookie(AppSettings.Instance.EmployerBaseUrl);
                 // GetCookie gives null when the site has no cookies, which counts as missing.
                 if (cookies == null || !cookies.Contains(Constants.CSLoginCookieName + "="))
                 {

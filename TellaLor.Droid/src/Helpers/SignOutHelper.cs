@@ -19,7 +19,7 @@ namespace TellaLor.Droid.Helpers
     /// </summary>
     public class SignOutHelper : ISignOutHelper
     {
-        private CybeTor context;
+        private AppSettings context;
 
         IApiClient apiClient { get; set; }
 
@@ -27,7 +27,7 @@ namespace TellaLor.Droid.Helpers
 
         TellaLor.Core.IUserAuthInfo userAuthInfo { get; set; }
 
-        public SignOutHelper(CybeTor context, IApiClient apiClient, ILoggerManager logger, TellaLor.Core.IUserAuthInfo userAuthInfo)
+        public SignOutHelper(AppSettings context, IApiClient apiClient, ILoggerManager logger, TellaLor.Core.IUserAuthInfo userAuthInfo)
         {
             this.context = context;
             this.apiClient = apiClient;

@@ -51,7 +51,7 @@ namespace TellaLor.Droid.Implementations
 		/// Resolved lazily from the container on first use, so the key chain can be built before
 		/// the logger is registered; stays null while no container is set.
 		/// </summary>
-		private ILoggerManager Logger { get => _logger ?? (_logger = TellaLor.Core.CybeTor.Instance.IoCContainer?.Resolve<ILoggerManager>()); }
+		private ILoggerManager Logger { get => _logger ?? (_logger = TellaLor.Core.AppSettings.Instance.IoCContainer?.Resolve<ILoggerManager>()); }
 
         /// <summary>
         /// Shared by every instance so loads and writes of the one backing file never interleave.

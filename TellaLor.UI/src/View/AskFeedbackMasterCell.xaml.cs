@@ -28,7 +28,7 @@ namespace TellaLor.UI.View
         {
             InitializeComponent();
 
-            this.Logger = TellaLor.Core.CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>();
+            this.Logger = TellaLor.Core.AppSettings.Instance.IoCContainer.Resolve<ILoggerManager>();
         }
 
         protected override void OnBindingContextChanged()
@@ -97,13 +97,13 @@ namespace TellaLor.UI.View
                 AskFeedbackState = AskFeedbackState.ThanksShown;
                 // Set before the animations, so the question is not offered again even if the cell
                 // is left mid-animation.
-                CybeTor.Instance.ShowAskFeedbackQuestion = false;
+                AppSettings.Instance.ShowAskFeedbackQuestion = false;
 
                 //show thanks card
-                var apiClient = TellaLor.Core.CybeTor.Instance.IoCContainer.Resolve<IApiClient>();
+                var apiClient = TellaLor.Core.AppSettings.Instance.IoCContainer.Resolve<IApiClient>();
                 // Branding is fetched only when no program name is set yet, before the thanks card
                 // is shown.
-                if (string.IsNullOrWhiteSpace(TellaLor.Core.CybeTor.Instance.ProgramName))
+                if (string.IsNullOrWhiteSpace(TellaLor.Core.AppSettings.Instance.ProgramName))
                 {
                     await apiClient.GetBrandingAsync();
                 }
@@ -156,7 +156,7 @@ namespace TellaLor.UI.View
                 AskFeedbackState = AskFeedbackState.ThanksShown;
                 // Answering No to the second question hides the card but sends no follow-up
                 // message.
-                TellaLor.Core.CybeTor.Instance.ShowAskFeedbackQuestion = false;
+                TellaLor.Core.AppSettings.Instance.ShowAskFeedbackQuestion = false;
 
                 //show thanks card
                 await MainContentContainer.FadeTo(0, 700, null);

@@ -35,7 +35,7 @@ namespace TellaLor.UI.View
         /// then.
         /// </summary>
         private ILoggerManager Logger => _logger ?? (_logger = Autofac.ResolutionExtensions
-                                            .Resolve<ILoggerManager>(CybeTor.Instance.IoCContainer));
+                                            .Resolve<ILoggerManager>(AppSettings.Instance.IoCContainer));
 
         //// ------------------------ //
         //// Attached BindableProperties

@@ -27,7 +27,7 @@ namespace TellaLor.UI.View
                     new FeaturedActivitiesCarouselViewModel(
                         FeaturedActivitiesCarousel,
                         new FeaturedActivityViewFactory(loggerManager),
-                        CybeTor.Instance.IoCContainer.Resolve<IFeaturedActivitiesService>(),
+                        AppSettings.Instance.IoCContainer.Resolve<IFeaturedActivitiesService>(),
                         loggerManager,
                         new Size(Width, Height));
                 }

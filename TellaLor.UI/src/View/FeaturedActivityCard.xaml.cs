@@ -24,8 +24,8 @@ namespace TellaLor.UI.View
 
         public FeaturedActivityCard()
         {
-            Logger = CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>();
-            Router = CybeTor.Instance.IoCContainer.Resolve<IRouter>();
+            Logger = AppSettings.Instance.IoCContainer.Resolve<ILoggerManager>();
+            Router = AppSettings.Instance.IoCContainer.Resolve<IRouter>();
             InitializeComponent();
         }
 

@@ -18,7 +18,7 @@ namespace TellaLor.UI.View
         internal Dictionary<Type, Page> Pages = new Dictionary<Type, Page>();
 
 		public static MainMasterDetail Instance;
-        public bool ShouldEnableToolbarIcons => CybeTor.Instance.IsLoggedIn && Connectivity.IsConnected;
+        public bool ShouldEnableToolbarIcons => AppSettings.Instance.IsLoggedIn && Connectivity.IsConnected;
 
         IConnectivity Connectivity;
         ILoggerManager Logger;
@@ -44,7 +44,7 @@ namespace TellaLor.UI.View
             // While the feedback question is on, each open or close resets its UI and opening logs
             // it as shown. Otherwise a leftover feedback item is dropped once the drawer closes.
             IsPresentedChanged += (sender, e) => {
-                if (CybeTor.Instance.ShowAskFeedbackQuestion) {
+                if (AppSettings.Instance.ShowAskFeedbackQuestion) {
                     if (IsPresented) {
                         Logger.TrackEvent("ReviewFeedback", "Question1", "Shown", $"{DateTime.Now}");
                     }
@@ -87,7 +87,7 @@ namespace TellaLor.UI.View
 
         T GetService<T>()
         {
-            return CybeTor.Instance.IoCContainer.Resolve<T>();
+            return AppSettings.Instance.IoCContainer.Resolve<T>();
         }
 
         /// <summary>

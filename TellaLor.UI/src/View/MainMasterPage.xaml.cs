@@ -73,7 +73,7 @@ namespace TellaLor.UI.View
 
             // Logger is resolved last. Code reached earlier in construction must not use it
             // synchronously.
-            Logger = CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>();
+            Logger = AppSettings.Instance.IoCContainer.Resolve<ILoggerManager>();
         }
         /// <summary>
         /// The setter moves the PropertyChanged subscriptions from the old items to the new ones.
@@ -170,17 +170,17 @@ namespace TellaLor.UI.View
 
                 // The feedback block is shown only while the app context still asks for the
                 // question. Answering either second question clears that setting.
-                RootGridContainer.IsVisible = CybeTor.Instance.ShowAskFeedbackQuestion;
+                RootGridContainer.IsVisible = AppSettings.Instance.ShowAskFeedbackQuestion;
 
-                RootGridContainer.IsVisible = CybeTor.Instance.ShowAskFeedbackQuestion;
+                RootGridContainer.IsVisible = AppSettings.Instance.ShowAskFeedbackQuestion;
 
                 // This call is fire-and-forget: its task is not awaited, so failures are not
                 // observed here.
-                if (string.IsNullOrWhiteSpace(CybeTor.Instance.ProgramName)  && CybeTor.Instance.IsLoggedIn)
+                if (string.IsNullOrWhiteSpace(AppSettings.Instance.ProgramName)  && AppSettings.Instance.IsLoggedIn)
                 {
                     // ok, this is a bit of a hack... because program name should always be populated after the login and mobileBootstrap...
                     // but this means the bug is happening.
-                    CybeTor.Instance.IoCContainer.Resolve<IApiClient>().GetBrandingAsync();
+                    AppSettings.Instance.IoCContainer.Resolve<IApiClient>().GetBrandingAsync();
                 }
             });
         }
@@ -268,13 +268,13 @@ namespace TellaLor.UI.View
             {
                 Logger.TrackEvent("ReviewFeedback", "Question2", "Yes", string.Empty);
                 AskFeedbackState = AskFeedbackState.ThanksShown;
-                CybeTor.Instance.ShowAskFeedbackQuestion = false;
+                AppSettings.Instance.ShowAskFeedbackQuestion = false;
 
-                var apiClient = CybeTor.Instance.IoCContainer.Resolve<IApiClient>();
+                var apiClient = AppSettings.Instance.IoCContainer.Resolve<IApiClient>();
 
                 // ok, this is a bit of a hack... because program name should always be populated after the login and mobileBootstrap...
                 // but this means the bug is happening.
-                if (string.IsNullOrWhiteSpace(CybeTor.Instance.ProgramName))
+                if (string.IsNullOrWhiteSpace(AppSettings.Instance.ProgramName))
                 {
                     await apiClient.GetBrandingAsync();
                 }
@@ -317,7 +317,7 @@ namespace TellaLor.UI.View
                 // A No on the second question only closes the block. It sends no review message.
                 Logger.TrackEvent("ReviewFeedback", "Question2", "No", string.Empty);
                 AskFeedbackState = AskFeedbackState.ThanksShown;
-                CybeTor.Instance.ShowAskFeedbackQuestion = false;
+                AppSettings.Instance.ShowAskFeedbackQuestion = false;
                 await MainContentContainer.FadeTo(0, 700);
                 await Task.Delay(200);
                 ThanksContainer.IsVisible = true;
@@ -381,7 +381,7 @@ namespace TellaLor.UI.View
 
         T GetService<T>()
         {
-            return CybeTor.Instance.IoCContainer.Resolve<T>();
+            return AppSettings.Instance.IoCContainer.Resolve<T>();
         }
 
         async void MenuButton_Clicked(object sender, EventArgs e)
@@ -413,7 +413,7 @@ namespace TellaLor.UI.View
 
                     if (confirm)
                     {
-                        var apiClient = CybeTor.Instance.IoCContainer.Resolve<IApiClient>();
+                        var apiClient = AppSettings.Instance.IoCContainer.Resolve<IApiClient>();
                         apiClient.LogOut();
                         MainMasterDetail.Instance.IsPresented = false;
                         MainMasterDetail.Instance.InvokeMainMenuSelected(key);

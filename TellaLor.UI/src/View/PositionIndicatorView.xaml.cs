@@ -197,7 +197,7 @@ namespace TellaLor.UI.View
         public PositionIndicatorView()
 		{
             // Fills BatchUpdatesService before any setter can call DrawDots or ActiveIndex.
-            CybeTor.Instance.IoCContainer.InjectProperties(this);
+            AppSettings.Instance.IoCContainer.InjectProperties(this);
             InitializeComponent ();
         }
 

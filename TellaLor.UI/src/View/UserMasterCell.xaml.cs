@@ -30,7 +30,7 @@ namespace TellaLor.UI.View
 			InitializeComponent();
 
 			Height = 120;
-			CybeTor.Instance.IoCContainer.InjectProperties(this);
+			AppSettings.Instance.IoCContainer.InjectProperties(this);
 		}
 
 		/// <summary>

@@ -26,10 +26,10 @@ namespace TellaLor.Core.Source.Analytics
                 try
                 {
                     // The trailing ?? "" can never apply, since the preceding literal is not null.
-                    userInfo.Add("username", CybeTor.Instance.UserName ?? "Not logged in" ?? "");
-                    userInfo.Add("employerorg", CybeTor.Instance.EmployerOrganization ?? "N/A" ?? "");
+                    userInfo.Add("username", AppSettings.Instance.UserName ?? "Not logged in" ?? "");
+                    userInfo.Add("employerorg", AppSettings.Instance.EmployerOrganization ?? "N/A" ?? "");
                     userInfo.Add("timestamp", DateTime.Now.ToString() ?? "");
-                    userInfo.Add("app version", CybeTor.Instance.CurrentVersion ?? "");
+                    userInfo.Add("app version", AppSettings.Instance.CurrentVersion ?? "");
                     // Any failure while gathering fields keeps the fields already added and adds
                     // an error marker.
                     if (connectivity?.ConnectionTypes?.Any() == true)

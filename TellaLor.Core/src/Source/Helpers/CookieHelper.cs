@@ -15,13 +15,13 @@ namespace TellaLor.Core.Source.Helpers
     public class CookieHelper
     {
         static IApiClient _apiClient;
-        static IApiClient apiClient { get => _apiClient ?? (_apiClient = CybeTor.Instance.IoCContainer.Resolve<IApiClient>()); }
+        static IApiClient apiClient { get => _apiClient ?? (_apiClient = AppSettings.Instance.IoCContainer.Resolve<IApiClient>()); }
 
         static ILoggerManager _logger;
-        static ILoggerManager logger { get => _logger ?? (_logger = CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>()); }
+        static ILoggerManager logger { get => _logger ?? (_logger = AppSettings.Instance.IoCContainer.Resolve<ILoggerManager>()); }
 
         static IUserAuthInfo _userAuthInfo;
-        static IUserAuthInfo userAuthInfo { get => _userAuthInfo ?? (_userAuthInfo = CybeTor.Instance.IoCContainer.Resolve<IUserAuthInfo>()); }
+        static IUserAuthInfo userAuthInfo { get => _userAuthInfo ?? (_userAuthInfo = AppSettings.Instance.IoCContainer.Resolve<IUserAuthInfo>()); }
 
         /// <summary>
         /// Splits on both ';' and '=' and returns the token after the last case-insensitive name
@@ -57,9 +57,9 @@ namespace TellaLor.Core.Source.Helpers
         /// </summary>
         public static void SetUpCSLoginHeartbeat()
         {
-            if (!string.IsNullOrWhiteSpace(CybeTor.Instance.AuthToken))
+            if (!string.IsNullOrWhiteSpace(AppSettings.Instance.AuthToken))
             {
-                var cookieHandler = CybeTor.Instance.IoCContainer.Resolve<ICSLoginCookieHandler>();
+                var cookieHandler = AppSettings.Instance.IoCContainer.Resolve<ICSLoginCookieHandler>();
 
                 TimedEventsHelper.AddTimer(Constants.CSLoginCookieName,
                                             onTick: (x) =>

@@ -11,7 +11,7 @@ namespace TellaLor.UI.View.Styles
             InitializeComponent();
             // Runs after InitializeComponent, so it replaces any XAML BrandColor; StaticResource
             // lookups made during loading won't see it.
-            this["BrandColor"] = Xamarin.Forms.Color.FromHex(CybeTor.Instance.BrandedColor);
+            this["BrandColor"] = Xamarin.Forms.Color.FromHex(AppSettings.Instance.BrandedColor);
         }
     }
 }

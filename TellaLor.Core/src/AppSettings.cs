@@ -16,9 +16,9 @@ using static TellaLor.Core.AuthHelper;
 
 namespace TellaLor.Core
 {
-    public class CybeTor
+    public class AppSettings
     {
-        private static CybeTor _sAppSettings = new CybeTor();
+        private static AppSettings _sAppSettings = new AppSettings();
         private ILoggerManager _logger;
         private IKeyChain _keyChain;
         private IFeatureFlagService featureFlagService;
@@ -82,7 +82,7 @@ namespace TellaLor.Core
         /// Runs once, on first touch of Instance; KeyChain may still be null here because
         /// IoCContainer is not yet configured, which is why GroupCode uses a null-conditional.
         /// </summary>
-        private CybeTor() {
+        private AppSettings() {
                 // The stored group code is read before AppConfig is set, so a "limemates" group
                 // always starts in Staging regardless of SwitchedEnv.
                 if (!string.IsNullOrWhiteSpace(GroupCode) && string.Equals(GroupCode, "limemates", StringComparison.OrdinalIgnoreCase) == true) {
@@ -108,7 +108,7 @@ namespace TellaLor.Core
             Instance.IoCContainer = iocContainer;
         }
 
-        public static CybeTor Instance => _sAppSettings;
+        public static AppSettings Instance => _sAppSettings;
 
         public Task<bool> AppTerminating => AppTerminatingTaskCompletionSource.Task;
 

@@ -1,0 +1,8 @@
+namespace TellaLor.Core
+{
+    public enum ColorPaletteNames
+    {
+        Branded = 0,
+        Gray = 1
+    }
+}

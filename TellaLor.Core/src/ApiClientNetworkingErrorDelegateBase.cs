@@ -21,8 +21,7 @@ namespace TellaLor.Core
             bool dismissedByClose = false;
             try
             {
-                // Despite the variable name, this resolves the alert service.
-                var loggerManager = AppSettings.Instance.IoCContainer.Resolve<IAlertService>();
+                var alertService = AppSettings.Instance.IoCContainer.Resolve<IAlertService>();
 
                 // maintenance mode errors
                 if (e is ApiNetworkingErrorEventArgs apiNetworkingErrorEventArgs)
@@ -50,7 +49,7 @@ namespace TellaLor.Core
                             Console.WriteLine(ex);
                         }
 
-                        var dismissed = await loggerManager.ShowMaintenanceModeNetworkErrorAlertAsync(true, apiNetworkingErrorEventArgs.Message, "images/cheerio_happy", data);
+                        var dismissed = await alertService.ShowMaintenanceModeNetworkErrorAlertAsync(true, apiNetworkingErrorEventArgs.Message, "images/cheerio_happy", data);
                         dismissedByClose = !dismissed;
 
                         // The finally block still runs on these returns and completes the pending
@@ -58,14 +57,14 @@ namespace TellaLor.Core
                         return;
                     }
 
-                    var show = await loggerManager.ShowNetworkErrorAlertAsync(apiNetworkingErrorEventArgs.Retry, apiNetworkingErrorEventArgs.Message);
+                    var show = await alertService.ShowNetworkErrorAlertAsync(apiNetworkingErrorEventArgs.Retry, apiNetworkingErrorEventArgs.Message);
                     dismissedByClose = !show;
 
                     return;
                 }
 
                 // Other error kinds always offer retry with the default message.
-                var showAlert = await loggerManager.ShowNetworkErrorAlertAsync(true);
+                var showAlert = await alertService.ShowNetworkErrorAlertAsync(true);
                 dismissedByClose = !showAlert;
             }
             finally

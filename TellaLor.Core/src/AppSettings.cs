@@ -85,7 +85,7 @@ namespace TellaLor.Core
         private AppSettings() {
                 // The stored group code is read before AppConfig is set, so a "limemates" group
                 // always starts in Staging regardless of SwitchedEnv.
-                if (!string.IsNullOrWhiteSpace(GroupCode) && string.Equals(GroupCode, "limemates", StringComparison.OrdinalIgnoreCase) == true) {
+                if (!string.IsNullOrWhiteSpace(GroupCode) && string.Equals(GroupCode, Constants.LandedorGroupCode, StringComparison.OrdinalIgnoreCase) == true) {
                     AppConfig = AppConfig.Fetch(LandedorEnvironment.Staging);
                 } else if(SwitchedEnv != LandedorEnvironment.Production)
                     AppConfig = AppConfig.Fetch(SwitchedEnv);
@@ -313,7 +313,7 @@ namespace TellaLor.Core
                 string actionEnd = "Environment Changed";
                 // Reads back through Instance, so the comparison uses the lower-cased value just
                 // saved.
-                if(string.Equals(Instance.GroupCode, "limemates", StringComparison.CurrentCultureIgnoreCase) == true) {
+                if(string.Equals(Instance.GroupCode, Constants.LandedorGroupCode, StringComparison.CurrentCultureIgnoreCase) == true) {
                     // user switched to limemates
                     var eventActionStart = $"{AppConfig.Environment} => Staging";
                     Logger.TrackEvent(category, eventActionStart);

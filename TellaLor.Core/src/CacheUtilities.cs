@@ -492,7 +492,7 @@ namespace TellaLor.Core
                     storedChallengeIDs.Remove(id);
                 }
             }
-            await AddObjectToCacheAsync("StoredChallengeData", storedChallengeIDs, true);
+            await AddObjectToCacheAsync(Constants.StoredChallengeIDsKey, storedChallengeIDs, true);
             AppSettings.Instance.CurrentlyStoredChallengeIDs = storedChallengeIDs;
         }
 
@@ -501,7 +501,7 @@ namespace TellaLor.Core
             // Memory is updated before the store, so reads in this process see the new list even
             // if the write fails.
             AppSettings.Instance.CurrentlyStoredChallengeIDs = idsToStore;
-            await AddObjectToCacheAsync("StoredChallengeData", idsToStore, true);
+            await AddObjectToCacheAsync(Constants.StoredChallengeIDsKey, idsToStore, true);
         }
 
         /// <summary>
@@ -514,7 +514,7 @@ namespace TellaLor.Core
             List<String> ids = AppSettings.Instance.CurrentlyStoredChallengeIDs;
             if (ids == null)
             {
-                ids = await GetObjectFromCacheAsync<List<String>>("StoredChallengeData", true);
+                ids = await GetObjectFromCacheAsync<List<String>>(Constants.StoredChallengeIDsKey, true);
                 AppSettings.Instance.CurrentlyStoredChallengeIDs = ids;
             }
             return ids;

@@ -259,7 +259,7 @@ namespace TellaLor.Core
         public static bool ShouldIgnoreToLoadPage(string url)
         {
             return url.StartsWith("https://www.google.com", StringComparison.CurrentCultureIgnoreCase)
-                || url.StartsWith("about:blank", StringComparison.CurrentCultureIgnoreCase);
+                || url.StartsWith(Constants.BlankURL, StringComparison.CurrentCultureIgnoreCase);
         }
 
         /// <summary>

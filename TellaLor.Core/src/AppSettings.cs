@@ -457,19 +457,12 @@ namespace TellaLor.Core
         }
 
         public DateTime UserLastSyncedActiveChallengesDateTime {
-            get
-            {
-                DateTime lastSyncedImprove = KeyChain.Find<DateTime>(LastSyncedImproveKey, DateTime.MinValue);
-                return lastSyncedImprove;
-            }
+            get => KeyChain.Find<DateTime>(LastSyncedImproveKey, DateTime.MinValue);
             set => KeyChain.Save<DateTime>(LastSyncedImproveKey, value);
         }
 
         public DateTime UserLastSyncedJoinableChallengesDateTime {
-            get {
-                DateTime lastFetchedExplore = KeyChain.Find<DateTime>(LastSyncedExploreKey, DateTime.MinValue);
-                return lastFetchedExplore;
-            }
+            get => KeyChain.Find<DateTime>(LastSyncedExploreKey, DateTime.MinValue);
             set => KeyChain.Save<DateTime>(LastSyncedExploreKey, value);
         }
 

@@ -192,8 +192,7 @@ namespace TellaLor.Core
 
                 // Expiry is absolute from the moment of insert: a lifespanMinutes of 60 expires an
                 // hour after this line runs.
-                var addObject = cache.InsertObject(key, objData, DateTimeOffset.Now.AddMinutes(lifespanMinutes));
-                await addObject;
+                await cache.InsertObject(key, objData, DateTimeOffset.Now.AddMinutes(lifespanMinutes));
             }
             catch (Exception ex)
             {
@@ -219,8 +218,7 @@ namespace TellaLor.Core
                     cache = BlobCache.Secure;
 
                 // No expiration is passed here, unlike the overload that takes lifespanMinutes.
-                var addObject = cache.InsertObject(key, objData);
-                await addObject;
+                await cache.InsertObject(key, objData);
             }
             catch (Exception ex)
             {
@@ -241,8 +239,7 @@ namespace TellaLor.Core
                     cache = BlobCache.LocalMachine;
                 else
                     cache = BlobCache.Secure;
-                var x = cache.InsertObjects(dictionary, DateTimeOffset.Now.AddMinutes(lifespan));
-                await x;
+                await cache.InsertObjects(dictionary, DateTimeOffset.Now.AddMinutes(lifespan));
             }
             catch (Exception ex)
             {
@@ -283,8 +280,7 @@ namespace TellaLor.Core
                 // Removal errors are swallowed inside RemoveObjectsFromCache, so the insert still
                 // runs. Between the two steps the key is absent.
                 await RemoveObjectsFromCache<T>(new List<string>() { key }, secure);
-                var addObject = cache.InsertObject(key, objData, DateTimeOffset.Now.AddMinutes(lifespanMinutes));
-                await addObject;
+                await cache.InsertObject(key, objData, DateTimeOffset.Now.AddMinutes(lifespanMinutes));
             }
             catch (Exception ex)
             {
@@ -304,8 +300,7 @@ namespace TellaLor.Core
                 // fetchFunction runs only when the key is missing or expired, and its result is
                 // stored with the given expiry. If fetchFunction throws, the error is logged and
                 // default is returned.
-                var obj = await cache.GetOrFetchObject(key, fetchFunction, DateTimeOffset.Now.AddMinutes(lifespan));
-                return obj;
+                return await cache.GetOrFetchObject(key, fetchFunction, DateTimeOffset.Now.AddMinutes(lifespan));
             }
             catch (KeyNotFoundException)
             {
@@ -351,8 +346,7 @@ namespace TellaLor.Core
                     cache = BlobCache.LocalMachine;
                 else
                     cache = BlobCache.Secure;
-                var image = await cache.LoadImageFromUrl(url, absoluteExpiration: DateTimeOffset.Now.AddMinutes(lifespan));
-                return image;
+                return await cache.LoadImageFromUrl(url, absoluteExpiration: DateTimeOffset.Now.AddMinutes(lifespan));
             }
             catch (Exception ex)
             {

@@ -86,8 +86,7 @@ namespace TellaLor.Core
                 // the next, and the returned list follows header order.
                 foreach (var u in allChallengeHeaders)
                 {
-                    var x = await CacheUtilities.UpdateOrAddChallenge(u);
-                    resultList.Add(x);
+                    resultList.Add(await CacheUtilities.UpdateOrAddChallenge(u));
                 }
 
                 timer.Stop();
@@ -265,15 +264,13 @@ namespace TellaLor.Core
         /// </summary>
         public List<UserChallenge> PostFilter(List<UserChallenge> challengesToFilter)
         {
-            var result = challengesToFilter.FindAll(c => (c.Type & (ChallengeType.PersonalGoal | ChallengeType.ChallengeGoal)).Equals(c.Type) &&
+            return challengesToFilter.FindAll(c => (c.Type & (ChallengeType.PersonalGoal | ChallengeType.ChallengeGoal)).Equals(c.Type) &&
                    !c.IsPeerToPeerChallenge);
-            return result;
         }
 
         public override async Task<List<UserChallenge>> GetChallengesHeaderAsync()
         {
-            var result = await base.GetChallengesHeaderAsync();
-            return result;
+            return await base.GetChallengesHeaderAsync();
         }
 
 
@@ -285,7 +282,7 @@ namespace TellaLor.Core
             // call keeps the challenge visible.
             if (result != null)
             {
-                var cacheDeleted = await CacheUtilities.RemoveChallengeFromCache(challenge.Id.ToString());
+                await CacheUtilities.RemoveChallengeFromCache(challenge.Id.ToString());
             }
             return result;
         }
@@ -298,7 +295,7 @@ namespace TellaLor.Core
             var result = await base.HideChallenge(challenge);
             if (result != null)
             {
-                var cacheDeleted = await CacheUtilities.RemoveChallengeFromCache(challenge.Id.ToString());
+                await CacheUtilities.RemoveChallengeFromCache(challenge.Id.ToString());
             }
             return result;
         }
@@ -318,8 +315,7 @@ namespace TellaLor.Core
 
         public override async Task<UserChallenge> GetChallengeAsync(string challengeID)
         {
-            var result = await base.GetChallengeAsync(challengeID);
-            return result;
+            return await base.GetChallengeAsync(challengeID);
         }
 
         public async Task<UserChallenge> FetchAndCacheChallengeAsync(string challengeID)
@@ -353,8 +349,7 @@ namespace TellaLor.Core
 
         public override async Task<List<UserChallenge>> GetChallengesAsync()
         {
-            var result = await base.GetChallengesAsync();
-            return result;
+            return await base.GetChallengesAsync();
         }
 
         public override async Task<bool> UpdatePrivacySettingAsync(UserChallenge challenge, PrivacyToggle newValue)

@@ -48,8 +48,7 @@ namespace TellaLor.Core
             }
 
             var encryptedMessage = Encrypt(Encoding.UTF8.GetBytes(message), password);
-            var correctEncryptedMessage = Convert.ToBase64String(encryptedMessage);
-            return correctEncryptedMessage;
+            return Convert.ToBase64String(encryptedMessage);
         }
 
         /**
@@ -109,8 +108,7 @@ namespace TellaLor.Core
             // FormatException.
             var encyptedMessageBytes = Convert.FromBase64String(encryptedMessage);
             var decryptedBytes = Decrypt(encyptedMessageBytes, password);
-            var message = Encoding.UTF8.GetString(decryptedBytes, 0, decryptedBytes.Length);
-            return message;
+            return Encoding.UTF8.GetString(decryptedBytes, 0, decryptedBytes.Length);
         }
 
         public static byte[] Decrypt(byte[] encryptedMessage, string password)
@@ -165,8 +163,7 @@ namespace TellaLor.Core
             var password = pbkdf2.CreateKey(passwordInBytes);
             var parameters = WinRTCrypto.KeyDerivationParameters.BuildForPbkdf2(salt, Iterations);
 
-            byte[] secret = WinRTCrypto.CryptographicEngine.DeriveKeyMaterial(password, parameters, KeyBitSize / 8);
-            return secret;
+            return WinRTCrypto.CryptographicEngine.DeriveKeyMaterial(password, parameters, KeyBitSize / 8);
         }
 
         // Generate random alphabetic phrase

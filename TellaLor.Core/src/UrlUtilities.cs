@@ -161,8 +161,7 @@ namespace TellaLor.Core
 
         public static string GetLogOutUrl()
         {
-            string logOutUrl = (string.Format("{0}{1}", AppSettings.Instance.EmployerBaseUrl, AppSettings.Instance.ApiConfig.LogOutUrl)).AddWebviewParamsToUrl(false);
-            return logOutUrl;
+            return string.Format("{0}{1}", AppSettings.Instance.EmployerBaseUrl, AppSettings.Instance.ApiConfig.LogOutUrl).AddWebviewParamsToUrl(false);
         }
 
         public static string GetRewardsUrl()

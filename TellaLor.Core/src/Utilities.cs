@@ -46,9 +46,7 @@ namespace TellaLor.Core
 			if (s.Length > 1)
 				suffix = s.Substring(1);
 
-			suffix = System.Char.ToUpper(firstChar) + suffix;
-
-			return suffix;
+			return System.Char.ToUpper(firstChar) + suffix;
 		}
 
 		public static string CleanString(string s)

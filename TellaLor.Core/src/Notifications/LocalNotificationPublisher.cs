@@ -50,8 +50,7 @@ namespace TellaLor.Core.Notifications
 
             if (lightChallenges.HasItems())
             {
-                var didPublish = await ProcessAndPublish(displayChallenges);
-                return didPublish;
+                return await ProcessAndPublish(displayChallenges);
             }
 
             Logger.TrackEvent(LogEnums.Category.Notification.ToString(), "FetchAndPublish found no items to process");

@@ -654,7 +654,7 @@ namespace TellaLor.Core
             Task.Run(async () =>
             {
                 await ApiClient.GetUserProfileAsync();
-                (userAuthInfo as UserAuthInfo).Notify();
+                userAuthInfo.Notify();
 
             });
 

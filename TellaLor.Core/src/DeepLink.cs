@@ -70,7 +70,7 @@ namespace TellaLor.Core
             // A missing or non-numeric value gives 0, so ids must be positive to be told apart
             // from absence.
             var query = HttpUtility.ParseQueryString(Query);
-            if ((query).ContainsKey(key))
+            if (query.ContainsKey(key))
             {
                 var valueString = query[key];
                 int.TryParse(valueString, out value);

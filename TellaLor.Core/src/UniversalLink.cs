@@ -31,10 +31,10 @@ namespace TellaLor.Core
         {
             var value = string.Empty;
             var query = HttpUtility.ParseQueryString(Query);
-            if ((query).ContainsKey(key))
+            if (query.ContainsKey(key))
             {
                 // A key present without a value can leave this null; Match treats that as no match.
-                value = query[key]?.ToString();
+                value = query[key];
             }
             return value;
         }

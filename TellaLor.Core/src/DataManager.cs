@@ -212,18 +212,18 @@ namespace TellaLor.Core
                 challengesToUpdate = allChallenges;
             }
 
-            var l = challengesToUpdate.Where(c => c.IsLearningChallenge).ToList();
+            var learningChallenges = challengesToUpdate.Where(c => c.IsLearningChallenge).ToList();
             // Deferred query; it is enumerated several times below. Learning challenges without a
             // talk name are left out of the request.
-            var learningItemsToFetch = l.Where(l1 => !string.IsNullOrWhiteSpace(l1.LearningDetails?.TalkName)).Select(l12 => l12.LearningDetails.TalkName);
+            var learningItemsToFetch = learningChallenges.Where(c => !string.IsNullOrWhiteSpace(c.LearningDetails?.TalkName)).Select(c => c.LearningDetails.TalkName);
 
-            if (l == null || l.Count() == 0)
+            if (learningChallenges == null || learningChallenges.Count() == 0)
             {
                 Logger.Report(new Exception("No learning challenges to fetch and merge"), null, LogEnums.Severity.Warning);
                 return allChallenges;
             }
 
-            Logger.Report(new Exception("Of " + allChallenges.Count() + ", there are " + l.Count() + " learning challenges that need updating"), null, LogEnums.Severity.Warning);
+            Logger.Report(new Exception("Of " + allChallenges.Count() + ", there are " + learningChallenges.Count() + " learning challenges that need updating"), null, LogEnums.Severity.Warning);
             Logger.Report(new Exception("The joined array of talk names is: " + string.Join(",", learningItemsToFetch.ToArray())), null, LogEnums.Severity.Warning);
 
             GetLearningDetailsForUserApiRequest.GetLearningDetailsForUserApiResponse learningDetails = null;
@@ -240,10 +240,10 @@ namespace TellaLor.Core
                 {
                     // Matches by talk name across the whole list, so several challenges sharing
                     // one talk all get the same details object.
-                    var test = allChallenges.Where(c => c.LearningDetails != null && !string.IsNullOrEmpty(c.LearningDetails.TalkName) && c.LearningDetails.TalkName.Equals(details.TalkName)).ToList();
-                    if (test != null && test.Count > 0)
+                    var matchingChallenges = allChallenges.Where(c => c.LearningDetails != null && !string.IsNullOrEmpty(c.LearningDetails.TalkName) && c.LearningDetails.TalkName.Equals(details.TalkName)).ToList();
+                    if (matchingChallenges != null && matchingChallenges.Count > 0)
                     {
-                        foreach (var t in test)
+                        foreach (var t in matchingChallenges)
                         {
                             t.LearningDetails = details;
                         }

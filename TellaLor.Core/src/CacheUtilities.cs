@@ -23,7 +23,7 @@ namespace TellaLor.Core
         /// Resolved on first use and then kept, so the IoC container must be built before the first
         /// cache call that logs.
         /// </summary>
-        private static ILoggerManager Logger => _logger ?? (_logger = CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>());
+        private static ILoggerManager Logger => _logger ?? (_logger = AppSettings.Instance.IoCContainer.Resolve<ILoggerManager>());
 
         public static string BlobCacheFilePath { get; set; }
         public static string SecureBlobCacheFilePath { get; set; }
@@ -192,8 +192,7 @@ namespace TellaLor.Core
 
                 // Expiry is absolute from the moment of insert: a lifespanMinutes of 60 expires an
                 // hour after this line runs.
-                var addObject = cache.InsertObject(key, objData, DateTimeOffset.Now.AddMinutes(lifespanMinutes));
-                await addObject;
+                await cache.InsertObject(key, objData, DateTimeOffset.Now.AddMinutes(lifespanMinutes));
             }
             catch (Exception ex)
             {
@@ -219,8 +218,7 @@ namespace TellaLor.Core
                     cache = BlobCache.Secure;
 
                 // No expiration is passed here, unlike the overload that takes lifespanMinutes.
-                var addObject = cache.InsertObject(key, objData);
-                await addObject;
+                await cache.InsertObject(key, objData);
             }
             catch (Exception ex)
             {
@@ -241,8 +239,7 @@ namespace TellaLor.Core
                     cache = BlobCache.LocalMachine;
                 else
                     cache = BlobCache.Secure;
-                var x = cache.InsertObjects(dictionary, DateTimeOffset.Now.AddMinutes(lifespan));
-                await x;
+                await cache.InsertObjects(dictionary, DateTimeOffset.Now.AddMinutes(lifespan));
             }
             catch (Exception ex)
             {
@@ -283,8 +280,7 @@ namespace TellaLor.Core
                 // Removal errors are swallowed inside RemoveObjectsFromCache, so the insert still
                 // runs. Between the two steps the key is absent.
                 await RemoveObjectsFromCache<T>(new List<string>() { key }, secure);
-                var addObject = cache.InsertObject(key, objData, DateTimeOffset.Now.AddMinutes(lifespanMinutes));
-                await addObject;
+                await cache.InsertObject(key, objData, DateTimeOffset.Now.AddMinutes(lifespanMinutes));
             }
             catch (Exception ex)
             {
@@ -304,8 +300,7 @@ namespace TellaLor.Core
                 // fetchFunction runs only when the key is missing or expired, and its result is
                 // stored with the given expiry. If fetchFunction throws, the error is logged and
                 // default is returned.
-                var obj = await cache.GetOrFetchObject(key, fetchFunction, DateTimeOffset.Now.AddMinutes(lifespan));
-                return obj;
+                return await cache.GetOrFetchObject(key, fetchFunction, DateTimeOffset.Now.AddMinutes(lifespan));
             }
             catch (KeyNotFoundException)
             {
@@ -351,8 +346,7 @@ namespace TellaLor.Core
                     cache = BlobCache.LocalMachine;
                 else
                     cache = BlobCache.Secure;
-                var image = await cache.LoadImageFromUrl(url, absoluteExpiration: DateTimeOffset.Now.AddMinutes(lifespan));
-                return image;
+                return await cache.LoadImageFromUrl(url, absoluteExpiration: DateTimeOffset.Now.AddMinutes(lifespan));
             }
             catch (Exception ex)
             {
@@ -466,7 +460,7 @@ namespace TellaLor.Core
 
         /// <summary>
         /// The list comes from GetCurrentlyStoredChallengeIDs, which can hand back the same
-        /// instance held in CybeTor, so Add or Remove changes the in-memory copy before
+        /// instance held in AppSettings, so Add or Remove changes the in-memory copy before
         /// the write happens.
         /// </summary>
         public static async Task AmendStoredChallengeIDsList(String id, DataManager.AddOrRemove addID)
@@ -492,16 +486,16 @@ namespace TellaLor.Core
                     storedChallengeIDs.Remove(id);
                 }
             }
-            await AddObjectToCacheAsync("StoredChallengeData", storedChallengeIDs, true);
-            CybeTor.Instance.CurrentlyStoredChallengeIDs = storedChallengeIDs;
+            await AddObjectToCacheAsync(Constants.StoredChallengeIDsKey, storedChallengeIDs, true);
+            AppSettings.Instance.CurrentlyStoredChallengeIDs = storedChallengeIDs;
         }
 
         public static async Task SetCurrentlyStoredChallengeIDs(List<String> idsToStore)
         {
             // Memory is updated before the store, so reads in this process see the new list even
             // if the write fails.
-            CybeTor.Instance.CurrentlyStoredChallengeIDs = idsToStore;
-            await AddObjectToCacheAsync("StoredChallengeData", idsToStore, true);
+            AppSettings.Instance.CurrentlyStoredChallengeIDs = idsToStore;
+            await AddObjectToCacheAsync(Constants.StoredChallengeIDsKey, idsToStore, true);
         }
 
         /// <summary>
@@ -511,11 +505,11 @@ namespace TellaLor.Core
         /// </summary>
         public static async Task<List<String>> GetCurrentlyStoredChallengeIDs()
         {
-            List<String> ids = CybeTor.Instance.CurrentlyStoredChallengeIDs;
+            List<String> ids = AppSettings.Instance.CurrentlyStoredChallengeIDs;
             if (ids == null)
             {
-                ids = await GetObjectFromCacheAsync<List<String>>("StoredChallengeData", true);
-                CybeTor.Instance.CurrentlyStoredChallengeIDs = ids;
+                ids = await GetObjectFromCacheAsync<List<String>>(Constants.StoredChallengeIDsKey, true);
+                AppSettings.Instance.CurrentlyStoredChallengeIDs = ids;
             }
             return ids;
         }

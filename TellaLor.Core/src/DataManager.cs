@@ -29,7 +29,7 @@ namespace TellaLor.Core
         {
             try
             {
-                var userLastSynced = CybeTor.Instance.UserLastSyncedActiveChallengesDateTime;
+                var userLastSynced = AppSettings.Instance.UserLastSyncedActiveChallengesDateTime;
                 // AddSeconds can throw when the result passes DateTime.MaxValue; the catch turns
                 // that into "not synced lately".
                 var expirationDate = userLastSynced.AddSeconds(Constants.ChallengesTimeToLiveInSeconds);
@@ -50,7 +50,7 @@ namespace TellaLor.Core
         {
             try
             {
-                var userLastSynced = CybeTor.Instance.UserLastSyncedJoinableChallengesDateTime;
+                var userLastSynced = AppSettings.Instance.UserLastSyncedJoinableChallengesDateTime;
                 var expirationDate = userLastSynced.AddSeconds(Constants.ChallengesTimeToLiveInSeconds);
                 return DateTime.Compare(DateTime.UtcNow, expirationDate) <= 0;
             }
@@ -86,8 +86,7 @@ namespace TellaLor.Core
                 // the next, and the returned list follows header order.
                 foreach (var u in allChallengeHeaders)
                 {
-                    var x = await CacheUtilities.UpdateOrAddChallenge(u);
-                    resultList.Add(x);
+                    resultList.Add(await CacheUtilities.UpdateOrAddChallenge(u));
                 }
 
                 timer.Stop();
@@ -100,7 +99,7 @@ namespace TellaLor.Core
 
                 // Stamped only after a non-null header fetch; a failed fetch leaves the old time,
                 // so HasSyncedChallengesLately stays false once it expires.
-                CybeTor.Instance.UserLastSyncedActiveChallengesDateTime = DateTime.UtcNow;
+                AppSettings.Instance.UserLastSyncedActiveChallengesDateTime = DateTime.UtcNow;
 
                 return resultList;
             }
@@ -213,18 +212,18 @@ namespace TellaLor.Core
                 challengesToUpdate = allChallenges;
             }
 
-            var l = challengesToUpdate.Where(c => c.IsLearningChallenge).ToList();
+            var learningChallenges = challengesToUpdate.Where(c => c.IsLearningChallenge).ToList();
             // Deferred query; it is enumerated several times below. Learning challenges without a
             // talk name are left out of the request.
-            var learningItemsToFetch = l.Where(l1 => !string.IsNullOrWhiteSpace(l1.LearningDetails?.TalkName)).Select(l12 => l12.LearningDetails.TalkName);
+            var learningItemsToFetch = learningChallenges.Where(c => !string.IsNullOrWhiteSpace(c.LearningDetails?.TalkName)).Select(c => c.LearningDetails.TalkName);
 
-            if (l == null || l.Count() == 0)
+            if (learningChallenges == null || learningChallenges.Count() == 0)
             {
                 Logger.Report(new Exception("No learning challenges to fetch and merge"), null, LogEnums.Severity.Warning);
                 return allChallenges;
             }
 
-            Logger.Report(new Exception("Of " + allChallenges.Count() + ", there are " + l.Count() + " learning challenges that need updating"), null, LogEnums.Severity.Warning);
+            Logger.Report(new Exception("Of " + allChallenges.Count() + ", there are " + learningChallenges.Count() + " learning challenges that need updating"), null, LogEnums.Severity.Warning);
             Logger.Report(new Exception("The joined array of talk names is: " + string.Join(",", learningItemsToFetch.ToArray())), null, LogEnums.Severity.Warning);
 
             GetLearningDetailsForUserApiRequest.GetLearningDetailsForUserApiResponse learningDetails = null;
@@ -241,10 +240,10 @@ namespace TellaLor.Core
                 {
                     // Matches by talk name across the whole list, so several challenges sharing
                     // one talk all get the same details object.
-                    var test = allChallenges.Where(c => c.LearningDetails != null && !string.IsNullOrEmpty(c.LearningDetails.TalkName) && c.LearningDetails.TalkName.Equals(details.TalkName)).ToList();
-                    if (test != null && test.Count > 0)
+                    var matchingChallenges = allChallenges.Where(c => c.LearningDetails != null && !string.IsNullOrEmpty(c.LearningDetails.TalkName) && c.LearningDetails.TalkName.Equals(details.TalkName)).ToList();
+                    if (matchingChallenges != null && matchingChallenges.Count > 0)
                     {
-                        foreach (var t in test)
+                        foreach (var t in matchingChallenges)
                         {
                             t.LearningDetails = details;
                         }
@@ -265,15 +264,13 @@ namespace TellaLor.Core
         /// </summary>
         public List<UserChallenge> PostFilter(List<UserChallenge> challengesToFilter)
         {
-            var result = challengesToFilter.FindAll(c => (c.Type & (ChallengeType.PersonalGoal | ChallengeType.ChallengeGoal)).Equals(c.Type) &&
+            return challengesToFilter.FindAll(c => (c.Type & (ChallengeType.PersonalGoal | ChallengeType.ChallengeGoal)).Equals(c.Type) &&
                    !c.IsPeerToPeerChallenge);
-            return result;
         }
 
         public override async Task<List<UserChallenge>> GetChallengesHeaderAsync()
         {
-            var result = await base.GetChallengesHeaderAsync();
-            return result;
+            return await base.GetChallengesHeaderAsync();
         }
 
 
@@ -285,7 +282,7 @@ namespace TellaLor.Core
             // call keeps the challenge visible.
             if (result != null)
             {
-                var cacheDeleted = await CacheUtilities.RemoveChallengeFromCache(challenge.Id.ToString());
+                await CacheUtilities.RemoveChallengeFromCache(challenge.Id.ToString());
             }
             return result;
         }
@@ -298,7 +295,7 @@ namespace TellaLor.Core
             var result = await base.HideChallenge(challenge);
             if (result != null)
             {
-                var cacheDeleted = await CacheUtilities.RemoveChallengeFromCache(challenge.Id.ToString());
+                await CacheUtilities.RemoveChallengeFromCache(challenge.Id.ToString());
             }
             return result;
         }
@@ -318,8 +315,7 @@ namespace TellaLor.Core
 
         public override async Task<UserChallenge> GetChallengeAsync(string challengeID)
         {
-            var result = await base.GetChallengeAsync(challengeID);
-            return result;
+            return await base.GetChallengeAsync(challengeID);
         }
 
         public async Task<UserChallenge> FetchAndCacheChallengeAsync(string challengeID)
@@ -346,15 +342,14 @@ namespace TellaLor.Core
             }
 
             //this will let the challenges list fetch all challenges the next time it gets populated
-            CybeTor.Instance.UserLastSyncedActiveChallengesDateTime = DateTime.MinValue;
+            AppSettings.Instance.UserLastSyncedActiveChallengesDateTime = DateTime.MinValue;
 
             return result;
         }
 
         public override async Task<List<UserChallenge>> GetChallengesAsync()
         {
-            var result = await base.GetChallengesAsync();
-            return result;
+            return await base.GetChallengesAsync();
         }
 
         public override async Task<bool> UpdatePrivacySettingAsync(UserChallenge challenge, PrivacyToggle newValue)
@@ -400,9 +395,9 @@ namespace TellaLor.Core
             // then left as it was.
             if (result != null && !string.IsNullOrWhiteSpace(result.LinkColor))
             {
-                CybeTor.Instance.ProgramName = result.ServiceName;
-                CybeTor.Instance.BrandedColor = result.LinkColor;
-                CybeTor.Instance.EmployerLogoUrl = result.AppLogoUrl;
+                AppSettings.Instance.ProgramName = result.ServiceName;
+                AppSettings.Instance.BrandedColor = result.LinkColor;
+                AppSettings.Instance.EmployerLogoUrl = result.AppLogoUrl;
             }
 
             return result;
@@ -415,14 +410,14 @@ namespace TellaLor.Core
             // defaults the server sends.
             if (result != null)
             {
-                CybeTor.Instance.UserName = result.UserName;
-                CybeTor.Instance.UserEmail = result.Email;
-                CybeTor.Instance.UserTotalPointsEarned = result.UserTotalPointsEarned;
-                CybeTor.Instance.UserLastTrackedTime = result.LastTrackedDateTime;
-                CybeTor.Instance.ConnectedDevices = result.ConnectedDevices;
-                CybeTor.Instance.CommunityFeedEnabled = result.CommunityFeedEnabled;
-                CybeTor.Instance.UserThresholdPointsForReco = result.max_points_from_recommendations;
-                CybeTor.Instance.RecoPointsEarned = result.points_from_recommendations;
+                AppSettings.Instance.UserName = result.UserName;
+                AppSettings.Instance.UserEmail = result.Email;
+                AppSettings.Instance.UserTotalPointsEarned = result.UserTotalPointsEarned;
+                AppSettings.Instance.UserLastTrackedTime = result.LastTrackedDateTime;
+                AppSettings.Instance.ConnectedDevices = result.ConnectedDevices;
+                AppSettings.Instance.CommunityFeedEnabled = result.CommunityFeedEnabled;
+                AppSettings.Instance.UserThresholdPointsForReco = result.max_points_from_recommendations;
+                AppSettings.Instance.RecoPointsEarned = result.points_from_recommendations;
             }
             return result;
         }

@@ -11,7 +11,7 @@ namespace TellaLor.Core
         public enum Locations { None, RewardsPage, ChallengePage, ExplorePage, ActiveTracker, Home, Web }
 
         private ILoggerManager _logger;
-        ILoggerManager Logger => _logger ?? (_logger = CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>());
+        ILoggerManager Logger => _logger ?? (_logger = AppSettings.Instance.IoCContainer.Resolve<ILoggerManager>());
 
         private const string GenericPath = "deeplink";
         private const string ChallengeKey = "challenge";
@@ -70,7 +70,7 @@ namespace TellaLor.Core
             // A missing or non-numeric value gives 0, so ids must be positive to be told apart
             // from absence.
             var query = HttpUtility.ParseQueryString(Query);
-            if ((query).ContainsKey(key))
+            if (query.ContainsKey(key))
             {
                 var valueString = query[key];
                 int.TryParse(valueString, out value);

@@ -29,7 +29,7 @@ namespace TellaLor.Core
         private static readonly int MessageStartPosition = BlockBitSize / 8 + IVStartPosition;
 
         /**
-         * passphrase is generated and saved in CybeTor with first encryption
+         * passphrase is generated and saved in AppSettings with first encryption
          */
         public static String Encrypt(String message, String password)
         {
@@ -42,14 +42,13 @@ namespace TellaLor.Core
             {
                 // A blank password falls back to the stored passphrase, or a new random one that
                 // is then stored, so later decryption must pass the same stored value.
-                password = CybeTor.Instance.TokenEncryptionPassphrase ?? GetRandomPhrase(Constants.PhraseLength);
+                password = AppSettings.Instance.TokenEncryptionPassphrase ?? GetRandomPhrase(Constants.PhraseLength);
                 // Save the key to login storage
-                CybeTor.Instance.TokenEncryptionPassphrase = password;
+                AppSettings.Instance.TokenEncryptionPassphrase = password;
             }
 
             var encryptedMessage = Encrypt(Encoding.UTF8.GetBytes(message), password);
-            var correctEncryptedMessage = Convert.ToBase64String(encryptedMessage);
-            return correctEncryptedMessage;
+            return Convert.ToBase64String(encryptedMessage);
         }
 
         /**
@@ -109,8 +108,7 @@ namespace TellaLor.Core
             // FormatException.
             var encyptedMessageBytes = Convert.FromBase64String(encryptedMessage);
             var decryptedBytes = Decrypt(encyptedMessageBytes, password);
-            var message = Encoding.UTF8.GetString(decryptedBytes, 0, decryptedBytes.Length);
-            return message;
+            return Encoding.UTF8.GetString(decryptedBytes, 0, decryptedBytes.Length);
         }
 
         public static byte[] Decrypt(byte[] encryptedMessage, string password)
@@ -165,8 +163,7 @@ namespace TellaLor.Core
             var password = pbkdf2.CreateKey(passwordInBytes);
             var parameters = WinRTCrypto.KeyDerivationParameters.BuildForPbkdf2(salt, Iterations);
 
-            byte[] secret = WinRTCrypto.CryptographicEngine.DeriveKeyMaterial(password, parameters, KeyBitSize / 8);
-            return secret;
+            return WinRTCrypto.CryptographicEngine.DeriveKeyMaterial(password, parameters, KeyBitSize / 8);
         }
 
         // Generate random alphabetic phrase

@@ -35,7 +35,7 @@ namespace TellaLor.UI.View
         /// Resolved lazily, on the first failed animation, so the IoC container must be built by
         /// then.
         /// </summary>
-        private ILoggerManager Logger => _logger ?? (_logger = CybeTor.Instance.IoCContainer.Resolve<ILoggerManager>());
+        private ILoggerManager Logger => _logger ?? (_logger = AppSettings.Instance.IoCContainer.Resolve<ILoggerManager>());
 
         //// ------------------------ //
         //// Attached BindableProperties

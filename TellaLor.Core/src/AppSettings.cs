@@ -16,9 +16,9 @@ using static TellaLor.Core.AuthHelper;
 
 namespace TellaLor.Core
 {
-    public class CybeTor
+    public class AppSettings
     {
-        private static CybeTor _sAppSettings = new CybeTor();
+        private static AppSettings _sAppSettings = new AppSettings();
         private ILoggerManager _logger;
         private IKeyChain _keyChain;
         private IFeatureFlagService featureFlagService;
@@ -82,10 +82,10 @@ namespace TellaLor.Core
         /// Runs once, on first touch of Instance; KeyChain may still be null here because
         /// IoCContainer is not yet configured, which is why GroupCode uses a null-conditional.
         /// </summary>
-        private CybeTor() {
+        private AppSettings() {
                 // The stored group code is read before AppConfig is set, so a "limemates" group
                 // always starts in Staging regardless of SwitchedEnv.
-                if (!string.IsNullOrWhiteSpace(GroupCode) && string.Equals(GroupCode, "limemates", StringComparison.OrdinalIgnoreCase) == true) {
+                if (!string.IsNullOrWhiteSpace(GroupCode) && string.Equals(GroupCode, Constants.LandedorGroupCode, StringComparison.OrdinalIgnoreCase) == true) {
                     AppConfig = AppConfig.Fetch(LandedorEnvironment.Staging);
                 } else if(SwitchedEnv != LandedorEnvironment.Production)
                     AppConfig = AppConfig.Fetch(SwitchedEnv);
@@ -108,7 +108,7 @@ namespace TellaLor.Core
             Instance.IoCContainer = iocContainer;
         }
 
-        public static CybeTor Instance => _sAppSettings;
+        public static AppSettings Instance => _sAppSettings;
 
         public Task<bool> AppTerminating => AppTerminatingTaskCompletionSource.Task;
 
@@ -313,7 +313,7 @@ namespace TellaLor.Core
                 string actionEnd = "Environment Changed";
                 // Reads back through Instance, so the comparison uses the lower-cased value just
                 // saved.
-                if(string.Equals(Instance.GroupCode, "limemates", StringComparison.CurrentCultureIgnoreCase) == true) {
+                if(string.Equals(Instance.GroupCode, Constants.LandedorGroupCode, StringComparison.CurrentCultureIgnoreCase) == true) {
                     // user switched to limemates
                     var eventActionStart = $"{AppConfig.Environment} => Staging";
                     Logger.TrackEvent(category, eventActionStart);
@@ -457,19 +457,12 @@ namespace TellaLor.Core
         }
 
         public DateTime UserLastSyncedActiveChallengesDateTime {
-            get
-            {
-                DateTime lastSyncedImprove = KeyChain.Find<DateTime>(LastSyncedImproveKey, DateTime.MinValue);
-                return lastSyncedImprove;
-            }
+            get => KeyChain.Find<DateTime>(LastSyncedImproveKey, DateTime.MinValue);
             set => KeyChain.Save<DateTime>(LastSyncedImproveKey, value);
         }
 
         public DateTime UserLastSyncedJoinableChallengesDateTime {
-            get {
-                DateTime lastFetchedExplore = KeyChain.Find<DateTime>(LastSyncedExploreKey, DateTime.MinValue);
-                return lastFetchedExplore;
-            }
+            get => KeyChain.Find<DateTime>(LastSyncedExploreKey, DateTime.MinValue);
             set => KeyChain.Save<DateTime>(LastSyncedExploreKey, value);
         }
 
@@ -661,7 +654,7 @@ namespace TellaLor.Core
             Task.Run(async () =>
             {
                 await ApiClient.GetUserProfileAsync();
-                (userAuthInfo as UserAuthInfo).Notify();
+                userAuthInfo.Notify();
 
             });
 

@@ -440,13 +440,13 @@ namespace TellaLor.Droid.Helpers
             {
                 return;
             }
-            string dalbeZaSsoCookie = string.Empty;
+            string authTokenCookie = string.Empty;
             string csLoginCookie = string.Empty;
             foreach (var cookie in cookies)
             {
                 if (cookie.Contains(Constants.LandedorAuthTokenCookieName + "="))
                 {
-                    dalbeZaSsoCookie = cookie;
+                    authTokenCookie = cookie;
                 }
                 else if (cookie.Contains(Constants.CSLoginCookieName + "="))
                 {
@@ -456,10 +456,10 @@ namespace TellaLor.Droid.Helpers
 
             // Both cookies must be present together; one alone only refreshes the toolbar and
             // drawer.
-            if (!string.IsNullOrWhiteSpace(dalbeZaSsoCookie) && !string.IsNullOrWhiteSpace(csLoginCookie))
+            if (!string.IsNullOrWhiteSpace(authTokenCookie) && !string.IsNullOrWhiteSpace(csLoginCookie))
             {
                 string domain = uri.Scheme + "://" + uri.Host + "/";
-                bool success = CybeTor.Instance.SetLoginInformation(dalbeZaSsoCookie, csLoginCookie, domain);
+                bool success = CybeTor.Instance.SetLoginInformation(authTokenCookie, csLoginCookie, domain);
                 MainMasterDetail.UpdateDrawerEnabled();
                 MainActivity.Instance.UpdateToolbarButtonVisibility();
 

@@ -169,9 +169,9 @@ namespace TellaLor.Droid.Helpers
                 {
 
                     extraIntents?.Add(packageName);
-                    var intentingri = new Intent(intent);
-                    intentingri.SetPackage(packageName);
-                    list.Add(intentingri);
+                    var packageIntent = new Intent(intent);
+                    packageIntent.SetPackage(packageName);
+                    list.Add(packageIntent);
                 }
             }
 

@@ -137,20 +137,20 @@ namespace TellaLor.Droid
         {
             try
             {
-                var netWErrorCont = FindViewById(Resource.Id.networkErrorContainer);
+                var networkErrorContainer = FindViewById(Resource.Id.networkErrorContainer);
                 if (show)
                 {
                     FindViewById(1)?.BringToFront();
                     FindViewById(2)?.BringToFront();
-                    if (netWErrorCont != null) {
-                        netWErrorCont.BringToFront();
+                    if (networkErrorContainer != null) {
+                        networkErrorContainer.BringToFront();
                     }
                 }
                 else
                 {
-                    if (netWErrorCont != null)
+                    if (networkErrorContainer != null)
                     {
-                        netWErrorCont.BringToFront();
+                        networkErrorContainer.BringToFront();
                     }
                     FindViewById(1)?.BringToFront();
                     FindViewById(2)?.BringToFront();

@@ -56,7 +56,7 @@ namespace TellaLor.Droid
         public ILoggerManager Logger { get; set; }
         private bool isCurrentlyCheckingConnectivity = false;
         public static MainApplication Instance { get; private set; }
-        public MainApplication(System.IntPtr handle, Android.Runtime.JniHandleOwnership transer) : base(handle, transer) { }
+        public MainApplication(System.IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public override void OnCreate()
         {

@@ -142,7 +142,7 @@ namespace TellaLor.Droid.Implementations
 					if (value == null) { return defaultValue; }
 					this.Save(key, value);
 					Plugin.Settings.CrossSettings.Current.Remove(key);
-					return (T)value;
+					return value;
 				}
 
 				return result.ToTypeValue<T>(defaultValue);
@@ -153,7 +153,7 @@ namespace TellaLor.Droid.Implementations
 				if (value == null) { return defaultValue; }
 				this.Save(key, value);
 				Plugin.Settings.CrossSettings.Current.Remove(key);
-				return (T)value;
+				return value;
 			}          
         }
 
@@ -162,13 +162,12 @@ namespace TellaLor.Droid.Implementations
         /// </summary>
         public void Save<T>(string key, T value)
         {
-            var alias = key;
             var account = new SecretAccount(value?.ToString() ?? string.Empty);
             var entry = new KeyStore.SecretKeyEntry(account);
 
             try
             {
-                ks.SetEntry(alias, entry, prot);
+                ks.SetEntry(key, entry, prot);
                 Save();
             }
             catch (KeyStoreException e)
@@ -180,10 +179,9 @@ namespace TellaLor.Droid.Implementations
 
         public void Delete(string key)
         {
-            var alias = key;
             try
             {
-                ks.DeleteEntry(alias);
+                ks.DeleteEntry(key);
                 Save();
             }
             catch (KeyStoreException e)

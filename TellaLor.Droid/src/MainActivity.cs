@@ -114,8 +114,7 @@ namespace TellaLor.Droid
             try
             {
                 IDeviceInfo deviceInfo = CybeTor.Instance.IoCContainer.Resolve<IDeviceInfo>();
-                string userAgentStr = $"{Constants.AndroidAppUserAgentPrefix}{deviceInfo.AppVersion}-{deviceInfo.BuildNumber}";
-                ApiConfig.UserAgent = userAgentStr;
+                ApiConfig.UserAgent = $"{Constants.AndroidAppUserAgentPrefix}{deviceInfo.AppVersion}-{deviceInfo.BuildNumber}";
             }
             catch (Exception ex)
             {
@@ -191,12 +190,11 @@ namespace TellaLor.Droid
                 var bgColor = (Toolbar.Background as ColorDrawable).Color;
                 var iconColor = (bgColor == Color.White ? Resources.GetColor(Resource.Color.LandedorHeader, this.Theme) : Color.White);
                 if (!enableToolbar) iconColor = bgColor;
-                var iconColorInt = new Color((int)iconColor);
                 // A white icon needs no tint, so the filter is cleared instead.
                 if (iconColor == Color.White)
                     Toolbar.NavigationIcon?.ClearColorFilter();
                 else
-                    Toolbar.NavigationIcon?.SetColorFilter(iconColorInt, PorterDuff.Mode.SrcAtop);
+                    Toolbar.NavigationIcon?.SetColorFilter(iconColor, PorterDuff.Mode.SrcAtop);
 
                 Toolbar.Enabled = enableToolbar;
                 // Only the first menu item is toggled and tinted.
@@ -204,7 +202,7 @@ namespace TellaLor.Droid
                 {
                     var item = Toolbar.Menu.GetItem(0);
                     item.SetEnabled(enableToolbar);
-                    Toolbar.Menu.GetItem(0).Icon.SetColorFilter(iconColorInt, PorterDuff.Mode.SrcAtop);
+                    Toolbar.Menu.GetItem(0).Icon.SetColorFilter(iconColor, PorterDuff.Mode.SrcAtop);
                 }
             }
 
@@ -493,8 +491,7 @@ namespace TellaLor.Droid
                 {
                     return;
                 }
-                var migrationResp = await ApiClient.GetLOMigrationAsync();
-                var lomigration = migrationResp as GetLOMigrationForUserApiRequest.GetLOMigrationForUserApiResponse;
+                var lomigration = await ApiClient.GetLOMigrationAsync();
                 if (lomigration != null)
                 {
                     ApiConfig.ProgramMigratedToLO = lomigration.Migrated;
@@ -525,7 +522,7 @@ namespace TellaLor.Droid
             // The material dialog theme exists only from Lollipop on.
             var builder = Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop ? new AlertDialog.Builder(this, global::Android.Resource.Style.ThemeMaterialLightDialogAlert) : new AlertDialog.Builder(this);
 
-            var alert = builder
+            builder
             .SetTitle(Resources.GetString(Resource.String.ProgramMigratedToPelnotecOne_Title))
             .SetMessage(Resources.GetString(Resource.String.ProgramMigratedToPelnotecOne_Message))
             .SetNeutralButton(global::Android.Resource.String.Ok, OnOkMigrationDialogClose)

@@ -26,7 +26,7 @@ namespace TellaLor.Droid
                 {
                     // Radius is given in device-independent units and scaled to pixels, for
                     // example 20 at density 2.0 gives 40 px.
-                    var viewRadius = (double)Android.Content.Res.Resources.System.DisplayMetrics.Density * effect.Radius;
+                    var viewRadius = Android.Content.Res.Resources.System.DisplayMetrics.Density * effect.Radius;
                     GradientDrawable shape = new GradientDrawable();
                     shape.SetCornerRadius((float)viewRadius);
                     // The fill colour is chosen once when attached; a later change to Active is

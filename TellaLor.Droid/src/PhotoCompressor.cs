@@ -17,7 +17,7 @@ namespace TellaLor.Droid
             var bitmap = await BitmapFactory.DecodeFileAsync(imagePath);
             await bitmap.CompressAsync(Bitmap.CompressFormat.Jpeg, quality, outputStream);
             bitmap.Dispose();
-            return await Task.FromResult(outputStream);
+            return outputStream;
         }
     }
 }

@@ -62,8 +62,7 @@ namespace TellaLor.Droid
             try
             {
                 IDeviceInfo deviceInfo = CybeTor.Instance.IoCContainer.Resolve<IDeviceInfo>();
-                string userAgent = $"{Core.Constants.AndroidAppUserAgentPrefix}{deviceInfo.AppVersion}-{deviceInfo.BuildNumber}";
-                ApiConfig.UserAgent = userAgent;
+                ApiConfig.UserAgent = $"{Core.Constants.AndroidAppUserAgentPrefix}{deviceInfo.AppVersion}-{deviceInfo.BuildNumber}";
             }
             catch (Exception ex)
             {

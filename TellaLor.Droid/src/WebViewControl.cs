@@ -116,8 +116,7 @@ namespace TellaLor.Droid
                         webView.LoadUrl(UrlUtilities.GetDevicesUrl());
                         break;
                     case MasterDetailItem.Keys.SignOut:
-                        var url = UrlUtilities.GetLogOutUrl();
-                        webView.LoadUrl(url);
+                        webView.LoadUrl(UrlUtilities.GetLogOutUrl());
                         break;
                 }
             });

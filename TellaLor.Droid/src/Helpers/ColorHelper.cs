@@ -9,10 +9,9 @@ namespace TellaLor.Droid.Helpers
     {
         public static int GetColor(int id)
         {
-            var sdkInt = Build.VERSION.SdkInt;
             // Context.GetColor exists only from API 23 (M); older versions use the Resources call,
             // converted to an ARGB int.
-            if (sdkInt >= BuildVersionCodes.M)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 return CrossCurrentActivity.Current.Activity.ApplicationContext.GetColor(id);
             }

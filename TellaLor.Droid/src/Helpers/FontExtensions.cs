@@ -90,8 +90,7 @@ namespace TellaLor.Droid.Helpers
             }
 
             // For example, a size of 16 with a factor of 125 gives 20, and with 75 gives 12.
-            var screenAdjustedFontSize = ((actualSize * baseScreenSize) / 100);
-            return screenAdjustedFontSize;
+            return ((actualSize * baseScreenSize) / 100);
         }
     }
 }

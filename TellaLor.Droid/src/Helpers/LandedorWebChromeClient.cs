@@ -218,8 +218,7 @@ namespace TellaLor.Droid.Helpers
                 {
                     callback.Invoke(origin, false, false);
                 });
-            Android.App.AlertDialog dialog = builder.Create();
-            dialog.Show();
+            builder.Create().Show();
         }
 
     }

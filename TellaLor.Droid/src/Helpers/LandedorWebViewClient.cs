@@ -560,8 +560,7 @@ namespace TellaLor.Droid.Helpers
                     {
                         try
                         {
-                            bool result = await this.CSLoginCookieHandler.RefreshWebviewLoginCookie();
-                            return result;
+                            return await this.CSLoginCookieHandler.RefreshWebviewLoginCookie();
                         }
                         catch (Exception e)
                         {

@@ -304,9 +304,9 @@ namespace TellaLor.Droid
             Toolbar = FindViewById<Toolbar>(Resource.Id.toolbar);
             if (Toolbar != null)
             {
-                var whiteColor = Resources.GetColor(Resource.Color.LandedorHeader, this.Theme);
+                var headerColor = Resources.GetColor(Resource.Color.LandedorHeader, this.Theme);
 
-                Toolbar.SetBackgroundColor(whiteColor);
+                Toolbar.SetBackgroundColor(headerColor);
                 Toolbar.NavigationIcon.ClearColorFilter();
             }
         }

@@ -372,7 +372,7 @@ namespace TellaLor.Droid
 
             if (e.OldElement == null)
             {
-                if ((int)Android.OS.Build.VERSION.SdkInt < 18)
+                if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.JellyBeanMr2)
                 {
                     SetLayerType(LayerType.Software, null);
                 }
@@ -520,7 +520,7 @@ namespace TellaLor.Droid
 
         private void SetAccessibilityPaneTitle(Android.Widget.ImageButton imageButton)
         {
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 28)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.P)
             {
                 imageButton.AccessibilityPaneTitle = "Hamburger menu";
             }

@@ -139,7 +139,7 @@ namespace Android.OS
         public void PutString(string key, string value) => Values[key] = value;
     }
 
-    public enum BuildVersionCodes { Lollipop = 21, M = 23, Q = 29 }
+    public enum BuildVersionCodes { JellyBeanMr2 = 18, Lollipop = 21, M = 23, P = 28, Q = 29 }
 
     public static class Build
     {
@@ -252,6 +252,8 @@ namespace Android.Util
     // A 1080 x 1920 phone at 420 dpi.
     public class DisplayMetrics : Java.Lang.Object
     {
+        public const int DensityDefault = 160;
+
         public float Density = 2.625f;
         public DisplayMetricsDensity DensityDpi = (DisplayMetricsDensity)420;
         public int WidthPixels = 1080;

@@ -1,5 +1,6 @@
 using Android.Content;
 using Android.Content.Res;
+using Android.Util;
 using TellaLor.Core;
 using TellaLor.Droid.Helpers;
 
@@ -15,7 +16,7 @@ namespace TellaLor.Droid.Implementations
             // density-independent unit.
             var density = (double)Resources.System.DisplayMetrics.DensityDpi;
             // For example 480 px at 480 dpi gives 480 * 160 / 480 = 160 units.
-            return pixels * 160 / density;
+            return pixels * DisplayMetrics.DensityDefault / density;
         }
 
         public double GetScreenFontSize(double fontSize)

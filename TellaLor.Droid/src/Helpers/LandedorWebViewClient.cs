@@ -386,7 +386,7 @@ namespace TellaLor.Droid.Helpers
             HandleWebViewError(view, error.ErrorCode, error.Description, request?.Url?.ToString());
         }
 
-        private void HandleWebViewError(WebView view, ClientError error, string errorDescription, string urlfailing)
+        private void HandleWebViewError(WebView view, ClientError error, string errorDescription, string failingUrl)
         {
             Logger?.TrackEvent(
                   Category.Log.ToString(),
@@ -394,7 +394,7 @@ namespace TellaLor.Droid.Helpers
                   new Dictionary<string, string>() {
                     { "ErrorCode", $"{error}" },
                     { "Error description", errorDescription},
-                    { "URL to request", urlfailing }
+                    { "URL to request", failingUrl }
                   });
 
             // Reloads without a limit, so an error that keeps happening while online reloads again

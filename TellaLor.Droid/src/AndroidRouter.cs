@@ -60,7 +60,7 @@ namespace TellaLor.Droid
 
                     switch (u.Scheme)
                     {
-                        case "landedor":
+                        case Core.Constants.AppUrlScheme:
                             DeepLink deepLink = new DeepLink(u);
                             // A deep link resolves to an empty path unless its location is Home or
                             // Web or it names a challenge. With an empty path nothing is started,

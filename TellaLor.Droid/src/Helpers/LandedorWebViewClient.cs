@@ -534,7 +534,7 @@ namespace TellaLor.Droid.Helpers
 
             if (uri != null)
             {
-                isWelcomePage = uri.AbsolutePath.Equals("/welcome.aspx", StringComparison.OrdinalIgnoreCase);
+                isWelcomePage = uri.AbsolutePath.Equals(Constants.WelcomePath, StringComparison.OrdinalIgnoreCase);
             }
 
             return CybeTor.Instance.IsLoggedIn && !isWelcomePage;

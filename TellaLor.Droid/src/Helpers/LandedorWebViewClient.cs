@@ -386,7 +386,7 @@ namespace TellaLor.Droid.Helpers
             HandleWebViewError(view, error.ErrorCode, error.Description, request?.Url?.ToString());
         }
 
-        private void HandleWebViewError(WebView view, ClientError error, string errorDescription, string urlfailing)
+        private void HandleWebViewError(WebView view, ClientError error, string errorDescription, string failingUrl)
         {
             Logger?.TrackEvent(
                   Category.Log.ToString(),
@@ -394,7 +394,7 @@ namespace TellaLor.Droid.Helpers
                   new Dictionary<string, string>() {
                     { "ErrorCode", $"{error}" },
                     { "Error description", errorDescription},
-                    { "URL to request", urlfailing }
+                    { "URL to request", failingUrl }
                   });
 
             // Reloads without a limit, so an error that keeps happening while online reloads again
@@ -440,13 +440,13 @@ namespace TellaLor.Droid.Helpers
             {
                 return;
             }
-            string dalbeZaSsoCookie = string.Empty;
+            string authTokenCookie = string.Empty;
             string csLoginCookie = string.Empty;
             foreach (var cookie in cookies)
             {
                 if (cookie.Contains(Constants.LandedorAuthTokenCookieName + "="))
                 {
-                    dalbeZaSsoCookie = cookie;
+                    authTokenCookie = cookie;
                 }
                 else if (cookie.Contains(Constants.CSLoginCookieName + "="))
                 {
@@ -456,10 +456,10 @@ namespace TellaLor.Droid.Helpers
 
             // Both cookies must be present together; one alone only refreshes the toolbar and
             // drawer.
-            if (!string.IsNullOrWhiteSpace(dalbeZaSsoCookie) && !string.IsNullOrWhiteSpace(csLoginCookie))
+            if (!string.IsNullOrWhiteSpace(authTokenCookie) && !string.IsNullOrWhiteSpace(csLoginCookie))
             {
                 string domain = uri.Scheme + "://" + uri.Host + "/";
-                bool success = AppSettings.Instance.SetLoginInformation(dalbeZaSsoCookie, csLoginCookie, domain);
+                bool success = AppSettings.Instance.SetLoginInformation(authTokenCookie, csLoginCookie, domain);
                 MainMasterDetail.UpdateDrawerEnabled();
                 MainActivity.Instance.UpdateToolbarButtonVisibility();
 
@@ -534,7 +534,7 @@ namespace TellaLor.Droid.Helpers
 
             if (uri != null)
             {
-                isWelcomePage = uri.AbsolutePath.Equals("/welcome.aspx", StringComparison.OrdinalIgnoreCase);
+                isWelcomePage = uri.AbsolutePath.Equals(Constants.WelcomePath, StringComparison.OrdinalIgnoreCase);
             }
 
             return AppSettings.Instance.IsLoggedIn && !isWelcomePage;
@@ -560,8 +560,7 @@ namespace TellaLor.Droid.Helpers
                     {
                         try
                         {
-                            bool result = await this.CSLoginCookieHandler.RefreshWebviewLoginCookie();
-                            return result;
+                            return await this.CSLoginCookieHandler.RefreshWebviewLoginCookie();
                         }
                         catch (Exception e)
                         {

@@ -74,7 +74,7 @@ namespace Landedor.ApiClient
 				5,
 				0,
 				0,
-				32319);
+				(int)UserChallengeContents.DefaultChallenge);
 		}
 	}
 }

@@ -14,14 +14,14 @@ namespace Landedor.ApiClient
 		/// These paths differ only in their status, attributes and contents values.
 		/// </summary>
 		private string ApiPathUserActiveChallengesHeaderData =
-			$"api/activities/?types={5}&status={2}&attributes={1}&contents={24613}";
+			$"api/activities/?types={5}&status={(int)UserChallengeStatus.InProgress}&attributes={1}&contents={(int)UserChallengeContents.ActiveChallengesHeaderData}";
 
 		private string ApiPathUserAvailableChallengesLightweight =
-			$"api/activities/?types={5}&status={1}&attributes={1}&contents={32}";
+			$"api/activities/?types={5}&status={(int)UserChallengeStatus.NeverJoined}&attributes={1}&contents={(int)UserChallengeContents.Attributes}";
 
 		private string
 			ApiPathUserAvailableChallenges =
-				$"api/activities/?types={5}&status={1}&attributes={0}&contents={22079}";
+				$"api/activities/?types={5}&status={(int)UserChallengeStatus.NeverJoined}&attributes={0}&contents={(int)UserChallengeContents.DefaultAvailableChallenges}";
 
 		internal GetChallengesForUserApiRequest(IUserAuthInfo settings, ILoggerManager logger) :
 			base(settings, logger)
@@ -83,7 +83,7 @@ namespace Landedor.ApiClient
 		protected override string GetRequestPath()
 		{
 			return
-				$"api/activities/?types={5}&status={2}&attributes={1}&contents={32319}";
+				$"api/activities/?types={5}&status={(int)UserChallengeStatus.InProgress}&attributes={1}&contents={(int)UserChallengeContents.DefaultActiveChallenges}";
 		}
 
 		#region Inner Types

@@ -45,7 +45,7 @@ namespace Landedor.ApiClient
                               0,
                               0,
                               256,
-                              32319);
+                              (int)UserChallengeContents.DefaultChallenges);
         }
 
         public class GetRequiredChallengesForUserApiResponse : ApiResponse

@@ -394,7 +394,7 @@ namespace Landedor.ApiClient
                 CreateChallengeApiResponse response = await createChallengeApiRequest.CreateChallenge(challenge);
 
                 //We don't get the new challenge back from the server right now, so we will just update the existing one with info from the APIResult.  
-                challenge.Attributes = 16384;
+                challenge.Attributes = (int)UserChallengeAttribute.Recommended;
                 // A null response throws here, inside the handler, which then decides the result.
                 challenge.Id = response.ChallengeId;  
                 return challenge;

@@ -28,10 +28,10 @@ namespace Landedor.ApiClient
         /// </summary>
         public virtual async Task<HideChallengeApiResponse> HideChallenge(UserChallenge challenge)
         {
-            // The id fills {0}, the fixed value 4 fills {1} and the action name fills {2} of the
+            // The id fills {0}, the type ChallengeGoal fills {1} and the action name fills {2} of the
             // configured body template. The id also goes into the path, so both must name the same
             // challenge.
-            var postBody = string.Format(ApiRequest.ApiConfig.ApiPostBodyHideChallenge, challenge.Id, 4, "hidechallenge");
+            var postBody = string.Format(ApiRequest.ApiConfig.ApiPostBodyHideChallenge, challenge.Id, (int)ChallengeType.ChallengeGoal, "hidechallenge");
 
             var response = await MakeApiRequestAsync(string.Format(GetRequestPath(), challenge.Id),true, HttpVerb, postBody);
             return (HideChallengeApiResponse)response;

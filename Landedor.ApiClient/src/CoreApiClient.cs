@@ -141,8 +141,7 @@ namespace Landedor.ApiClient
                 await HandleExceptions(async () =>
             {
                 GetRecommendationFeedbackApiRequest getRecommendationFeedbackApiRequest = ApiRequestFactory.Create<GetRecommendationFeedbackApiRequest>();
-                GetRecommendationFeedbackApiRequest.GetRecommendationFeedbackApiResponse results = null;
-                results = await getRecommendationFeedbackApiRequest.GetRecommendationFeedback(recommendationId, type);
+                GetRecommendationFeedbackApiRequest.GetRecommendationFeedbackApiResponse results = await getRecommendationFeedbackApiRequest.GetRecommendationFeedback(recommendationId, type);
                 return results;
             });
 
@@ -188,8 +187,7 @@ namespace Landedor.ApiClient
                     ApiRequestFactory.Create<GetBrandingForUserApiRequest>();
 
                 GetBrandingForUserApiRequest.GetBrandingForUserApiResponse results =
-                    null;
-                results = await getBrandingForUserApiRequest.GetBrandingForUser();
+                    await getBrandingForUserApiRequest.GetBrandingForUser();
                 return results;
             });
         }
@@ -860,8 +858,7 @@ namespace Landedor.ApiClient
                     GetActivityRecommendationApiRequest getActivityRecommendationApiRequest =
                         ApiRequestFactory.Create<GetActivityRecommendationApiRequest>();
 
-                    GetActivityRecommendationApiResponse results = null;
-                    results = await getActivityRecommendationApiRequest.GetActivityRecommendations();
+                    GetActivityRecommendationApiResponse results = await getActivityRecommendationApiRequest.GetActivityRecommendations();
                     return results;
                 });
 
@@ -872,9 +869,8 @@ namespace Landedor.ApiClient
             GetLOMigrationForUserApiRequest.GetLOMigrationForUserApiResponse apiResult =
                 await HandleExceptions(async () =>
                 {
-                    GetLOMigrationForUserApiRequest getLOTrunkedApiRequest = ApiRequestFactory.Create<GetLOMigrationForUserApiRequest>();
-                    GetLOMigrationForUserApiRequest.GetLOMigrationForUserApiResponse results = null;
-                    results = await getLOTrunkedApiRequest.GetLOMigrationForUser();
+                    GetLOMigrationForUserApiRequest getLOMigrationApiRequest = ApiRequestFactory.Create<GetLOMigrationForUserApiRequest>();
+                    GetLOMigrationForUserApiRequest.GetLOMigrationForUserApiResponse results = await getLOMigrationApiRequest.GetLOMigrationForUser();
 
                     return results;
                 });

@@ -220,7 +220,6 @@ namespace Landedor.ApiClient
 
             if (shouldRaiseNetworkError)
             {
-                string message = NetworkRetryService.ToString();
                 // The retry service either retries at once, raises NetworkingError and waits for
                 // the app's answer, or returns default(T).
                 return await NetworkRetryService.RetryRequest(func, exception, shouldRetry, errMsg, funcId, callerMemberName);

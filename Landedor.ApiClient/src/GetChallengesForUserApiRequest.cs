@@ -14,14 +14,14 @@ namespace Landedor.ApiClient
 		/// These paths differ only in their status, attributes and contents values.
 		/// </summary>
 		private string ApiPathUserActiveChallengesHeaderData =
-			$"api/activities/?types={5}&status={(int)UserChallengeStatus.InProgress}&attributes={1}&contents={(int)UserChallengeContents.ActiveChallengesHeaderData}";
+			$"api/activities/?types=5&status={(int)UserChallengeStatus.InProgress}&attributes=1&contents={(int)UserChallengeContents.ActiveChallengesHeaderData}";
 
 		private string ApiPathUserAvailableChallengesLightweight =
-			$"api/activities/?types={5}&status={(int)UserChallengeStatus.NeverJoined}&attributes={1}&contents={(int)UserChallengeContents.Attributes}";
+			$"api/activities/?types=5&status={(int)UserChallengeStatus.NeverJoined}&attributes=1&contents={(int)UserChallengeContents.Attributes}";
 
 		private string
 			ApiPathUserAvailableChallenges =
-				$"api/activities/?types={5}&status={(int)UserChallengeStatus.NeverJoined}&attributes={0}&contents={(int)UserChallengeContents.DefaultAvailableChallenges}";
+				$"api/activities/?types=5&status={(int)UserChallengeStatus.NeverJoined}&attributes=0&contents={(int)UserChallengeContents.DefaultAvailableChallenges}";
 
 		internal GetChallengesForUserApiRequest(IUserAuthInfo settings, ILoggerManager logger) :
 			base(settings, logger)
@@ -83,7 +83,7 @@ namespace Landedor.ApiClient
 		protected override string GetRequestPath()
 		{
 			return
-				$"api/activities/?types={5}&status={(int)UserChallengeStatus.InProgress}&attributes={1}&contents={(int)UserChallengeContents.DefaultActiveChallenges}";
+				$"api/activities/?types=5&status={(int)UserChallengeStatus.InProgress}&attributes=1&contents={(int)UserChallengeContents.DefaultActiveChallenges}";
 		}
 
 		#region Inner Types

@@ -130,7 +130,7 @@ namespace TellaLor.Droid.Activities
 
             string code = entry.Text.Trim();
             // The trimmed code is both stored and validated below.
-            UserAuthInfo.GroupCode = code.Trim();
+            UserAuthInfo.GroupCode = code;
 
             bool isValidEmployer = await Employer.IsValidEmployer(code);
 

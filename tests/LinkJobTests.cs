@@ -22,7 +22,7 @@ namespace TellaLor.Tests
             await AppContainer.MainScreen();
             var web = Phone.Find<WebView>();
             AppContainer.Pump(() => web.Title == "Home");
-            AppContainer.Settle();
+            AppContainer.Settle(1000);
             return web;
         }
 

@@ -14,6 +14,8 @@ namespace TellaLor.Tests
         static async Task<MainMasterPage> Drawer()
         {
             await AppContainer.MainScreen();
+            AppContainer.Pump(() => Phone.Find<Android.Webkit.WebView>()?.Title == "Home");
+            AppContainer.Settle(1000);
             var drawer = MainMasterDetail.Instance;
             drawer.IsPresented = true;
             return (MainMasterPage)drawer.Master;

@@ -46,6 +46,20 @@ namespace TellaLor.Tests
         }
 
         /// <summary>
+        /// Opens the main screen and returns its web view once it shows Home. A signed-in start
+        /// loads Home a second time after the login cookie refresh; the quiet second lets that
+        /// load pass before a test taps anything.
+        /// </summary>
+        public static async System.Threading.Tasks.Task<Android.Webkit.WebView> Home()
+        {
+            await MainScreen();
+            var web = Phone.Find<Android.Webkit.WebView>();
+            Pump(() => web.Title == "Home");
+            Settle(1000);
+            return web;
+        }
+
+        /// <summary>
         /// Closes every screen of the app, as the user does before the app starts again.
         /// </summary>
         public static void Quit()

@@ -19,9 +19,7 @@ namespace TellaLor.Tests
             AppContainer.Resolve<IDeviceInfo>();
             Assert.Equal(typeof(EmployerSelect), AppContainer.FirstScreen);
 
-            await AppContainer.MainScreen();
-            AppContainer.Pump(() => Phone.Find<WebView>()?.Title == "Home");
-            AppContainer.Settle();
+            await AppContainer.Home();
             Assert.True(AppSettings.Instance.IsLoggedIn);
         }
 

@@ -17,15 +17,6 @@ namespace TellaLor.Tests
     /// </summary>
     public class LinkJobTests
     {
-        static async Task<WebView> Home()
-        {
-            await AppContainer.MainScreen();
-            var web = Phone.Find<WebView>();
-            AppContainer.Pump(() => web.Title == "Home");
-            AppContainer.Settle(1000);
-            return web;
-        }
-
         /// <summary>
         /// Follows the link and returns the line the device printed that holds the text.
         /// </summary>
@@ -53,7 +44,7 @@ namespace TellaLor.Tests
         [Fact]
         public async Task EachKindOfLinkGoesWhereItBelongs()
         {
-            var web = await Home();
+            var web = await AppContainer.Home();
             Assert.Contains("\nalice\n", Printed(web, "mailto:help@acme.example", "android.intent.action.SEND type=plain/text android.intent.extra.EMAIL=help@acme.example"));
             Assert.Equal("device: open tel:+15550100", Printed(web, "tel:+15550100", "tel:"));
             Assert.Equal("device: open tracker://open/?id=" + Phone.PackageName, Printed(web, "tracker://open?id=" + Phone.PackageName, "tracker:"));
@@ -76,7 +67,7 @@ namespace TellaLor.Tests
         [Fact]
         public async Task APhotoChosenForTheFormGoesToThePageAndACancelledChooserGivesNothing()
         {
-            var web = await Home();
+            var web = await AppContainer.Home();
             web.FollowLink("Dashboard/Support");
             AppContainer.Pump(() => web.Title?.StartsWith("Support") == true);
             Phone.PhotoPath = Path.Combine(Path.GetTempPath(), "meal.jpg");
@@ -97,7 +88,7 @@ namespace TellaLor.Tests
         [Fact]
         public async Task APageAskingForTheLocationLearnsTheUsersAnswer()
         {
-            var web = await Home();
+            var web = await AppContainer.Home();
             foreach (var (answer, title) in new[] { ("Allow", "Places near " + Phone.Location), ("Deny", "Location not shared") })
             {
                 web.FollowLink(TestServer.BaseUrl + "nearby");

@@ -27,10 +27,7 @@ namespace TellaLor.Tests
 
         static async Task<WebView> Home()
         {
-            await AppContainer.MainScreen();
-            var web = Phone.Find<WebView>();
-            AppContainer.Pump(() => web.Title == "Home");
-            AppContainer.Settle(1000);
+            var web = await AppContainer.Home();
             while (Phone.Dialog != null)
             {
                 // Left open by earlier tests; on Android they close with their screens.

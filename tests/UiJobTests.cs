@@ -13,9 +13,7 @@ namespace TellaLor.Tests
     {
         static async Task<MainMasterPage> Drawer()
         {
-            await AppContainer.MainScreen();
-            AppContainer.Pump(() => Phone.Find<Android.Webkit.WebView>()?.Title == "Home");
-            AppContainer.Settle(1000);
+            await AppContainer.Home();
             var drawer = MainMasterDetail.Instance;
             drawer.IsPresented = true;
             return (MainMasterPage)drawer.Master;
